@@ -1,0 +1,60 @@
+using UnityEngine;
+using UnityEngine.UI;
+using QuaroNor;
+using QuaroNor.Parse;
+using UnityEngine.SceneManagement;
+using Lean.Localization;
+
+public class DialogGiftboxRewarded : Dialog
+{
+    public LocalizedMappingText dialogTitle;
+    public Text textActionButton;
+    public Text textRewardValue;
+    public GameObject giftBox;
+    public GameObject diamondGroup;
+
+    bool isRewardGiftBox;
+
+    public void setData(ChallengeReward reward)
+    {
+        // Any gift box count above 0 takes precedence. The diamond amount is shown only when there
+        // are no gift boxes.
+        isRewardGiftBox = reward.giftbox > 0;
+        giftBox.SetActive(isRewardGiftBox);
+        diamondGroup.SetActive(!isRewardGiftBox);
+        if (isRewardGiftBox)
+        {
+            // The title shows the user's current gift box total, not the number in this reward.
+            dialogTitle.updateValues(new string[] { User.main.giftboxes+""});
+            textActionButton.GetComponent<LeanLocalizedText>().PhraseName = "open_now";
+            textRewardValue.text = "x" + reward.giftbox;
+        }
+        else
+        {
+            dialogTitle.PhraseName = "you_got_reward";
+            dialogTitle.updateValues(new string[] { reward.diamond + "" });
+            textActionButton.GetComponent<LeanLocalizedText>().PhraseName = "claim";
+            textRewardValue.text = "x" + reward.diamond;
+        }
+        
+    }
+
+    public void onClickActionButton()
+    {
+        // The spinner opens only after the close animation, and only for gift box rewards. Closing
+        // a diamond reward opens nothing.
+        closeDialog(() =>
+        {
+            if (isRewardGiftBox)
+            {
+                RubyAnalytics.logEventCount("open_gift_box");
+                SceneManager.LoadSceneAsync("TwistTheBall-PlatformJumper/Scene/RewardSpinner", LoadSceneMode.Additive);
+            }
+        });
+    }
+
+    protected override void removeSelf()
+    {
+        SceneManager.UnloadSceneAsync("TwistTheBall-PlatformJumper/Scene/DialogGiftBoxRewarded");
+    }
+}

@@ -1,0 +1,142 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using System.IO;
+
+public class DownloadHelper {
+	public delegate void OnComplete(bool isSuccess);
+	public delegate void OnProgress(WWW www);
+	public delegate void OnCompleteTexture(Texture texture);
+	public delegate void OnCompleteString(string s);
+
+	private static void Log(object message)
+	{
+		QuaroNor.Utils.Log("DownloadHelper", message);
+	}
+
+	/// <summary>
+	/// The callback receives the texture unless reading it throws. A non-null texture is then
+	/// re-encoded as PNG and written to filePath. The parent folder is not created here.
+	/// </summary>
+	public static IEnumerator downloadTexture (string url, string filePath, OnCompleteTexture onComplete) {
+		WWW www = new WWW(url);
+		yield return www;
+		Texture2D texture = null;
+		try {
+			texture = www.texture;
+			if(onComplete != null) {
+				onComplete(texture);
+			}
+		} catch {
+			if(onComplete != null) {
+				onComplete(null);
+			}
+		}
+
+		if(texture != null) {
+			byte[] bytes;
+			bytes = texture.EncodeToPNG();
+
+			File.WriteAllBytes(filePath, bytes);
+		}
+
+	}
+
+	/// <summary>
+	/// The parent folder is created before the request. Its path is filePath with the file name
+	/// removed.
+	/// </summary>
+	public static IEnumerator downloadTextFile (string url, string filePath, OnCompleteString onComplete) {
+		string parentFolder = filePath.Replace(Path.GetFileName(filePath), string.Empty);
+		QuaroNor.Utils.ensureFolderExists (parentFolder);
+
+		WWW www = new WWW(url);
+		yield return www;
+		string data = www.text;
+
+		if(data != null) {
+			File.WriteAllText(filePath, data);
+		}
+
+		try {
+			if(onComplete != null) {
+				onComplete(data);
+			}
+		} catch {
+			if(onComplete != null) {
+				onComplete(null);
+			}
+		}
+	}
+
+	/// <summary>
+	/// Reports false on a network error or when the write throws. The folder must already exist.
+	/// </summary>
+	public static IEnumerator download (string url, string filePath, OnComplete onComplete) {
+		Log("download start:" + url);
+		WWW www = new WWW(url);
+		yield return www;
+		if (www.error != null)
+		{
+			Debug.LogError("Download error: " + www.error);
+			if(onComplete != null) {
+				onComplete(false);
+			}
+			yield break;
+		}
+
+		try {
+			Log("Download complete to " + filePath);
+			File.WriteAllBytes(filePath, www.bytes);
+			if(onComplete != null) {
+				onComplete(true);
+			}
+			yield break;
+		} catch {
+			if(onComplete != null) {
+				onComplete(false);
+			}
+		}
+	}
+
+	/// <summary>
+	/// onProgress is called once with the live request before waiting, so the caller can poll its
+	/// progress. It must not be null.
+	/// </summary>
+	public static IEnumerator download (string url, string filePath, OnProgress onProgress, OnComplete onComplete) {
+		Log("download start:" + url);
+
+		// create folder
+
+		string parentFolder = filePath.Replace(Path.GetFileName(filePath), string.Empty);
+		Log("parentFolder:" + parentFolder);
+
+		QuaroNor.Utils.ensureFolderExists (parentFolder);
+
+		// start download
+		WWW www = new WWW(url);
+		onProgress(www);
+		yield return www;
+		if (www.error != null)
+		{
+			Debug.LogError("Download error: " + www.error);
+			if(onComplete != null) {
+				onComplete(false);
+			}
+			yield break;
+		}
+		try {
+			Log("Download complete to " + filePath);
+			File.WriteAllBytes(filePath, www.bytes);
+			if(onComplete != null) {
+				onComplete(true);
+			}
+			yield break;
+		} catch {
+			if(onComplete != null) {
+				onComplete(false);
+			}
+		}
+	}
+
+}

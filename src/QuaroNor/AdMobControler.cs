@@ -1,0 +1,11 @@
+using UnityEngine;
+
+
+namespace QuaroNor{
+	/// <summary>
+	/// Holds no members or behaviour of its own.
+	/// </summary>
+	public class AdMobControler{
+
+	}
+}
