@@ -214,7 +214,7 @@ public class ChallengeSongItem : SongHolderGeneral
             QuaroNor.SongHelper.loadSong(songData,
                 delegate
                 {
-                    GameManager.setGameMode(GameManager.GameMode.CHALLENGE);
+                    GameManager.setGameMode(GameManager.MODE_CHALLENGE);
                     if (challengeScene != null)
                     {
                         challengeScene.startDisappearanceEffect(loadGameplayScene);
@@ -304,7 +304,7 @@ public class ChallengeSongItem : SongHolderGeneral
     void loadGameplayScene()
     {
         string sceneName;
-        if (GameSystem.currentTheme == GameSystem.Theme.TWIST_THE_BALL_1)
+        if (GameSystem.currentTheme == Themes.Theme1)
         {
             sceneName = "TwistTheBall-PlatformJumper/Scene/TwistTheme1";
         }

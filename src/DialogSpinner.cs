@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using DG.Tweening;
 using Lean.Localization;
 using QuaroNor;
-using QuaroNor.Common;
 using QuaroNor.UI;
 using UnityEngine;
 using UnityEngine.SceneManagement;

@@ -6,6 +6,8 @@ using QuaroNor;
 /// Static Facebook helpers. Login state and the user ID are read from PlayerPrefs.
 /// </summary>
 public class FacebookHelper {
+    // The provider id that User.isFacebookUser compares with.
+    public const string Id = "Facebook";
     
     static void Log(object message) {
         Utils.Log("FacebookHelper", message);

@@ -5,7 +5,6 @@ using QuaroNor;
 using Lean.Localization;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using QuaroNor.Common;
 /// <summary>
 /// Detail page for one box class, listing its diamond range and the balls it can contain.
 /// </summary>

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using DG.Tweening;
 using QuaroNor;
 using QuaroNor.Parse;
-using QuaroNor.Web;
 using TapBattle;
 using UnityEngine;
 using UnityEngine.SceneManagement;

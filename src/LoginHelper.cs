@@ -87,7 +87,7 @@ public class LoginHelper
                     break;
                 case SignupResponse.USER_IS_BANNED:
                     String msg = LeanLocalization.GetTranslationText("account_is_disabled", "Your account is disabled, please go to setting and contact to developer to get help \n #TWT-01");
-                    DialogUtil.showDialogConfirm(LeanLocalization.GetTranslationText("error", "Error"), msg, LeanLocalization.GetTranslationText("ok", "OK"), false);
+                    DialogUtil.showDialogConfirm(LeanLocalization.GetTranslationText("error", "Error"), msg, LeanLocalization.GetTranslationText("ok", "OK"));
                     if (providerId.Equals(GoogleSignInManager.ID))
                     {
                         GoogleSignInManager.getInstance().signOut();

@@ -138,7 +138,7 @@ public class NetworkAvatar : MonoBehaviour {
                     onDownloadComplete = onComplete;
                     if (data.fromGoogle) {
                         //fetch url;
-                        var monoBehaviourReference = this;
+                        MonoBehaviour monoBehaviourReference = this;
                         // An inactive GameObject cannot start coroutines, so the fallback
                         // monoBehaviour runs them when it is set.
                         if (!this.gameObject.activeInHierarchy && monoBehaviour != null) {
@@ -173,7 +173,7 @@ public class NetworkAvatar : MonoBehaviour {
         // The file is read back from the same persistentDataPath-based path, so folder and
         // filename must match in load and save.
         var absolutePath = Path.Combine(Application.persistentDataPath, data.folder + data.filename);
-        var monoBehaviourReference = this;
+        MonoBehaviour monoBehaviourReference = this;
         if (!this.gameObject.activeInHierarchy && monoBehaviour != null) {
             monoBehaviourReference = monoBehaviour;
         }

@@ -3,7 +3,6 @@ using UnityEngine.SceneManagement;
 
 using System.Collections.Generic;
 using QuaroNor;
-using SimpleJSON;
 
 /// <summary>
 /// Sets up OneSignal once its Start runs and records when the app is opened from a notification.

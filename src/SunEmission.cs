@@ -4,7 +4,6 @@ using TapBattle;
 using DG.Tweening;
 using UnityEngine.UI;
 using QuaroNor.UI;
-using UnityEngine.Playables;
 
 public class SunEmission : MonoBehaviour, EventListener<PlayerJumpingEvent>
 {

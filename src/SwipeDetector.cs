@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
-using JsonFx.Json;
 using System;
 
 /// <summary>

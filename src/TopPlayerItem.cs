@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using QuaroNor.Parse;
-using JsonFx.Json;
 using QuaroNor.UI;
 
 /// <summary>

@@ -1,4 +1,3 @@
-using ContentReader;
 using UnityEngine;
 
 namespace QuaroNor

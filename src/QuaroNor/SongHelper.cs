@@ -3,11 +3,9 @@ using System.Collections;
 using QuaroNor.UI;
 using System.IO;
 using UnityEngine.SceneManagement;
-using Com.Calrarex.Common;
 using Lean.Localization;
 using System.Collections.Generic;
 using System;
-using DALVOVIK.Stores;
 
 namespace QuaroNor
 {

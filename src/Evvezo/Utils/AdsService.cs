@@ -391,6 +391,19 @@ namespace Evvezo.Utils
         }
 
         /// <summary>
+        /// Shows a rewarded video for the given reward; the result comes back through OnFinishRewardVideo,
+        /// or the timeout reports TIME_OUT.
+        /// </summary>
+        public void ShowRewardedVideoAds(TypeReward type)
+        {
+            typeReward = type;
+            isAllowShowReward = true;
+            isClicked = true;
+            StartCoroutine(TimeOutVideoReward(++currentVideoRewardIndex));
+            ShowVideoRewardAdsProgress();
+        }
+
+        /// <summary>
         /// Invite a reward video in the case of rewardVideo Ads
         /// </summary>
         public void ShowVideoRewardQueue()

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using JsonFx.Json;
 using UnityEngine;
 
 namespace QuaroNor.Parse {

@@ -338,7 +338,7 @@ namespace QuaroNor.TwistTheBall {
 				return true;
 			}
 
-			if(GameManager.getGameMode () == GameMode.Challenge)
+			if(GameManager.getGameMode () == GameManager.MODE_CHALLENGE)
 			{
 				showFirstStatePending = true;
 				return true;
@@ -350,7 +350,7 @@ namespace QuaroNor.TwistTheBall {
 				return true;
 			}
 
-			if(GameManager.getGameMode () == GameMode.RemixSong)
+			if(GameManager.getGameMode () == -1) // there is no remix mode
 			{
 				return false;
 			}
@@ -396,7 +396,7 @@ namespace QuaroNor.TwistTheBall {
 
 			currentState = UIState.STATE1;
 
-			bool isChallengeMode = GameManager.getGameMode() == GameMode.Challenge;
+			bool isChallengeMode = GameManager.getGameMode() == GameManager.MODE_CHALLENGE;
 			string configReviveType = RemoteConfig.getInstance().getConfigReviveType();
 
 			bool showVideoAds;
@@ -556,7 +556,7 @@ namespace QuaroNor.TwistTheBall {
                 }
 			    else
 			    {
-					if(GameManager.getGameMode() == GameMode.Normal)
+					if(GameManager.getGameMode() == GameManager.MODE_NOMAL)
 					{
 						songTitle.transform.localPosition = new Vector3 (
 						songTitle.transform.localPosition.x, 
@@ -632,7 +632,7 @@ namespace QuaroNor.TwistTheBall {
 		void onCountDownFinished()
 		{
 			Debug.Log("====> Summary.onCountDownFinished");
-		    if (GameManager.getGameMode() == GameMode.Challenge)
+		    if (GameManager.getGameMode() == GameManager.MODE_CHALLENGE)
 		    {
 				GameManager.gobackToChallengeScene(gameManager);
 		    }
@@ -849,7 +849,7 @@ namespace QuaroNor.TwistTheBall {
 
 			stopCountDown();
 
-			if(GameManager.getGameMode() == GameMode.Challenge)
+			if(GameManager.getGameMode() == GameManager.MODE_CHALLENGE)
 			{
 				GameManager.gobackToChallengeScene (gameManager);
 				return;
@@ -1556,7 +1556,7 @@ namespace QuaroNor.TwistTheBall {
 		public void onClickButtonHome ()
 		{
       SoundManager.playSoundOnClick();
-		    var sceneName = "TwistTheBall-PlatformJumper/Scene/TwistTheme" + ((GameSystem.currentTheme == GameTheme.Default) ? "1" : "2");
+		    var sceneName = "TwistTheBall-PlatformJumper/Scene/TwistTheme" + ((GameSystem.currentTheme == Themes.Theme1) ? "1" : "2");
 		    if (SceneManager.GetSceneByName(sceneName).isLoaded)
 		    {
 		        SceneManager.UnloadSceneAsync(sceneName);

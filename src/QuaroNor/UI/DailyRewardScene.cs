@@ -127,7 +127,7 @@ namespace QuaroNor.UI
             for (int i = 0; i < transformRewardItems.childCount; i++)
             {
                 // Labels are 1-based: child 0 shows day "1".
-                transformRewardItems.GetChild(i).Find("Title").GetComponent<LocalizedMappingText>().updateValues((i + 1).ToString());
+                transformRewardItems.GetChild(i).Find("Title").GetComponent<LocalizedMappingText>().updateValues(new string[] { (i + 1).ToString() });
                 transformRewardItems.GetChild(i).Find("Main/Text").GetComponent<Text>().text = rewards[i].number.ToString();
 
             }

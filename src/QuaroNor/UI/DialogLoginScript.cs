@@ -1,5 +1,4 @@
 using QuaroNor;
-using QuaroNor.ACA;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;

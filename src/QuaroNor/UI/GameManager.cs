@@ -427,7 +427,7 @@ namespace QuaroNor.UI {
                 });
             } else {
                 this.startDisappearanceEffect(() => {
-                    string currentSceneName = GameSystem.currentTheme == GameSystem.Theme.Twist ? "TwistTheBall-PlatformJumper/Scene/TwistTheme1" : "TwistTheBall-PlatformJumper/Scene/TwistTheme2";
+                    string currentSceneName = GameSystem.currentTheme == Themes.Theme1 ? "TwistTheBall-PlatformJumper/Scene/TwistTheme1" : "TwistTheBall-PlatformJumper/Scene/TwistTheme2";
 
                     SceneManager.UnloadSceneAsync(currentSceneName);
                     if (FindObjectOfType<ShopScript>() != null) {

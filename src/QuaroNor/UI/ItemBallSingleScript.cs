@@ -5,11 +5,8 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using DG.Tweening;
 using System.Collections.Generic;
-using OnePF;
 using System;
 using Evvezo.Utils;
-using UnityEngine.Assertions.Must;
-using ContentReader;
 
 namespace QuaroNor.UI
 {
@@ -258,14 +255,14 @@ namespace QuaroNor.UI
                         {
                             // The game scene for the current theme loads additively only after the
                             // shop disappearance effect ends.
-                            SceneManager.LoadSceneAsync(GameSystem.currentTheme == GameSystem.Theme.Textures ? "TwistTheBall-PlatformJumper/Scene/TwistTheme1" : "TwistTheBall-PlatformJumper/Scene/TwistTheme2", LoadSceneMode.Additive);
+                            SceneManager.LoadSceneAsync(GameSystem.currentTheme == Themes.Theme1 ? "TwistTheBall-PlatformJumper/Scene/TwistTheme1" : "TwistTheBall-PlatformJumper/Scene/TwistTheme2", LoadSceneMode.Additive);
                         });
                     }
                     else if (FindObjectOfType<FreeShop>() != null)               // is in free shop
                     {
                         FindObjectOfType<FreeShop>().startDisappearanceEffect(() =>
                         {
-                            SceneManager.LoadSceneAsync(GameSystem.currentTheme == GameSystem.Theme.Textures ? "TwistTheBall-PlatformJumper/Scene/TwistTheme1" : "TwistTheBall-PlatformJumper/Scene/TwistTheme2", LoadSceneMode.Additive);
+                            SceneManager.LoadSceneAsync(GameSystem.currentTheme == Themes.Theme1 ? "TwistTheBall-PlatformJumper/Scene/TwistTheme1" : "TwistTheBall-PlatformJumper/Scene/TwistTheme2", LoadSceneMode.Additive);
                             FindObjectOfType<FreeShop>().setDisappeared();
                         });
                     }
@@ -337,14 +334,14 @@ namespace QuaroNor.UI
                 {
                     FindObjectOfType<ShopScript>().startDisappearanceEffectOnTryBall(() =>
                     {
-                        SceneManager.LoadSceneAsync(GameSystem.currentTheme == GameSystem.Theme.Textures ? "TwistTheBall-PlatformJumper/Scene/TwistTheme1" : "TwistTheBall-PlatformJumper/Scene/TwistTheme2", LoadSceneMode.Additive);
+                        SceneManager.LoadSceneAsync(GameSystem.currentTheme == Themes.Theme1 ? "TwistTheBall-PlatformJumper/Scene/TwistTheme1" : "TwistTheBall-PlatformJumper/Scene/TwistTheme2", LoadSceneMode.Additive);
                     });
                 }
                 else if (FindObjectOfType<FreeShop>() != null)               // is in free shop
                 {
                     FindObjectOfType<FreeShop>().startDisappearanceEffect(() =>
                     {
-                        SceneManager.LoadSceneAsync(GameSystem.currentTheme == GameSystem.Theme.Textures ? "TwistTheBall-PlatformJumper/Scene/TwistTheme1" : "TwistTheBall-PlatformJumper/Scene/TwistTheme2", LoadSceneMode.Additive);
+                        SceneManager.LoadSceneAsync(GameSystem.currentTheme == Themes.Theme1 ? "TwistTheBall-PlatformJumper/Scene/TwistTheme1" : "TwistTheBall-PlatformJumper/Scene/TwistTheme2", LoadSceneMode.Additive);
                         FindObjectOfType<FreeShop>().setDisappeared();
                     });
                 }

@@ -17,7 +17,7 @@ namespace QuaroNor.UI {
 		public Text title;
 		public Transform disc;
 		public Transform buttonPlay;
-		public RotateOverTime discRotateOverTime;
+		public AutoRotate discRotateOverTime;
 		public Transform discZoomingBg;
 
 		public GameObject iconPlaying;
@@ -99,9 +99,9 @@ namespace QuaroNor.UI {
 		}
 
 		void loadGameplayScene() {
-			GameManager.setGameMode((int)GameMode.NORMAL);
+			GameManager.setGameMode((int)GameManager.MODE_NOMAL);
 
-			string scene = GameSystem.currentTheme == ThemeIndex.THEME_01
+			string scene = GameSystem.currentTheme == Themes.Theme1
 			? "TwistTheBall-PlatformJumper/Scene/TwistTheme1"
 			: "TwistTheBall-PlatformJumper/Scene/TwistTheme2";
 			SceneManager.LoadSceneAsync(scene);

@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using DG.Tweening;
-using Stores;
 namespace QuaroNor.UI
 {
 
@@ -429,7 +428,7 @@ namespace QuaroNor.UI
 
 			// Any theme other than blue shadows loads the second theme scene. The load is
 			// non-additive, so it replaces the song list.
-			string scene = GameSystem.currentTheme == GameSystem.THEME_BLUE_SHADOWS ? "TwistTheBall-PlatformJumper/Scene/TwistTheme1" : "TwistTheBall-PlatformJumper/Scene/TwistTheme2";
+			string scene = GameSystem.currentTheme == Themes.Theme1 ? "TwistTheBall-PlatformJumper/Scene/TwistTheme1" : "TwistTheBall-PlatformJumper/Scene/TwistTheme2";
 			SceneManager.LoadSceneAsync (scene);
 		}
 

@@ -48,13 +48,13 @@ namespace QuaroNor.UI
 
 		IEnumerator loadGameplayScene()
 		{
-			GameManager.setGameMode(GameMode.ENDLESS);
+			GameManager.setGameMode(GameManager.MODE_ENDLESS);
 			GameObject.FindObjectOfType<Songbook>().disappearNDestroy(null);
 
 			// Gives the songbook's disappear effect time to run before the gameplay scene loads.
 			yield return new WaitForSeconds(0.7f);
 
-			string sceneName = GameSystem.currentTheme == Theme.KING ? "TwistTheBall-PlatformJumper/Scene/TwistTheme2" : "TwistTheBall-PlatformJumper/Scene/TwistTheme1";
+			string sceneName = GameSystem.currentTheme == Themes.Theme2 ? "TwistTheBall-PlatformJumper/Scene/TwistTheme2" : "TwistTheBall-PlatformJumper/Scene/TwistTheme1";
 			// Loaded additively, so the current scene is kept underneath the gameplay scene.
 			SceneManager.LoadSceneAsync(sceneName, LoadSceneMode.Additive);
 		}

@@ -15,7 +15,7 @@ namespace QuaroNor.UI
 	public abstract class SongHolderGeneral : MonoBehaviour
 	{
 		public GameObject previewProgress;
-		public RotateOverTime discRotateOverTime;
+		public AutoRotate discRotateOverTime;
 
 		public GameObject iconNew;
 

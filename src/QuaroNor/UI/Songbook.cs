@@ -7,7 +7,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using UnityEngine.Networking;
-using Stores;
 using QuaroNor.Parse;
 
 namespace QuaroNor.UI

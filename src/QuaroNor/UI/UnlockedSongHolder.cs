@@ -43,7 +43,7 @@ namespace QuaroNor.UI
 
 				SongHelper.loadSong(songData, delegate
 				{
-					GameManager.setGameMode(GameMode.NORMAL);
+					GameManager.setGameMode(GameManager.MODE_NOMAL);
 
 					// Order is: close the dialog, then play the songbook's disappearance, then
 					// mark the song played and load the scene.
@@ -55,7 +55,7 @@ namespace QuaroNor.UI
 							{
 								SongHelper.setPlayedForNewSong(songData);
 							}
-							string sceneName = GameSystem.currentTheme == Theme.KING ? "TwistTheBall-PlatformJumper/Scene/TwistTheme2" : "TwistTheBall-PlatformJumper/Scene/TwistTheme1";
+							string sceneName = GameSystem.currentTheme == Themes.Theme2 ? "TwistTheBall-PlatformJumper/Scene/TwistTheme2" : "TwistTheBall-PlatformJumper/Scene/TwistTheme1";
 							// Loaded in single mode, unlike endless mode, so the selection scenes
 							// are replaced.
 							SceneManager.LoadSceneAsync(sceneName);
@@ -67,7 +67,7 @@ namespace QuaroNor.UI
 
 		void loadScene()
 		{
-			GameManager.setGameMode(GameMode.NORMAL);
+			GameManager.setGameMode(GameManager.MODE_NOMAL);
 
 			FindObjectOfType<UnlockedSongScene>().closeDialog(delegate
 			{
@@ -77,7 +77,7 @@ namespace QuaroNor.UI
 					{
 						SongHelper.setPlayedForNewSong(songData);
 					}
-					string sceneName = GameSystem.currentTheme == Theme.KING ? "TwistTheBall-PlatformJumper/Scene/TwistTheme2" : "TwistTheBall-PlatformJumper/Scene/TwistTheme1";
+					string sceneName = GameSystem.currentTheme == Themes.Theme2 ? "TwistTheBall-PlatformJumper/Scene/TwistTheme2" : "TwistTheBall-PlatformJumper/Scene/TwistTheme1";
 					SceneManager.LoadSceneAsync(sceneName);
 				});
 			});

@@ -1,0 +1,7 @@
+namespace Evvezo.Data
+{
+    public enum Difficulty
+    {
+        NORMAL
+    }
+}

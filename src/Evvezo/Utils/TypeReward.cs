@@ -1,0 +1,10 @@
+namespace Evvezo.Utils
+{
+    /// <summary>
+    /// What a watched rewarded video pays out.
+    /// </summary>
+    public enum TypeReward
+    {
+        Ruby,
+    }
+}
