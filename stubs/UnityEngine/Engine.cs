@@ -20,6 +20,9 @@ namespace UnityEngine.StandIn
 
         /// <summary>Scene stand-ins, by scene name: each builds the objects its scene holds.</summary>
         public static readonly Dictionary<string, Action> Scenes = new Dictionary<string, Action>();
+        /// <summary>Prefab stand-ins under Resources/, by path: each builds its template once.</summary>
+        public static readonly Dictionary<string, Func<GameObject>> Prefabs = new Dictionary<string, Func<GameObject>>();
+        internal static readonly Dictionary<string, GameObject> builtPrefabs = new Dictionary<string, GameObject>();
         internal static readonly SceneData DontDestroyScene = new SceneData("DontDestroyOnLoad");
         internal static readonly List<SceneData> loadedScenes = new List<SceneData>();
         internal static SceneData activeScene, buildingScene;
@@ -34,7 +37,7 @@ namespace UnityEngine.StandIn
         {
             // The objects of an earlier run are gone: they compare equal to null from now on.
             foreach (GameObject g in objects) { g.destroyed = true; foreach (Component c in g.components) c.destroyed = true; }
-            objects.Clear(); pendingDestroy.Clear(); invokes.Clear(); deferred.Clear(); frameHooks.Clear();
+            objects.Clear(); builtPrefabs.Clear(); pendingDestroy.Clear(); invokes.Clear(); deferred.Clear(); frameHooks.Clear();
             loadedScenes.Clear(); deferDepth = 0; frameCount = 0; QuitRequested = false;
             Time.Reset(); Physics.Reset(); AudioSource.ResetAll(); SceneManagement.SceneManager.Reset();
             Application.persistentDataPathValue = dataPath;

@@ -234,7 +234,8 @@ namespace UnityEngine.StandIn
     {
         public static Object Make(Type type, string name)
         {
-            if (type == typeof(GameObject)) return Engine.Prefab(new GameObject(name));
+            // A blank prefab has a RectTransform, which serves both UI and scene objects.
+            if (type == typeof(GameObject)) return Engine.Prefab(new GameObject(name, typeof(RectTransform)));
             if (typeof(Component).IsAssignableFrom(type))
                 return Engine.Prefab(new GameObject(name, type)).GetComponent(type);
             if (type == typeof(Sprite)) return Sprite.Create(new Texture2D(1, 1) { name = name }, new Rect(0, 0, 1, 1), Vector2.zero);

@@ -126,7 +126,14 @@ namespace UnityEngine
                 ? Directory.GetFiles(dir).FirstOrDefault(f => Path.GetFileNameWithoutExtension(f) == Path.GetFileName(path)) : null;
             if (file != null && type.IsAssignableFrom(typeof(TextAsset)))
                 return new TextAsset(File.ReadAllBytes(file)) { name = Path.GetFileName(path) };
-            if (type == typeof(Object) || type == typeof(TextAsset)) return null;
+            if (type == typeof(TextAsset)) return null;
+            if (Engine.Prefabs.TryGetValue(path, out Func<GameObject> build) && (type == typeof(Object) || type == typeof(GameObject)))
+            {
+                if (!Engine.builtPrefabs.TryGetValue(path, out GameObject prefab) || prefab == null)
+                    Engine.builtPrefabs[path] = prefab = Engine.Prefab(build());
+                return prefab;
+            }
+            if (type == typeof(Object)) type = typeof(GameObject);
             return Placeholder.Make(type, Path.GetFileName(path));
         }
         public static T[] LoadAll<T>(string path) where T : Object => new T[0];

@@ -80,7 +80,7 @@ namespace UnityEngine.UI
     {
         public virtual Color color { get; set; } = Color.white;
         public bool raycastTarget { get; set; } = true;
-        public virtual Material material { get; set; }
+        public virtual Material material { get; set; } = new Material((Shader)null);
         public RectTransform rectTransform => transform as RectTransform;
         public void SetAllDirty() { }
         public void SetVerticesDirty() { }

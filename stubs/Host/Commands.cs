@@ -1,0 +1,109 @@
+// Stand-in for the player's hands on the device: the host's typed commands.
+//   wait S                  runs frames for S seconds of game time
+//   click Type.member args  calls the handler `member` of the active component of type Type (as an inspector OnClick
+//                           does), or invokes the onClick of its Button field `member`; Type[i] picks the i-th one
+//   tap [left|right]        touches the screen for one frame
+//   back                    presses the device back key
+//   autoplay on|off         sets the GameSystem flag that lets the game play by itself
+//   screen                  prints the open scenes and the active texts, each with its object's name
+//   quit
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using QuaroNor;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+
+namespace Host
+{
+    public class Commands
+    {
+        readonly TextWriter output;
+        public Commands(TextWriter output) { this.output = output; }
+
+        /// <summary>Runs one command line; false when it asks to quit.</summary>
+        public bool Run(string line)
+        {
+            string[] words = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0) return true;
+            try
+            {
+                switch (words[0])
+                {
+                    case "wait": Engine.Run(words.Length > 1 ? float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture) : 1f); break;
+                    case "click": Click(words[1], words.Skip(2).ToArray()); Engine.Frame(); break;
+                    case "tap": Tap(words.Length > 1 ? words[1] : "left"); break;
+                    case "back": Input.KeysDown.Add(KeyCode.Escape); Engine.Frame(); break;
+                    case "autoplay": GameSystem.instance.isAutoplay = words.Length > 1 && words[1] == "on"; break;
+                    case "screen": Screen(); break;
+                    case "quit": return false;
+                    default: output.WriteLine("unknown command: " + words[0]); break;
+                }
+            }
+            catch (Exception e) when (!(e is TargetInvocationException))
+            {
+                output.WriteLine("command failed: " + e.Message);
+            }
+            return true;
+        }
+
+        static void Tap(string side)
+        {
+            float x = side == "right" ? UnityEngine.Screen.width * 0.75f : UnityEngine.Screen.width * 0.25f;
+            Input.mousePosition = new Vector3(x, UnityEngine.Screen.height / 2f, 0);
+            Input.ButtonDown[0] = Input.Button[0] = true; Input.touchCount = 1;
+            Engine.Frame();
+            Input.Button[0] = false; Input.ButtonUp[0] = true; Input.touchCount = 0;
+            Engine.Frame();
+        }
+
+        /// <summary>Calls a handler or a Button's onClick on the active component named by "Type.member" or "Type[i].member".</summary>
+        public static void Click(string target, params string[] args)
+        {
+            int dot = target.LastIndexOf('.');
+            string typeName = target.Substring(0, dot), member = target.Substring(dot + 1);
+            int index = 0;
+            if (typeName.EndsWith("]"))
+            {
+                int open = typeName.IndexOf('[');
+                index = int.Parse(typeName.Substring(open + 1, typeName.Length - open - 2));
+                typeName = typeName.Substring(0, open);
+            }
+            MonoBehaviour[] found = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Where(m => m.GetType().Name == typeName).ToArray();
+            if (found.Length <= index) throw new InvalidOperationException("no active " + typeName + (index > 0 ? "[" + index + "]" : ""));
+            MonoBehaviour mb = found[index];
+            const BindingFlags all = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+            for (Type t = mb.GetType(); t != null; t = t.BaseType)
+            {
+                FieldInfo field = t.GetField(member, all | BindingFlags.DeclaredOnly);
+                object value = field?.GetValue(mb);
+                Button button = (value as Component)?.GetComponent<Button>() ?? (value as GameObject)?.GetComponent<Button>();
+                if (button != null)
+                {
+                    button.onClick.Invoke();
+                    return;
+                }
+                MethodInfo method = t.GetMethods(all | BindingFlags.DeclaredOnly).FirstOrDefault(m => m.Name == member && m.GetParameters().Length == args.Length);
+                if (method != null)
+                {
+                    object[] values = method.GetParameters().Select((p, i) => Convert.ChangeType(args[i], p.ParameterType, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+                    method.Invoke(method.IsStatic ? null : mb, values);
+                    return;
+                }
+            }
+            throw new InvalidOperationException(typeName + " has no handler or button " + member);
+        }
+
+        void Screen()
+        {
+            for (int i = 0; i < SceneManager.sceneCount; i++) output.WriteLine("scene: " + SceneManager.GetSceneAt(i).name);
+            foreach (Text text in UnityEngine.Object.FindObjectsOfType<Text>())
+                if (text.text.Length > 0) output.WriteLine(Path(text.transform) + ": " + text.text.Replace("\n", " / "));
+        }
+
+        static string Path(Transform t) => t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
+    }
+}

@@ -1,0 +1,33 @@
+// Part of the stand-in for the Unity player: the scene stand-ins, one short builder a scene, registered under the scene's
+// name. Each creates the root objects that its scene must hold, with their components and the children that the code
+// finds by name or index; what happens then is the game's code.
+using Lean.Localization;
+using QuaroNor;
+using QuaroNor.Parse;
+using QuaroNor.UI;
+using UnityEngine;
+using UnityEngine.StandIn;
+
+namespace Host
+{
+    public static partial class Scenes
+    {
+        public static void Register()
+        {
+            Engine.Scenes["Loading"] = Loading;
+            Engine.Scenes["Songbook"] = Songbook;
+            Engine.Prefabs["GameBackground"] = GameBackground;
+        }
+
+        /// <summary>The boot scene: the loading chain and the objects the code expects alive from the first frame.</summary>
+        static void Loading()
+        {
+            Kit.Root<LoadingScene>("AppsFlyerTrackerCallbacks");
+            Kit.Root<GameSystem>("GameSystem");
+            Kit.Root<ParseCloud>("ParseCloud");
+            Kit.Root<BackPressHandler>("BackPressHandler");
+            Kit.Root<LeanLocalization>("LeanLocalization").gameObject.AddComponent<LeanLocalizationLoader>();
+            Kit.Root<SoundManager>("SoundManager").gameObject.AddComponent<SongPreviewer>();
+        }
+    }
+}

@@ -1,0 +1,71 @@
+// Part of the stand-in for the Unity player: the Songbook scene (the song list), with its row and card prefabs.
+using Lean.Localization;
+using QuaroNor.UI;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Host
+{
+    public static partial class Scenes
+    {
+        static void Songbook()
+        {
+            var book = new GameObject("Songbook").AddComponent<global::QuaroNor.UI.Songbook>();
+            Transform root = book.transform;
+            // The list: rows sit in verticleGroup, whose parent (the viewport) slides in and out.
+            Transform viewport = Kit.Child(root, "Viewport", typeof(RectTransform), typeof(ScrollRect)).transform;
+            book.verticleGroup = Kit.Child(viewport, "VerticleGroup", typeof(RectTransform), typeof(CanvasGroup)).transform;
+            viewport.GetComponent<ScrollRect>().onValueChanged.AddListener(v => book.SendMessage("onScrollListener", v));
+            foreach (string item in new[] { "itemLogin", "itemRate", "itemChallengeTop", "itemChallenge" })
+                typeof(global::QuaroNor.UI.Songbook).GetField(item).SetValue(book, Kit.Child(book.verticleGroup, item));
+            book.firstItemSong = SongRow(book.verticleGroup, "FirstItemSong").gameObject;
+            book.firstItemSong.SetActive(false);
+            book.prefabItemSong = Prefab(() => SongRow(null, "ItemSong").gameObject);
+            book.lastItem = Kit.Child(book.verticleGroup, "LastItem").transform;
+            // The header and footer groups are animated through their first child.
+            book.avatarGroup = Group(root, "AvatarGroup");
+            book.diamondGroup = Group(root, "DiamondGroup");
+            Kit.Add<QuaroNor.UI.DiamondUIDirector>(book.diamondGroup.transform.GetChild(0), "Diamonds").gameObject.AddComponent<Text>();
+            Kit.Add<StarUIDirector>(book.avatarGroup.transform.GetChild(0), "Stars");
+            book.footerGroup = Group(root, "FooterGroup");
+            Kit.Child(Kit.Child(book.footerGroup.transform.GetChild(0), "Content").transform, "FreeShop", typeof(Image), typeof(Button));
+            book.userInfo = Kit.Add<UserInfoGroupDirector>(book.avatarGroup.transform.GetChild(0), "UserInfo");
+            book.userInfo.avatarImage = Kit.Add<NetworkAvatar>(book.userInfo.transform, "Avatar");
+            book.userInfo.displayNameDirector = Kit.Add<TextShrinkDirector>(book.userInfo.transform, "DisplayName");
+            book.itemNextSong = Kit.Add<ItemNextSong>(root, "ItemNextSong");
+            book.itemNextSong.disc.gameObject.AddComponent<CanvasGroup>();
+            book.itemNextSong.buttonPlay.gameObject.AddComponent<CanvasGroup>();
+            book.itemNextSong.discRotateOverTime = Kit.Add<AutoRotate>(book.itemNextSong.disc, "DiscRotate");
+            Kit.Fill(book);
+        }
+
+        static GameObject Group(Transform parent, string name)
+        {
+            GameObject group = Kit.Child(parent, name);
+            Kit.Child(group.transform, "Content", typeof(RectTransform));
+            return group;
+        }
+
+        /// <summary>A song row: title, description, stars, play, lock, unlock and watch-ad buttons, preview ring.</summary>
+        static SongHolder SongRow(Transform parent, string name)
+        {
+            var row = Kit.Add<SongHolder>(parent, name);
+            row.descriptionText = Kit.Child(row.transform, "Description", typeof(Text)).AddComponent<LocalizedMappingText>();
+            for (int i = 0; i < 3; i++) Kit.Child(row.starLevel, "Star" + i, typeof(Image));
+            row.btnUnlock.AddComponent<Image>();
+            row.btnUnlock.AddComponent<Button>();
+            Kit.Child(row.btnUnlock.transform, "Icon", typeof(Image));
+            Kit.Child(row.btnUnlock.transform, "Text", typeof(Text), typeof(LeanLocalizedText));
+            row.previewProgress.AddComponent<Image>();
+            row.discRotateOverTime = Kit.Add<AutoRotate>(row.transform, "Disc");
+            return row;
+        }
+
+        static GameObject Prefab(System.Func<GameObject> build)
+        {
+            GameObject prefab = null;
+            UnityEngine.StandIn.Engine.Deferred(() => prefab = build());
+            return UnityEngine.StandIn.Engine.Prefab(prefab);
+        }
+    }
+}
