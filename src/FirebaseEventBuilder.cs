@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Firebase.Analytics;
 
 /// <summary>
 /// One analytics event: a name and its parameters, added in a chain. Building does not send it;
@@ -7,7 +8,7 @@ using System.Collections.Generic;
 public class FirebaseEventBuilder
 {
     internal readonly string name;
-    internal readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
+    internal readonly List<Parameter> parameters = new List<Parameter>();
 
     public FirebaseEventBuilder(string name)
     {
@@ -16,19 +17,19 @@ public class FirebaseEventBuilder
 
     public FirebaseEventBuilder addStringValue(string key, string value)
     {
-        parameters[key] = value;
+        parameters.Add(new Parameter(key, value));
         return this;
     }
 
     public FirebaseEventBuilder addDoubleValue(string key, double value)
     {
-        parameters[key] = value;
+        parameters.Add(new Parameter(key, value));
         return this;
     }
 
     public FirebaseEventBuilder addLongValue(string key, long value)
     {
-        parameters[key] = value;
+        parameters.Add(new Parameter(key, value));
         return this;
     }
 }

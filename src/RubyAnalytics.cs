@@ -1,9 +1,7 @@
-using System.Collections.Generic;
-using System.Text;
+using Firebase.Analytics;
 
 /// <summary>
-/// The game's analytics front. No analytics service is reachable here, so every event and user
-/// property is written to the log, keeping its name and parameters.
+/// The game's analytics front: events and user properties go to Firebase Analytics.
 /// </summary>
 public static class RubyAnalytics
 {
@@ -24,7 +22,7 @@ public static class RubyAnalytics
 
     public static void setUserProperty(string name, string value)
     {
-        Log("user property " + name + " = " + value);
+        FirebaseAnalytics.SetUserProperty(name, value);
     }
 
     public static void logAppFlyerEvent(string eventName)
@@ -34,12 +32,7 @@ public static class RubyAnalytics
 
     public static void logFirebaseEvent(FirebaseEventBuilder builder)
     {
-        StringBuilder text = new StringBuilder(builder.name);
-        foreach (KeyValuePair<string, object> parameter in builder.parameters)
-        {
-            text.Append(' ').Append(parameter.Key).Append('=').Append(parameter.Value);
-        }
-        Log(text);
+        FirebaseAnalytics.LogEvent(builder.name, builder.parameters.ToArray());
     }
 
     public static void logEventCount(string eventName)
@@ -78,16 +71,26 @@ public static class RubyAnalytics
     }
 
     /// <summary>
-    /// Key and value alternate; a pair whose key is null is left out, as callers pass null keys.
+    /// Key and value alternate, each value a string or an int; a pair whose key is null is left
+    /// out, as callers pass null keys.
     /// </summary>
     static void send(string eventName, params object[] keysAndValues)
     {
         FirebaseEventBuilder builder = new FirebaseEventBuilder(eventName);
         for (int i = 0; i + 1 < keysAndValues.Length; i += 2)
         {
-            if (keysAndValues[i] != null)
+            string key = (string)keysAndValues[i];
+            if (key == null)
             {
-                builder.parameters[(string)keysAndValues[i]] = keysAndValues[i + 1];
+                continue;
+            }
+            if (keysAndValues[i + 1] is int)
+            {
+                builder.addLongValue(key, (int)keysAndValues[i + 1]);
+            }
+            else
+            {
+                builder.addStringValue(key, (string)keysAndValues[i + 1]);
             }
         }
         logFirebaseEvent(builder);

@@ -1,20 +1,43 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 
 namespace QuaroNor
 {
     /// <summary>
-    /// The player's country as a two-letter code, empty while unknown. No country lookup service
-    /// is reachable from this build, so it stays unknown: the country leaderboard tab is hidden
-    /// and no country is sent to the server.
+    /// The player's country, taken from this machine's region settings. Until detectCountry has
+    /// run, or when the region is the invariant one or cannot be read, it is unknown: code and
+    /// name are empty, the country leaderboard tab is hidden and no country is sent to the server.
     /// </summary>
     public class RegionHelper
     {
+        static RegionInfo region;
+
+        private static void Log(object message)
+        {
+            Utils.Log("RegionHelper", message);
+        }
+
         /// <summary>
-        /// A lookup would run on host; with none, onDetected runs at once.
+        /// The lookup is local and immediate, so host is not needed and onDetected runs at once.
         /// </summary>
         public static void detectCountry(MonoBehaviour host, Action onDetected)
         {
+            try
+            {
+                region = RegionInfo.CurrentRegion;
+            }
+            catch (Exception e)
+            {
+                region = null;
+                Log("no region: " + e.Message);
+            }
+            // "IV" is the invariant region, which names no country.
+            if (region != null && region.TwoLetterISORegionName == "IV")
+            {
+                region = null;
+            }
+            Log("country: " + getCountryCode());
             if (onDetected != null)
             {
                 onDetected();
@@ -23,12 +46,12 @@ namespace QuaroNor
 
         public static string getCountryCode()
         {
-            return string.Empty;
+            return region != null ? region.TwoLetterISORegionName : string.Empty;
         }
 
         public static string getCountryName()
         {
-            return string.Empty;
+            return region != null ? region.EnglishName : string.Empty;
         }
     }
 }

@@ -20,7 +20,7 @@ namespace UnityEngine.StandIn
 
         /// <summary>Scene stand-ins, by scene name: each builds the objects its scene holds.</summary>
         public static readonly Dictionary<string, Action> Scenes = new Dictionary<string, Action>();
-        /// <summary>Prefab stand-ins under Resources/, by path: each builds its template once.</summary>
+        /// <summary>Prefab stand-ins under Resources/, by path: each builds its template (see Prefab) once.</summary>
         public static readonly Dictionary<string, Func<GameObject>> Prefabs = new Dictionary<string, Func<GameObject>>();
         internal static readonly Dictionary<string, GameObject> builtPrefabs = new Dictionary<string, GameObject>();
         internal static readonly SceneData DontDestroyScene = new SceneData("DontDestroyOnLoad");

@@ -93,8 +93,8 @@ namespace UnityEngine.StandIn
                 if (c.destroyed) continue;
                 var cc = (Component)c.ShallowCopy();
                 cc.gameObject = copy;
-                if (cc is MonoBehaviour mb) { mb.awoken = false; mb.started = false; mb.coroutines.Clear(); }
-                if (cc is Transform t) { t._parent = null; t.children.Clear(); }
+                if (cc is MonoBehaviour mb) { mb.awoken = false; mb.started = false; mb.coroutines = new List<Coroutine>(); }
+                if (cc is Transform t) { t._parent = null; t.children = new List<Transform>(); }
                 copy.components.Add(cc);
                 map[c] = cc;
             }

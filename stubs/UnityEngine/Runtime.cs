@@ -130,7 +130,7 @@ namespace UnityEngine
             if (Engine.Prefabs.TryGetValue(path, out Func<GameObject> build) && (type == typeof(Object) || type == typeof(GameObject)))
             {
                 if (!Engine.builtPrefabs.TryGetValue(path, out GameObject prefab) || prefab == null)
-                    Engine.builtPrefabs[path] = prefab = Engine.Prefab(build());
+                    Engine.builtPrefabs[path] = prefab = build();
                 return prefab;
             }
             if (type == typeof(Object)) type = typeof(GameObject);

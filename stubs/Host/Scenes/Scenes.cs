@@ -6,6 +6,7 @@ using QuaroNor;
 using QuaroNor.Parse;
 using QuaroNor.UI;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 
 namespace Host
@@ -14,9 +15,21 @@ namespace Host
     {
         public static void Register()
         {
-            Engine.Scenes["Loading"] = Loading;
-            Engine.Scenes["Songbook"] = Songbook;
-            Engine.Prefabs["GameBackground"] = GameBackground;
+            Scene("Loading", Loading);
+            Scene("Songbook", Songbook);
+            Scene("DailyReward", DailyReward);
+            Engine.Prefabs["GameBackground"] = () => Kit.Prefab(GameBackground);
+            Engine.Prefabs["FreeShopIntro"] = () => Kit.Prefab(FreeShopIntro);
+        }
+
+        /// <summary>Registers a scene stand-in; what it builds gets Unity's serialized defaults.</summary>
+        static void Scene(string name, System.Action build)
+        {
+            Engine.Scenes[name] = () =>
+            {
+                build();
+                foreach (GameObject root in SceneManager.GetSceneByName(name).GetRootGameObjects()) Kit.Defaults(root);
+            };
         }
 
         /// <summary>The boot scene: the loading chain and the objects the code expects alive from the first frame.</summary>

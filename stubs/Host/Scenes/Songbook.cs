@@ -20,15 +20,15 @@ namespace Host
                 typeof(global::QuaroNor.UI.Songbook).GetField(item).SetValue(book, Kit.Child(book.verticleGroup, item));
             book.firstItemSong = SongRow(book.verticleGroup, "FirstItemSong").gameObject;
             book.firstItemSong.SetActive(false);
-            book.prefabItemSong = Prefab(() => SongRow(null, "ItemSong").gameObject);
+            book.prefabItemSong = Kit.Prefab(() => SongRow(null, "ItemSong").gameObject);
             book.lastItem = Kit.Child(book.verticleGroup, "LastItem").transform;
             // The header and footer groups are animated through their first child.
             book.avatarGroup = Group(root, "AvatarGroup");
             book.diamondGroup = Group(root, "DiamondGroup");
             Kit.Add<QuaroNor.UI.DiamondUIDirector>(book.diamondGroup.transform.GetChild(0), "Diamonds").gameObject.AddComponent<Text>();
-            Kit.Add<StarUIDirector>(book.avatarGroup.transform.GetChild(0), "Stars");
+            Kit.Add<StarUIDirector>(book.avatarGroup.transform.GetChild(0), "Stars").gameObject.AddComponent<Text>();
             book.footerGroup = Group(root, "FooterGroup");
-            Kit.Child(Kit.Child(book.footerGroup.transform.GetChild(0), "Content").transform, "FreeShop", typeof(Image), typeof(Button));
+            Kit.Child(book.footerGroup.transform.GetChild(0), "FreeShop", typeof(Image), typeof(Button));
             book.userInfo = Kit.Add<UserInfoGroupDirector>(book.avatarGroup.transform.GetChild(0), "UserInfo");
             book.userInfo.avatarImage = Kit.Add<NetworkAvatar>(book.userInfo.transform, "Avatar");
             book.userInfo.displayNameDirector = Kit.Add<TextShrinkDirector>(book.userInfo.transform, "DisplayName");
@@ -51,21 +51,18 @@ namespace Host
         {
             var row = Kit.Add<SongHolder>(parent, name);
             row.descriptionText = Kit.Child(row.transform, "Description", typeof(Text)).AddComponent<LocalizedMappingText>();
+            Kit.Inspector(row.descriptionText, "phraseName", "stars_to_unlock");
             for (int i = 0; i < 3; i++) Kit.Child(row.starLevel, "Star" + i, typeof(Image));
+            // The unlock button and the lock icon belong to the locked group, hidden once the song is open.
+            row.btnUnlock.transform.SetParent(row.lockedGroup.transform, false);
+            row.iconLock.transform.SetParent(row.lockedGroup.transform, false);
             row.btnUnlock.AddComponent<Image>();
             row.btnUnlock.AddComponent<Button>();
             Kit.Child(row.btnUnlock.transform, "Icon", typeof(Image));
-            Kit.Child(row.btnUnlock.transform, "Text", typeof(Text), typeof(LeanLocalizedText));
+            Kit.Inspector(Kit.Child(row.btnUnlock.transform, "Text", typeof(Text), typeof(LeanLocalizedText)).GetComponent<LeanLocalizedText>(), "phraseName", "unlock");
             row.previewProgress.AddComponent<Image>();
             row.discRotateOverTime = Kit.Add<AutoRotate>(row.transform, "Disc");
             return row;
-        }
-
-        static GameObject Prefab(System.Func<GameObject> build)
-        {
-            GameObject prefab = null;
-            UnityEngine.StandIn.Engine.Deferred(() => prefab = build());
-            return UnityEngine.StandIn.Engine.Prefab(prefab);
         }
     }
 }
