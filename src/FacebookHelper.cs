@@ -1,6 +1,8 @@
 using UnityEngine;
 using System.Collections.Generic;
 using QuaroNor;
+using Facebook.Unity;
+using Pathfinding.Serialization.JsonFx;
 
 /// <summary>
 /// Static Facebook helpers. Login state and the user ID are read from PlayerPrefs.
@@ -14,7 +16,22 @@ public class FacebookHelper {
     }
 
     public static void login(System.Action<bool> callback) {
-       
+        // The SDK takes no login before it is initialised.
+        if (!FB.IsInitialized) {
+            FB.Init(() => login(callback));
+            return;
+        }
+        FB.LogInWithReadPermissions(new List<string> { "public_profile", "email", "user_friends" }, result => {
+            bool isSuccess = string.IsNullOrEmpty(result.Error) && !result.Cancelled && result.AccessToken != null;
+            Log("login: " + (isSuccess ? result.AccessToken.UserId : "failed " + result.Error));
+            if (isSuccess) {
+                // isLoggedIn and getFacebookId read these.
+                PlayerPrefs.SetInt("prefs_logged_in_fb", 1);
+                PlayerPrefs.SetString("user_facebook_id", result.AccessToken.UserId);
+                PlayerPrefs.Save();
+            }
+            callback(isSuccess);
+        });
     }
     /// <summary>
     /// Logged in only when the stored flag is exactly 1.
@@ -24,7 +41,16 @@ public class FacebookHelper {
     }
 
     public static void fetchFBProfile(System.Action<FacebookUser> callback, System.Action onError = null) {
-        
+        FB.API("/me?fields=id,name,email", HttpMethod.GET, result => {
+            if (!string.IsNullOrEmpty(result.Error)) {
+                Log("fetchFBProfile: " + result.Error);
+                if (onError != null) {
+                    onError();
+                }
+                return;
+            }
+            callback(JsonReader.Deserialize<FacebookUser>(result.RawResult));
+        });
     }
 
     public static string getFacebookId() {
@@ -33,11 +59,20 @@ public class FacebookHelper {
     }
 
     public static void getFBFriends(System.Action<List<FacebookFriend>> callback) {
-       
+        FB.API("/me/friends", HttpMethod.GET, result => {
+            // A failed request gives no friends: the callers count and loop over the list.
+            List<FacebookFriend> friends = null;
+            if (string.IsNullOrEmpty(result.Error)) {
+                friends = JsonReader.Deserialize<FacebookFriendResponse>(result.RawResult).data;
+            } else {
+                Log("getFBFriends: " + result.Error);
+            }
+            callback(friends ?? new List<FacebookFriend>());
+        });
     }
 
     public static void inviteFriends() {
-
+        FB.AppRequest("Come and play Twist the Ball with me!");
     }
 }
 

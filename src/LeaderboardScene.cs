@@ -70,7 +70,7 @@ public class LeaderboardScene : MonoBehaviour,BackPressListener {
         if (!string.IsNullOrEmpty(countryCode)) {
             buttonCountry.textLabel.text = RegionHelper.getCountryName ().ToUpper();
             string localFileName = "flag_"+countryCode+".gif";
-            countryFlag.load (new NetworkImageData("http://flagpedia.net/data/flags/small/"+countryCode+".png",localFileName, string.Empty, null));
+            countryFlag.load (new NetworkImageData(RemoteConfig.getInstance().getImageURL()+"flags/"+countryCode+".png",localFileName, string.Empty, null));
         }
         startAppearanceEffect ();
     }

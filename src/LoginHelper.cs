@@ -43,6 +43,13 @@ public class LoginHelper
 
     public static void signInGoogle()
     {
+        GoogleSignInManager.getInstance().signIn((googleUser) =>
+        {
+            syncDataToParse(googleUser.Email, googleUser.DisplayName, GoogleSignInManager.ID, googleUser.UserId);
+        }, () =>
+        {
+            onLoginFailed(null);
+        });
     }
 
     private static void afterLogin()
@@ -131,6 +138,12 @@ public class LoginHelper
 
     private static void invokeCallback()
     {
+        // Sign-in is over, so the login dialog, if it is open, has done its job.
+        DialogLoginScript dialogLogin = UnityEngine.Object.FindObjectOfType<DialogLoginScript>();
+        if (dialogLogin != null)
+        {
+            dialogLogin.closeDialog();
+        }
     }
 }
 

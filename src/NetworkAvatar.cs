@@ -222,10 +222,10 @@ public class NetworkAvatar : MonoBehaviour {
 /// null url and fall back to "avatar_default".
 /// </summary>
 public class AvatarUIData {
-    public const string GOOGLE_URL =
-        "https://people.googleapis.com/v1/people/{0}?personFields=photos&key=YOUR_GOOGLE_API_KEY";
+    public static readonly string GOOGLE_URL =
+        RemoteConfig.getInstance().getImageURL() + "google/{0}";
 
-    public const string FACEBOOK_URL = "https://graph.facebook.com/{0}/picture?type=normal";
+    public static readonly string FACEBOOK_URL = RemoteConfig.getInstance().getImageURL() + "facebook/{0}";
 
     public string url;
     public string folder;

@@ -91,6 +91,9 @@ public class ParseClient {
                 if (userParams.ContainsKey ("email")) {
                     User.main.email = userParams ["email"];
                 }
+                if (userParams.ContainsKey ("facebookId")) {
+                    User.main.facebookId = userParams ["facebookId"];
+                }
                 User.main.saveUserData ();
                 updateUserRecordsFromLocalToServer ();
                 updatePurchasedBallsFromLocalToServer ();
@@ -511,8 +514,8 @@ public class ParseClient {
                         SongData.songList.RemoveAt (i);
                     }
                 }
-                SongData.loadNewSongsCached();
                 SongData.songList.AddRange (serverSongList);
+                SongData.loadNewSongsCached();
                 SongData.sortSongList ();
                 SongData.checkToReorderSongs ();
                 PlayerPrefs.SetString ("song_list_from_server", response);

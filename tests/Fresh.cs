@@ -20,6 +20,11 @@ namespace Tests
 
         public virtual void Dispose()
         {
+            // The objects leave the static events and the event bus, as when the app closes: a next test's run must not
+            // reach them.
+            foreach (UnityEngine.Transform t in UnityEngine.Object.FindObjectsOfType<UnityEngine.Transform>())
+                if (t.parent == null) UnityEngine.Object.Destroy(t.gameObject);
+            Engine.Frame();
             try { Directory.Delete(dataDir, true); } catch (IOException) { }
         }
     }

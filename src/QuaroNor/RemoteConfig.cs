@@ -49,6 +49,12 @@ namespace QuaroNor
         public string getParseURL() { return settings.parseURL; }
 
         /// <summary>
+        /// Where flags and avatars are downloaded from: flagpedia.net, graph.facebook.com and Google's
+        /// People API on the phone, a host on this machine here; what it lacks shows the default image.
+        /// </summary>
+        public string getImageURL() { return settings.imageURL; }
+
+        /// <summary>
         /// Seconds after which the song's notes are dropped; 0, also for unlisted songs, keeps all.
         /// </summary>
         public float getMaxDurationOfSong(string songId)
@@ -96,6 +102,7 @@ namespace QuaroNor
         class Settings
         {
             public string parseURL;
+            public string imageURL;
             public Dictionary<string, float> maxDurationOfSong = new Dictionary<string, float>();
             public int starOrder;
             public int songUrlIndex;

@@ -80,7 +80,9 @@ namespace Host
             {
                 FieldInfo field = t.GetField(member, all | BindingFlags.DeclaredOnly);
                 object value = field?.GetValue(mb);
-                Button button = (value as Component)?.GetComponent<Button>() ?? (value as GameObject)?.GetComponent<Button>();
+                // The button is the field's object, or the first one inside it (a group of buttons).
+                GameObject holder = (value as Component)?.gameObject ?? value as GameObject;
+                Button button = holder?.GetComponent<Button>() ?? holder?.GetComponentInChildren<Button>();
                 if (button != null)
                 {
                     button.onClick.Invoke();

@@ -16,6 +16,7 @@ namespace Host
         public static void Boot(string dataDir)
         {
             Engine.Reset(Path.GetFullPath(dataDir));
+            KdTool.Register();
             Scenes.Register();
             SceneManager.LoadNow(BootScene);
         }

@@ -109,6 +109,24 @@ namespace Evvezo.Utils
 
         #region inherit functions
 
+        private static bool rewardedEventJoined;
+
+        private void Awake()
+        {
+            // No scene holds an AdsService: the one SingletonMono creates gets its IronSource
+            // wrapper here. The SDK's reward event is joined once for the whole run and goes to
+            // the live instance, as a video watched to the end.
+            if (ironSourceManager == null)
+            {
+                ironSourceManager = gameObject.AddComponent<IronSourceAdsManager>();
+            }
+            if (!rewardedEventJoined)
+            {
+                rewardedEventJoined = true;
+                IronSourceEvents.onRewardedVideoAdRewardedEvent += placement => Instance.OnFinishRewardVideo(RewardVideoResult.FINISH_REWARD_ADS);
+            }
+        }
+
         private void Start()
         {
             if (isAutoInitial)

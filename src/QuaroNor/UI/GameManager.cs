@@ -1126,7 +1126,7 @@ namespace QuaroNor.UI {
                         platform.GetComponent<AnimationCube>().completionPoint.GetComponent<EndlessCheckPoint>().show();
                     }
 
-                    int id = int.Parse(platform.name);
+                    int id = int.Parse(platform.name.Replace("CubeStart", "2"));
                     findPlatformRollingOn(id);
                     if (tutorialObjects != null) {
                         if (id == 5 || id == 6) {

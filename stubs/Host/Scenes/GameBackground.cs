@@ -6,6 +6,12 @@ namespace Host
 {
     public static partial class Scenes
     {
-        static GameObject GameBackground() => Kit.Root<GradientController>("GameBackground").gameObject;
+        static GameObject GameBackground()
+        {
+            var background = Kit.Root<GradientController>("GameBackground");
+            // A meteor flies by moving its trail, child 0.
+            Kit.Child(background.meteorPrefab.transform, "Trail");
+            return background.gameObject;
+        }
     }
 }

@@ -18,8 +18,21 @@ namespace Host
             Scene("Loading", Loading);
             Scene("Songbook", Songbook);
             Scene("DailyReward", DailyReward);
+            Scene("TwistTheme1", TwistTheme1);
+            Scene("TwistTheme2", TwistTheme2);
+            Scene("Summary", Summary);
+            Scene("DialogDiamondRewarded", DialogDiamondRewarded);
+            Scene("DialogLogin", DialogLogin);
+            Scene("FirstLoginReward", FirstLoginReward);
+            Scene("Leaderboard", Leaderboard);
+            Scene("Dialog", Dialog);
             Engine.Prefabs["GameBackground"] = () => Kit.Prefab(GameBackground);
             Engine.Prefabs["FreeShopIntro"] = () => Kit.Prefab(FreeShopIntro);
+            Engine.Prefabs["ComboHolder 2"] = () => Kit.Prefab(ComboHolder);
+            Engine.Prefabs["Tutorial"] = () => Kit.Prefab(Tutorial);
+            // The Summary's star burst and the trail behind its flying seeds.
+            Engine.Prefabs["Light Emitter"] = () => Kit.Prefab(() => Kit.Child(null, "Light Emitter", typeof(ParticleSystem)));
+            Engine.Prefabs["Trail"] = () => Kit.Prefab(() => Kit.Child(null, "Trail", typeof(TrailRenderer)));
         }
 
         /// <summary>Registers a scene stand-in; what it builds gets Unity's serialized defaults.</summary>

@@ -1,0 +1,158 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using QuaroNor;
+using QuaroNor.UI;
+using TapBattle;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>Playing a song: its start, the track, taps, autoplay, the fall, the tutorial.</summary>
+    public class PlayTests : Fresh, EventListener<GameEvent>, EventListener<CollectingItemEvent>
+    {
+        readonly List<string> events = new List<string>();
+        void EventListener<GameEvent>.OnEvent(GameEvent e) => events.Add(e.EventName);
+        void EventListener<CollectingItemEvent>.OnEvent(CollectingItemEvent e) => events.Add("item " + e.itemType);
+
+        static GameManager Game => Object.FindObjectOfType<GameManager>();
+        static bool Loaded(string scene) => SceneManager.GetSceneByName(scene).isLoaded;
+        static void Run(string command) => new Host.Commands(TextWriter.Null).Run(command);
+
+        void Launch(bool firstTime)
+        {
+            // A run that an earlier test left playing must not swallow this one's first tap.
+            GameManager.isPlaying = false;
+            GameManager.setGameMode(GameManager.MODE_NOMAL);
+            Directory.CreateDirectory(dataDir);
+            if (!firstTime) File.WriteAllText(Path.Combine(dataDir, "PlayerPrefs.json"), "{\"played_in_the_first_time\":1}");
+            Host.Program.Boot(dataDir);
+            this.StartEventListener<GameEvent>();
+            this.StartEventListener<CollectingItemEvent>();
+            Run("wait 5");
+        }
+
+        public override void Dispose()
+        {
+            this.StopEventListener<GameEvent>();
+            this.StopEventListener<CollectingItemEvent>();
+            base.Dispose();
+        }
+
+        /// <summary>Puts the ball `offset` from the perfect point of the platform it rolls on, hops, lands; the combo.</summary>
+        static int HopAt(float offset)
+        {
+            GameManager game = Game;
+            Transform perfect = game.transform.Find(game.platformRollingOn.ToString()).Find("ComboHolder");
+            game.player.transformParent.position = Vector3.forward * (perfect.position.z + offset);
+            game.player.MoveLeft();
+            int combo = game.comboSoundIndex;
+            Engine.Run(0.3f);
+            return combo;
+        }
+
+        [Fact]
+        public void ASongRowOpensItsThemeSceneWithTheTrack()
+        {
+            Launch(firstTime: false);
+            SongData song = Object.FindObjectOfType<SongHolder>().songData;
+            Run("click SongHolder.onClickButtonPlay");
+            Run("wait 3");
+            Assert.True(Loaded("TwistTheme1") || Loaded("TwistTheme2"));
+            Assert.False(Loaded("Songbook"));
+            Assert.Same(song, GameManager.songData);
+            Assert.True(Game.platformNoteMapping.Count > 10);
+        }
+
+        [Fact]
+        public void EachNotePlatformEndsWhereTheBallMeetsItsNoteOneLaneFromTheLast()
+        {
+            Launch(firstTime: true);
+            GameManager game = Game;
+            var notes = game.mainTrack.notes;
+            Assert.True(notes.Zip(notes.Skip(1), (a, b) => a.time < b.time).All(ascending => ascending));
+            float End(int id) { Transform p = game.transform.Find(id.ToString()); return p.position.z + p.GetChild(0).localScale.z / 2; }
+            var platforms = game.platformNoteMapping.Where(p => p.Value.noteIndex >= 1 && p.Value.noteIndex < notes.Count).OrderBy(p => p.Key).ToList();
+            Assert.True(platforms.Count > 10);
+            foreach (var p in platforms)
+            {
+                // 5 units a second, whatever the speed.
+                Assert.Equal(5 * (notes[p.Value.noteIndex].time - notes[platforms[0].Value.noteIndex].time), End(p.Key) - End(platforms[0].Key), 3);
+                Assert.Equal(1, Mathf.Abs(p.Value.distanceChannel - game.platformNoteMapping[p.Key - 1].distanceChannel));
+            }
+        }
+
+        [Fact]
+        public void ATapStartsTheRunAndATapAtTheNoteHopsToTheNextPlatformAndItsDiamond()
+        {
+            Launch(firstTime: true);
+            Run("tap");
+            GameManager game = Game;
+            Transform perfect = game.transform.Find(game.platformRollingOn.ToString()).Find("ComboHolder");
+            game.GetComponent<ItemManager>().addNewItemDiamond(game.transform.Find("5").gameObject);
+            for (int i = 0; i < 600 && game.player.transform.position.z < perfect.position.z - 0.05f; i++) Engine.Frame();
+            Run("tap");
+            Run("wait 0.5");
+            Assert.Equal(1, game.numCollectedDiamonds);
+            Assert.Contains(GameEvent.EVENT_PLAYER_START_RUNNING, events);
+            Assert.Equal(5, game.platformRollingOn);
+            float lane = game.platformNoteMapping[5].distanceChannel * 45f;
+            Assert.Equal((lane + 360) % 360, game.player.transformParent.eulerAngles.z, 2);
+            // A perfect hop scores 1 plus the combo of 1.
+            Assert.Equal(2, game.canvasManager.getPoint());
+        }
+
+        [Fact]
+        public void AHopIsPerfectOnlyWithinThreeTenthsOfItsPoint()
+        {
+            Launch(firstTime: true);
+            Run("tap");
+            Run("wait 1");
+            Assert.Equal(new[] { 1, 2, 0, 0 }, new[] { 0.29f, -0.29f, 0.31f, -0.31f }.Select(HopAt).ToArray());
+            Assert.DoesNotContain(GameEvent.EVENT_GAMEOVER, events);
+        }
+
+        [Fact]
+        public void FirstLaunchPlaysTheFirstSongAndAutoplayTakesItPastTheFinish()
+        {
+            Launch(firstTime: true);
+            Assert.Equal(SongData.songList.First(s => s.songId != SongData.END_LESS), GameManager.songData);
+            Assert.True(Loaded("TwistTheme1") || Loaded("TwistTheme2"));
+            Run("tap");
+            Run("autoplay on");
+            Run("wait 65");
+            // All three stars, then the finish line; endless mode (on in RemoteConfig) then runs the song again faster.
+            Assert.Equal(3, Game.getCheckpoint());
+            Assert.Contains("item 2", events);
+            Assert.True(Loaded("Summary"));
+        }
+
+        [Fact]
+        public void WithoutTapsTheBallFallsAndTheRunEndsOnce()
+        {
+            Launch(firstTime: true);
+            Run("tap");
+            Run("wait 10");
+            Run("tap");
+            Run("wait 2");
+            Assert.Single(events, GameEvent.EVENT_GAMEOVER);
+            Assert.True(Loaded("Summary"));
+        }
+
+        [Fact]
+        public void TheFirstSongTeachesItsFirstHopsOnce()
+        {
+            Launch(firstTime: true);
+            Run("tap");
+            Run("autoplay on");
+            Run("wait 2");
+            Assert.NotNull(Object.FindObjectOfType<TutorialController>());
+            Assert.False(TutorialController.launchedTutorial());
+            Run("wait 6");
+            Assert.True(TutorialController.launchedTutorial());
+        }
+    }
+}

@@ -1,0 +1,75 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json;
+using QuaroNor;
+using QuaroNor.UI;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    public class ServerTests : Fresh
+    {
+        const string Song = "encrypted/Night_Drive";
+        readonly ParseServer.Server server;
+
+        public ServerTests()
+        {
+            server = Backend.StartServer();
+        }
+
+        public override void Dispose()
+        {
+            server.Stop();
+            User.main = null;
+            base.Dispose();
+        }
+
+        /// <summary>Boots past the first launch with these PlayerPrefs and runs 5 s.</summary>
+        void Launch(Dictionary<string, object> prefs)
+        {
+            prefs["played_in_the_first_time"] = 1;
+            Directory.CreateDirectory(dataDir);
+            File.WriteAllText(Path.Combine(dataDir, "PlayerPrefs.json"), JsonConvert.SerializeObject(prefs));
+            User.main = null;
+            Host.Program.Boot(dataDir);
+            new Host.Commands(TextWriter.Null).Run("wait 5");
+        }
+
+        [Fact]
+        public void BootTakesTheSongListAndProductsFromTheServer()
+        {
+            // Night Drive was also pushed to this phone before (a cached new song): still one row.
+            Launch(new Dictionary<string, object> { ["s_new_songs_"] = "{\"newSongs\":[{\"songId\":\"Night_Drive\",\"title\":\"Night Drive\",\"file\":\"encrypted/Night_Drive\",\"mp3\":\"encrypted/mp3/Night_Drive\",\"type\":\"stars\"}]}" });
+            string[] rows = Object.FindObjectsOfType<SongHolder>().Select(r => r.title.text).ToArray();
+            Assert.Single(rows, "Night Drive");
+            Assert.Contains("Pixel Rain", rows);
+            Assert.Contains("http://127.0.0.1:" + server.Port + "/tracks/Pixel_Rain.mid", SongData.songList.Select(s => s.urlTrack));
+            Assert.Contains(IAPManager.products, p => p.value == 4000);
+        }
+
+        [Fact]
+        public void ARecordIsKeptOnlyWhenBetterAndTheClientTakesTheBest()
+        {
+            string uid = server.SignUp("Ann", "VN", "fb1");
+            server.Call("updateNewSongRecord", "uid", uid, "songId", Song, "score", "500", "stars", "2");
+            Launch(new Dictionary<string, object> { ["user_uid"] = uid, ["user_providerUid"] = "fb1" });
+            ParseClient.updateNewSongRecord(Song, 300, 3);
+            new Host.Commands(TextWriter.Null).Run("wait 1");
+            Assert.Equal(500, Score.loadBestScore(Song));
+            Assert.Equal(3, Score.loadBestStars(Song));
+        }
+
+        [Fact]
+        public void LeaderboardsAreSortedByScoreAndFiltered()
+        {
+            foreach (var (name, country, score) in new[] { ("Ann", "VN", "300"), ("Bob", "US", "900"), ("Cid", "VN", "600") })
+                server.Call("updateNewSongRecord", "uid", server.SignUp(name, country, "fb" + name), "songId", Song, "score", score, "stars", "1");
+            string Names(string function, params string[] fields) =>
+                string.Join(",", server.Call(function, fields.Concat(new[] { "songId", Song }).ToArray()).Select(r => (string)r["user"]["displayName"]));
+            Assert.Equal("Bob,Cid,Ann", Names("getWorldLeaderboard"));
+            Assert.Equal("Cid,Ann", Names("getCountryLeaderboard", "countryCode", "VN"));
+        }
+    }
+}

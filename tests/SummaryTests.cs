@@ -1,0 +1,115 @@
+using System.IO;
+using QuaroNor;
+using QuaroNor.UI;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>The end-of-song screen: rewards, records, stars, Home and the double bonus.</summary>
+    public class SummaryTests : Fresh
+    {
+        GameManager game;
+        int diamondsBefore, starsBefore;
+
+        static bool Loaded(string scene) => SceneManager.GetSceneByName(scene).isLoaded;
+        static void Run(string command) => new Host.Commands(TextWriter.Null).Run(command);
+        static string SongFile => GameManager.songData.file;
+
+        /// <summary>A later launch; the first song row's Play opens its theme, and a tap starts the run.</summary>
+        void StartSong()
+        {
+            GameManager.isPlaying = false;
+            GameManager.setGameMode(GameManager.MODE_NOMAL);
+            Directory.CreateDirectory(dataDir);
+            File.WriteAllText(Path.Combine(dataDir, "PlayerPrefs.json"), "{\"played_in_the_first_time\":1}");
+            Host.Program.Boot(dataDir);
+            Run("wait 5");
+            Run("click SongHolder.onClickButtonPlay");
+            Run("wait 3");
+            game = Object.FindObjectOfType<GameManager>();
+            diamondsBefore = User.main.diamonds;
+            starsBefore = User.main.stars;
+            Run("tap");
+        }
+
+        /// <summary>Runs until the summary is up and its effects have played.</summary>
+        static void WaitForSummary()
+        {
+            for (int i = 0; i < 90 && !Loaded("Summary"); i++) Engine.Run(1);
+            Engine.Run(8);
+        }
+
+        /// <summary>Collected diamonds, 2 a star, the combo bonus with a star, 1 for a new best score with a star and 1
+        /// for a new best star count.</summary>
+        int Reward(bool newScore, bool newStar)
+        {
+            int stars = game.getCheckpoint();
+            int combo = stars > 0 ? new[] { 0, 1, 3, 6 }[game.maxComboLevelReached] : 0;
+            return game.numCollectedDiamonds + 2 * stars + combo + (newScore && stars > 0 ? 1 : 0) + (newStar ? 1 : 0);
+        }
+
+        [Fact]
+        public void AFinishedSongCreditsItsRewardKeepsItsRecordAndHomeShowsTheNewStarTotal()
+        {
+            StartSong();
+            Run("autoplay on");
+            WaitForSummary();
+            Assert.Equal(3, game.getCheckpoint());
+            Assert.Equal(diamondsBefore + Reward(newScore: true, newStar: true), User.main.diamonds);
+            Assert.Equal(game.canvasManager.getPoint(), Score.loadBestScore(SongFile));
+            Assert.Equal(3, Score.loadBestStars(SongFile));
+            Assert.Equal(starsBefore + 3, User.main.stars);
+            Assert.Equal(3, CloudOnce.Achievements.get_3_stars.getLocalLevel());
+            Assert.Equal(1, CloudOnce.Achievements.complete_1st_song.getLocalLevel());
+            Run("click Summary.onClickButtonHome");
+            Run("wait 3");
+            Assert.True(Loaded("Songbook"));
+            Assert.Equal((starsBefore + 3).ToString(), Object.FindObjectOfType<StarUIDirector>().GetComponentInChildren<UnityEngine.UI.Text>().text);
+        }
+
+        /// <summary>A run with 2 stars, 4 diamonds, combo level 2 and 150 points ends in a fall, over stored bests.</summary>
+        void EndRunOver(int bestScore, int bestStars)
+        {
+            StartSong();
+            PlayerPrefs.SetInt(Score.PREFS_BEST_SCORE + SongFile, bestScore);
+            Score.saveBestStars(SongFile, bestStars);
+            game.onGetCheckPointItem(1);
+            game.onGetCheckPointItem(2);
+            for (int i = 0; i < 4; i++) game.onGetItemDimond();
+            game.maxComboLevelReached = 2;
+            game.canvasManager.setPoint(150);
+            WaitForSummary();
+        }
+
+        [Theory]
+        [InlineData(100, 1, 13)]
+        [InlineData(500, 3, 11)]
+        public void TheRewardSumsTheRunAndBestsAreKeptOnlyWhenHigher(int bestScore, int bestStars, int reward)
+        {
+            EndRunOver(bestScore, bestStars);
+            Assert.Equal(reward, Reward(150 > bestScore, 2 > bestStars));
+            Assert.Equal(diamondsBefore + reward, User.main.diamonds);
+            Assert.Equal(Mathf.Max(150, bestScore), Score.loadBestScore(SongFile));
+            Assert.Equal(Mathf.Max(2, bestStars), Score.loadBestStars(SongFile));
+            Assert.Equal(starsBefore + Mathf.Max(0, 2 - bestStars), User.main.stars);
+        }
+
+        [Fact]
+        public void DoubleBonusWatchesAnAdThenCreditsTheRewardOnceMoreAndShowsIt()
+        {
+            EndRunOver(100, 1);
+            int afterRun = User.main.diamonds;
+            Run("click Summary.btnDoubleBonus");
+            Run("wait 1");
+            Assert.Equal(afterRun + 13, User.main.diamonds);
+            Assert.Equal("+13", Object.FindObjectOfType<DialogDiamondRewarded>().rewardValue.text);
+            Run("click DialogDiamondRewarded.onClickButtonClose");
+            Run("wait 3");
+            Assert.False(Loaded("DialogDiamondRewarded"));
+            Assert.Equal(afterRun + 13, User.main.diamonds);
+        }
+    }
+}
