@@ -18,6 +18,8 @@ public class ChallengeCountDown : MonoBehaviour
 
     public void startCountDown()
     {
+        // OnEnable and each ChallengeScene.updateUI start it: one countdown runs, not one per start.
+        stopCountDown();
         // Cached value is already reduced by the time since it was stored, so a non-zero result
         // skips the network call; zero means none cached or already ran out.
         long timeRemainSec = ChallengeHelper.getRemainingTimeSeconds();

@@ -28,7 +28,7 @@ public class ChallengeLeaderboardItem : MonoBehaviour
         if (!string.IsNullOrEmpty(country) && !country.Equals("xx"))
         {
             string fileName = "flag_" + country + ".gif";
-            countryFlag.load(new NetworkImageData("http://flagpedia.net/data/flags/small/" + country + ".png",
+            countryFlag.load(new NetworkImageData(QuaroNor.RemoteConfig.getInstance().getImageURL() + "flags/" + country + ".png",
                 fileName, "language_icon"));
         }
     }

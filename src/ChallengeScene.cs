@@ -275,6 +275,9 @@ public class ChallengeScene : MonoBehaviour, BackPressListener, EventListener<Ch
 
     private IEnumerator showDialogDiamondRewarded(ChallengeReward reward)
     {
+        // The claim's updateUI may recompute rewardIndex for the new challenge before the dialog
+        // closes, so the tier is kept here.
+        int rewardIndex = this.rewardIndex;
         int numDiamonds = 0;
         string title = string.Empty;
         if (rewardIndex == 0) {
@@ -295,6 +298,9 @@ public class ChallengeScene : MonoBehaviour, BackPressListener, EventListener<Ch
             Debug.Log("====> ChallengeScene.showDialogDiamondRewarded钻石不足的提示==" + title);
             title = string.Format(title, reward.diamond);
         }
+        Diamond.updateUserDiamond(numDiamonds);
+        Diamond.logEventCurrencyIncome("challenge", numDiamonds);
+        DiamondUIDirector.updateAllObjects();
 
         yield return SceneManager.LoadSceneAsync("TwistTheBall-PlatformJumper/Scene/DialogDiamondRewarded2", LoadSceneMode.Additive);
         // The lookup relies on the additive load having finished, which the yield above
@@ -307,16 +313,16 @@ public class ChallengeScene : MonoBehaviour, BackPressListener, EventListener<Ch
             // The gift box spinner opens only after the diamond dialog closes, and only for the
             // first three tiers.
             if (rewardIndex < 3) {
-                StartCoroutine(showDialogGiftboxRewarded(reward));
+                StartCoroutine(showDialogGiftboxRewarded(rewardIndex));
             }
         };
     }
 
-    private IEnumerator showDialogGiftboxRewarded(ChallengeReward reward)
+    private IEnumerator showDialogGiftboxRewarded(int rewardIndex)
     {
         yield return SceneManager.LoadSceneAsync("TwistTheBall-PlatformJumper/Scene/RewardSpinner", LoadSceneMode.Additive);
         DialogSpinner dlg = UnityEngine.Object.FindObjectOfType<DialogSpinner>();
-        dlg.setData(this.rewardIndex);
+        dlg.setData(rewardIndex);
     }
 
 	public void onClickButtonBack()

@@ -52,7 +52,7 @@ public class ChallengeTopLeaderboardItem : MonoBehaviour
         if (!string.IsNullOrEmpty(countryCode) && !countryCode.Equals("xx"))
         {
             string name = "flag_" + countryCode + ".gif";
-            flag.load(new NetworkImageData("http://flagpedia.net/data/flags/small/" + countryCode + ".png", name, "language_icon", null));
+            flag.load(new NetworkImageData(QuaroNor.RemoteConfig.getInstance().getImageURL() + "flags/" + countryCode + ".png", name, "language_icon", null));
         }
     }
 

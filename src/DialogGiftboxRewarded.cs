@@ -1,3 +1,4 @@
+using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 using QuaroNor;
@@ -48,9 +49,22 @@ public class DialogGiftboxRewarded : Dialog
             if (isRewardGiftBox)
             {
                 RubyAnalytics.logEventCount("open_gift_box");
-                SceneManager.LoadSceneAsync("TwistTheBall-PlatformJumper/Scene/RewardSpinner", LoadSceneMode.Additive);
+                // Opening uses the box up, so the spinner's reopening of this dialog ends with the
+                // last box.
+                User.main.giftboxes--;
+                GameSystem.instance.StartCoroutine(showSpinner());
             }
         });
+    }
+
+    /// <summary>
+    /// Runs on GameSystem because this dialog unloads meanwhile. A stocked box carries no tier, so
+    /// it opens as the lowest one.
+    /// </summary>
+    static IEnumerator showSpinner()
+    {
+        yield return SceneManager.LoadSceneAsync("TwistTheBall-PlatformJumper/Scene/RewardSpinner", LoadSceneMode.Additive);
+        FindObjectOfType<DialogSpinner>().setData(GiftBoxDetailScene.CLASS_SILVER);
     }
 
     protected override void removeSelf()

@@ -119,6 +119,8 @@ public class DialogUnlockSong : Dialog
     /// </summary>
     public void ZjzTryListenerSuccess(string re)
     {
+        // The ad opens the song for 30 minutes; SongHolder counts the window down from here.
+        SongHelper.setUnlocked30Mins(songData.songId);
         closeDialog(()=>{
             onUnlocked("ad");
         });

@@ -37,7 +37,21 @@ public class OneSignalInitalizer : MonoBehaviour
         string message = payload.body;
         string action = result.action.actionID;
         print("OneSignal: HandleNotificationOpened: " + message);
-        // Only this flag is passed on; the payload values read above are logged or left unused.
-        GameSystem.openFromOneSignalNotification = true;
+        // A notification with a type (a new song, news) waits for the song list, which reads its values as text;
+        // any other, the weekly challenge's, opens the challenge.
+        object type;
+        if (additionalData != null && additionalData.TryGetValue("type", out type) && !"challenge".Equals(type))
+        {
+            var data = new Dictionary<string, string>();
+            foreach (KeyValuePair<string, object> pair in additionalData)
+            {
+                data[pair.Key] = System.Convert.ToString(pair.Value, System.Globalization.CultureInfo.InvariantCulture);
+            }
+            GameSystem.pendingNotifications.Add(data);
+        }
+        else
+        {
+            GameSystem.openFromOneSignalNotification = true;
+        }
     }
 }

@@ -47,7 +47,7 @@ public class UnityAudio : SoundManagerImpl
 
 					// Bundled songs load synchronously from Resources, so the callback runs before
 					// this method returns.
-					audioSource.clip = Resources.Load(mp3) as AudioClip;
+					audioSource.clip = Resources.Load<AudioClip>(mp3);
 					isLoaded = true;
 
 					if (playOnLoaded)

@@ -78,23 +78,21 @@ namespace QuaroNor
 		}
 			
 		/// <summary>
-		/// Returns early after the first id match, so the notification refresh at the end runs only
-		/// when no entry matches the id.
+		/// Stops at the first id match; the badge is refreshed afterwards in every case.
 		/// </summary>
 		public static void  unlockAchievement(string id){
 			foreach (AchievementItemData item in achievementItemData) {
 				if (item.id.Equals(id)) {
 					item.achievement.Unlock ();
 					ParseClient.updateUserAchievement (id, 1, false);
-					return;
+					break;
 				}
 			}
 			UI.AchievementNotification.updateUI();
 		}
 
 		/// <summary>
-		/// Unlocks on the game service first; the backend is told only when the user is signed in,
-		/// and a match returns before the notification refresh.
+		/// Unlocks on the game service first; the backend is told only when the user is signed in.
 		/// </summary>
 		public static void unlockAchievement(UnifiedAchievement achievement){
 			achievement.Unlock ();
@@ -102,7 +100,7 @@ namespace QuaroNor
 				foreach (AchievementItemData item in achievementItemData) {
 					if (achievement.Equals (item.achievement)) {
 						ParseClient.updateUserAchievement (item.id, 1, false);
-						return;
+						break;
 					}
 				}
 			}

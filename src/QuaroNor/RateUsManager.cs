@@ -4,11 +4,13 @@ using UnityEngine;
 namespace QuaroNor
 {
     /// <summary>
-    /// Asks the player to rate the game. Nothing in the game says when to ask, so the song list
-    /// never queues the question; the rate buttons open the store page straight away.
+    /// Asks the player to rate the game, once: the song list queues the question the first time it
+    /// opens after the player has won stars. The rate buttons open the store page straight away.
     /// </summary>
     public class RateUsManager : Popup
     {
+        const string PREFS_ASKED = "rate_us_asked";
+
         static RateUsManager instance;
 
         public static RateUsManager getInstance()
@@ -22,11 +24,13 @@ namespace QuaroNor
 
         public bool needShowRateDialog()
         {
-            return false;
+            return PlayerPrefs.GetInt(PREFS_ASKED, 0) == 0 && User.main.stars > 0;
         }
 
         public void show(Action onDismiss)
         {
+            PlayerPrefs.SetInt(PREFS_ASKED, 1);
+            PlayerPrefs.Save();
             DialogUtil.showDialog2Buttons("Rate us", "Enjoying the game? Please rate it in the store.", "Later", "Rate")
                 .setOnButton2Click(rateAndReview)
                 .setOnDismissed(onDismiss);

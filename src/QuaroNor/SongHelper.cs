@@ -57,6 +57,8 @@ namespace QuaroNor
                     Log("download file");
                     bool completeFileTrack = false;
                     bool completeFileAudio = false;
+                    // A file that failed first keeps the pair failed when the other one succeeds.
+                    bool failed = false;
 
                     GameSystem.instance.StartCoroutine(showDialogDownloadProgress(songData.title));
                     GameSystem.instance.StartCoroutine(DownloadHelper.download(songData.urlAudio, pathAudio, (www) =>
@@ -68,15 +70,17 @@ namespace QuaroNor
                     }, (isSuccess) =>
                     {
                         completeFileAudio = true;
+                        failed |= !isSuccess;
                         // Each lambda passes both flags as they stand now, so whichever download
                         // finishes second is the one that sees both true and closes the dialog.
-                        onDownloadComplete(songData, isSuccess, completeFileTrack, completeFileAudio);
+                        onDownloadComplete(songData, !failed, completeFileTrack, completeFileAudio);
                     }));
                     Log(songData.urlTrack);
                     GameSystem.instance.StartCoroutine(DownloadHelper.download(songData.urlTrack, pathTrack, (isSuccess) =>
                     {
                         completeFileTrack = true;
-                        onDownloadComplete(songData, isSuccess, completeFileTrack, completeFileAudio);
+                        failed |= !isSuccess;
+                        onDownloadComplete(songData, !failed, completeFileTrack, completeFileAudio);
                     }));
                 }
             }
@@ -103,6 +107,13 @@ namespace QuaroNor
             // cannot reopen or run the callback.
             if (hiding)
                 return;
+            // Once both files have reported, success or not, the stall timer has nothing left to
+            // watch.
+            if (completeFileAudio && completeFileTrack && waitCoroutine != null)
+            {
+                GameSystem.instance.StopCoroutine(waitCoroutine);
+                waitCoroutine = null;
+            }
             if (isSuccess)
             {
                 if (completeFileAudio && completeFileTrack)
@@ -110,16 +121,11 @@ namespace QuaroNor
                     // The revision is written only after both files succeed, so a partial download
                     // is fetched again on the next load.
                     PlayerPrefs.SetInt("revision_" + songData.file, songData.revision);
-                    if (waitCoroutine != null)
-                    {
-                        GameSystem.instance.StopCoroutine(waitCoroutine);
-                        waitCoroutine = null;
-                    }
-                    UnityEngine.Object.FindObjectOfType<LoadingProgress>().closeDialog(() =>
+                    GameSystem.instance.StartCoroutine(closeDialogWhenShown(() =>
                     {
                         if (downloadCallback != null)
                             downloadCallback();
-                    });
+                    }));
                 }
                 else
                 {
@@ -149,7 +155,22 @@ namespace QuaroNor
             }
         }
 
+        /// <summary>
+        /// A quick download can end before the dialog's scene has loaded; the dialog is then
+        /// closed, full, once it is there.
+        /// </summary>
+        private static IEnumerator closeDialogWhenShown(System.Action onClosed)
+        {
+            while (UnityEngine.Object.FindObjectOfType<LoadingProgress>() == null)
+                yield return null;
+            UnityEngine.Object.FindObjectOfType<LoadingProgress>().setProgress(1f);
+            UnityEngine.Object.FindObjectOfType<LoadingProgress>().closeDialog(onClosed);
+        }
+
         private static IEnumerator showLoadingProgress(WWW www) {
+            // Below any progress, so the first poll arms the stall timer even for a download
+            // that never moves.
+            lastProgress = -1f;
             while (!www.isDone) {
                 if (UnityEngine.Object.FindObjectOfType<LoadingProgress>() != null) {
                     UnityEngine.Object.FindObjectOfType<LoadingProgress>().setProgress(www.progress);
@@ -180,6 +201,9 @@ namespace QuaroNor
                         hiding = false;
                     });
             }
+            // The Play tap that started the download locked the song list; the error frees it.
+            if (UnityEngine.Object.FindObjectOfType<Songbook>() != null)
+                UnityEngine.Object.FindObjectOfType<Songbook>().isAnimating = false;
             Debug.Log("====> SongHelper.waitForDownload");
             DialogUtil.showDialogConfirm(Lean.Localization.LeanLocalization.GetTranslationText("error"), Lean.Localization.LeanLocalization.GetTranslationText("network_error_msg"), Lean.Localization.LeanLocalization.GetTranslationText("ok"));
         }

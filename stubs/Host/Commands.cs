@@ -1,11 +1,14 @@
 // Stand-in for the player's hands on the device: the host's typed commands.
 //   wait S                  runs frames for S seconds of game time
 //   click Type.member args  calls the handler `member` of the active component of type Type (as an inspector OnClick
-//                           does), or invokes the onClick of its Button field `member`; Type[i] picks the i-th one
+//                           does), or invokes the onClick of its Button field `member` (of a group of buttons: the
+//                           first, or the i-th when i is given); Type[i] picks the i-th component
 //   tap [left|right]        touches the screen for one frame
 //   back                    presses the device back key
 //   autoplay on|off         sets the GameSystem flag that lets the game play by itself
-//   screen                  prints the open scenes and the active texts, each with its object's name
+//   notify {data} [text]    opens a push notification with that JSON data (before the first wait: the one the game
+//                           was launched from)
+//   screen                  prints the open scenes, the active texts, each with its object's name, and the sounds playing
 //   quit
 using System;
 using System.IO;
@@ -37,6 +40,7 @@ namespace Host
                     case "click": Click(words[1], words.Skip(2).ToArray()); Engine.Frame(); break;
                     case "tap": Tap(words.Length > 1 ? words[1] : "left"); break;
                     case "back": Input.KeysDown.Add(KeyCode.Escape); Engine.Frame(); break;
+                    case "notify": Notify(line.Substring(line.IndexOf("notify") + 6)); break;
                     case "autoplay": GameSystem.instance.isAutoplay = words.Length > 1 && words[1] == "on"; break;
                     case "screen": Screen(); break;
                     case "quit": return false;
@@ -82,7 +86,8 @@ namespace Host
                 object value = field?.GetValue(mb);
                 // The button is the field's object, or the first one inside it (a group of buttons).
                 GameObject holder = (value as Component)?.gameObject ?? value as GameObject;
-                Button button = holder?.GetComponent<Button>() ?? holder?.GetComponentInChildren<Button>();
+                Button button = holder?.GetComponent<Button>() ?? (args.Length == 1 && holder != null
+                    ? holder.GetComponentsInChildren<Button>()[int.Parse(args[0])] : holder?.GetComponentInChildren<Button>());
                 if (button != null)
                 {
                     button.onClick.Invoke();
@@ -104,6 +109,19 @@ namespace Host
             for (int i = 0; i < SceneManager.sceneCount; i++) output.WriteLine("scene: " + SceneManager.GetSceneAt(i).name);
             foreach (Text text in UnityEngine.Object.FindObjectsOfType<Text>())
                 if (text.text.Length > 0) output.WriteLine(Path(text.transform) + ": " + text.text.Replace("\n", " / "));
+            // Signs in the 3D scene, such as the finish line's, are TextMeshes.
+            foreach (TextMesh text in UnityEngine.Object.FindObjectsOfType<TextMesh>())
+                if (text.text.Length > 0) output.WriteLine(Path(text.transform) + ": " + text.text.Replace("\n", " / "));
+            foreach (AudioSource audio in UnityEngine.Object.FindObjectsOfType<AudioSource>())
+                if (audio.isPlaying) output.WriteLine("sound: " + audio.clip.name + " on " + Path(audio.transform));
+        }
+
+        /// <summary>The player opens a push notification: its JSON data, then its text.</summary>
+        static void Notify(string rest)
+        {
+            int end = rest.LastIndexOf('}') + 1;
+            var data = Newtonsoft.Json.JsonConvert.DeserializeObject<System.Collections.Generic.Dictionary<string, object>>(rest.Substring(0, end));
+            OneSignal.DeliverNotificationOpened(rest.Substring(end).Trim(), data);
         }
 
         static string Path(Transform t) => t.parent == null ? t.name : Path(t.parent) + "/" + t.name;

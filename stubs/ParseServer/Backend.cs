@@ -1,7 +1,9 @@
 // Stand-in for the game's backend server, its cloud functions: users made by signup, their balls, songs, achievements,
 // diamonds, country and Facebook id, best song records and challenge records, all kept in memory; leaderboards computed
 // from the records; songs, IAP products, languages and the challenge read from data.json, file paths joined to this
-// server's own address. Field names and reply shapes are the ones the game's client (ParseClient) sends and parses.
+// server's own address. A challenge season runs the data file's hours (or until EndChallenge), then the next one starts
+// and the ended one waits for its players to claim their rewards. Field names and reply shapes are the ones the game's
+// client (ParseClient) sends and parses.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -47,9 +49,17 @@ namespace ParseServer
             [JsonIgnore] public int completion;
         }
 
+        /// <summary>A challenge season: the data file's songs and rewards under its own id and season number.</summary>
+        class Season
+        {
+            public long id;
+            public int index;
+            public DateTime end;
+        }
+
         readonly JObject data;
         readonly string baseUrl;
-        readonly DateTime challengeEnd;
+        Season current, finished;
         readonly List<User> users = new List<User>();
         readonly List<Record> records = new List<Record>();
         readonly List<ChallengeRecord> challengeRecords = new List<ChallengeRecord>();
@@ -60,7 +70,8 @@ namespace ParseServer
         {
             this.data = data;
             this.baseUrl = baseUrl;
-            challengeEnd = DateTime.UtcNow.AddHours((double)data["challenge"]["hours"]);
+            JToken challenge = data["challenge"];
+            current = new Season { id = (long)challenge["challengeId"], index = (int)challenge["index"], end = DateTime.UtcNow.AddHours((double)challenge["hours"]) };
             functions = new Dictionary<string, Func<JObject, object>>
             {
                 ["signup"] = Signup,
@@ -112,13 +123,17 @@ namespace ParseServer
                 }),
                 ["getChallengeRemainingTime"] = f => new
                 {
-                    remainingTime = RemainingTime() > 0 ? RemainingTime() : -1,
-                    challengeId = ChallengeId,
-                    oldChallengeId = (long)data["challenge"]["oldChallengeId"],
+                    remainingTime = RemainingTime(CurrentSeason()),
+                    challengeId = current.id,
+                    oldChallengeId = OldChallengeId,
                 },
-                ["getCurrentChallengeDataWithRecord"] = f => Challenge(f, false),
-                // Only the current challenge is kept, so there is never a finished one left to claim.
-                ["getChallengeDataOldBeforeNew"] = f => Challenge(f, false),
+                ["getCurrentChallengeDataWithRecord"] = f => Challenge(CurrentSeason(), f, false),
+                // The ended season while the caller has a record there and has not claimed its reward, else the current one.
+                ["getChallengeDataOldBeforeNew"] = f =>
+                {
+                    CurrentSeason();
+                    return finished != null && ClaimKey(f) is string key && !claims.Contains(key) ? Challenge(finished, f, false) : Challenge(current, f, false);
+                },
                 ["getChallengeRecords"] = f => ChallengeLeaderboard((long)f["challengeId"]),
                 ["updateChallengeRecord"] = UpdateChallengeRecord,
                 ["updateChallengeRecord_v2"] = f => new
@@ -126,8 +141,15 @@ namespace ParseServer
                     myRecord = UpdateChallengeRecord(f),
                     records = ChallengeLeaderboard((long)f["challengeId"]),
                 },
-                // Replies with the current challenge, flagged when this reward was claimed before.
-                ["setClaimedToRecord"] = f => Challenge(f, !claims.Add(FindUser(f).objectId + "/" + (long)f["challengeId"])),
+                // Only the ended season's reward can be claimed; replies with the current challenge, flagged when this
+                // reward was claimed before.
+                ["setClaimedToRecord"] = f =>
+                {
+                    CurrentSeason();
+                    if (finished == null || (long)f["challengeId"] != finished.id || !(ClaimKey(f) is string key))
+                        throw CloudError.Failed("no reward to claim in challenge " + (string)f["challengeId"]);
+                    return Challenge(current, f, !claims.Add(key));
+                },
             };
         }
 
@@ -233,31 +255,54 @@ namespace ParseServer
             }).ToList();
         }
 
-        long ChallengeId => (long)data["challenge"]["challengeId"];
+        /// <summary>Ends the current challenge season now; the next call starts the next one.</summary>
+        public void EndChallenge()
+        {
+            current.end = DateTime.UtcNow;
+        }
 
-        long RemainingTime() => (long)(challengeEnd - DateTime.UtcNow).TotalMilliseconds;
+        /// <summary>The current season, after starting the next one if it has ended.</summary>
+        Season CurrentSeason()
+        {
+            if (DateTime.UtcNow >= current.end)
+            {
+                finished = current;
+                current = new Season { id = finished.id + 1, index = finished.index + 1, end = DateTime.UtcNow.AddHours((double)data["challenge"]["hours"]) };
+            }
+            return current;
+        }
 
-        /// <summary>The current challenge with its leaderboard and the caller's own record (uid is sent when signed in).</summary>
-        object Challenge(JObject f, bool claimedBefore)
+        long OldChallengeId => finished?.id ?? (long)data["challenge"]["oldChallengeId"];
+
+        static long RemainingTime(Season season) => Math.Max(0, (long)(season.end - DateTime.UtcNow).TotalMilliseconds);
+
+        ChallengeRecord FindChallengeRecord(Season season, JObject f) =>
+            challengeRecords.Find(r => r.owner.objectId == (string)f["uid"] && r.challengeId == season.id.ToString());
+
+        /// <summary>What names the caller's reward in the ended season; null when they have no record there.</summary>
+        string ClaimKey(JObject f) => FindChallengeRecord(finished, f) == null ? null : (string)f["uid"] + "/" + finished.id;
+
+        /// <summary>A season with its leaderboard and the caller's own record (uid is sent when signed in).</summary>
+        object Challenge(Season season, JObject f, bool claimedBefore)
         {
             JToken challenge = data["challenge"];
             List<JObject> songs = challenge["songs"].Select(id => Songs().First(s => (string)s["songId"] == (string)id)).ToList();
-            ChallengeRecord mine = challengeRecords.Find(r => r.owner.objectId == (string)f["uid"] && r.challengeId == ChallengeId.ToString());
+            ChallengeRecord mine = FindChallengeRecord(season, f);
             return new
             {
                 song1 = songs[0],
                 song2 = songs[1],
                 song3 = songs[2],
-                challengeId = ChallengeId,
-                oldChallengeId = (long)challenge["oldChallengeId"],
-                index = (int)challenge["index"],
-                remainingTime = Math.Max(0, RemainingTime()),
-                endTimeString = challengeEnd.ToString("yyyy-MM-dd HH:mm 'UTC'"),
+                challengeId = season.id,
+                oldChallengeId = OldChallengeId,
+                index = season.index,
+                remainingTime = RemainingTime(season),
+                endTimeString = season.end.ToString("yyyy-MM-dd HH:mm 'UTC'"),
                 rewards = challenge["rewards"],
-                records = ChallengeLeaderboard(ChallengeId),
+                records = ChallengeLeaderboard(season.id),
                 myRecord = mine == null ? null : new { mine.score1, mine.score2, mine.score3 },
                 completion = mine == null ? 0 : mine.completion,
-                isCurrent = true,
+                isCurrent = season == current,
                 isClaimedOldRecord = claimedBefore,
                 isFinal = false,
                 isClaimed = false,

@@ -46,6 +46,9 @@ namespace ParseServer
             new Thread(Serve) { IsBackground = true, Name = "ParseServer" }.Start();
         }
 
+        /// <summary>Ends the current challenge season: the next season starts and the ended one can be claimed.</summary>
+        public void EndChallenge() => backend.EndChallenge();
+
         public void Stop()
         {
             listener.Close();

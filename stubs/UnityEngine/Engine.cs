@@ -35,7 +35,9 @@ namespace UnityEngine.StandIn
         /// <summary>Forgets every object and scene and restarts time, with PlayerPrefs kept in dataPath.</summary>
         public static void Reset(string dataPath)
         {
-            // The objects of an earlier run are gone: they compare equal to null from now on.
+            // The objects of an earlier run close as when the app quits (OnDisable, OnDestroy), so they leave the static
+            // events they joined, and compare equal to null from now on.
+            foreach (GameObject g in objects.Where(g => g.transform._parent == null).ToList()) DestroyNow(g);
             foreach (GameObject g in objects) { g.destroyed = true; foreach (Component c in g.components) c.destroyed = true; }
             objects.Clear(); builtPrefabs.Clear(); pendingDestroy.Clear(); invokes.Clear(); deferred.Clear(); frameHooks.Clear();
             loadedScenes.Clear(); deferDepth = 0; frameCount = 0; QuitRequested = false;

@@ -1061,7 +1061,7 @@ namespace QuaroNor.TwistTheBall {
 		void awardDiamonds(int amount)
 		{
 			DOTween.Kill(transformDiamondReward.Find("Text"), false);
-			transformDiamondReward.GetComponentInChildren<Text>().text = "+" + (currentRewardDiamond+=amount);
+			transformDiamondReward.GetComponentInChildren<Text>(true).text = "+" + (currentRewardDiamond+=amount);
 
 			RectTransform tranform = transformDiamondReward.Find("Text").GetComponent<RectTransform>();
 			tranform.DOScale(1.6f, 0.08f).SetLoops(2, LoopType.Yoyo);

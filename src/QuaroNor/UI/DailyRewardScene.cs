@@ -75,10 +75,10 @@ namespace QuaroNor.UI
 
             var lastDailyReward = PlayerPrefs.GetInt(PREFS_LAST_DAILY_REWARD, 0);
             var lastRewardWatchVideo = PlayerPrefs.GetInt(PREFS_LAST_DAILY_REWARD_WATCH_VIDEO, -1);
-            // After a normal claim the stored index has moved one ahead, so this names the day
-            // just claimed; at a wrap (stored 0) it gives -2 and never matches.
-            var index = lastDailyReward - 2;
-            if (index == lastRewardWatchVideo)
+            // After a normal claim the stored index has moved one ahead, so the day just claimed
+            // is the one before it (0 wraps to 5); its video claim is open until it is recorded.
+            var index = (lastDailyReward + 5) % 6;
+            if (index != lastRewardWatchVideo)
             {
                 return 1;
             }
@@ -416,6 +416,9 @@ namespace QuaroNor.UI
         {
             TransformEffect.slideUpForCanvasMatchedWidth(transformRewardItems.parent).OnComplete(() => {
                 GameSystem.currentScene = "Songbook";
+                // A claim dismisses the popup at the end of its animation; closing without one
+                // must too, or the popups queued after this one never show.
+                if (!claimed && onDismiss != null) onDismiss();
                 // Unloading runs only after the slide-up, so the close animation is seen in full.
                 SceneManager.UnloadSceneAsync("TwistTheBall-PlatformJumper/Scene/DailyReward");
             });

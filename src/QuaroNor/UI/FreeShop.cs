@@ -253,6 +253,8 @@ public class IAPManager : IStoreListener
 	private IExtensionProvider extensions;
 	static bool isInited = false;
 	private static IAPManager instance;
+	// Callers waiting for the store's first answer.
+	static System.Action pendingOnInitialized;
 	private static ListIAPDiamondData listItemDiamondData;
 	private static ListNonConsumableProducts nonConsumableProducts;
 	static List<Product> availableProducts;
@@ -338,6 +340,7 @@ public class IAPManager : IStoreListener
 			builder.AddProduct(product.productId, product.productType);
 		}
 		Log("UnityPurchasing.Initialize");
+		pendingOnInitialized += onInitialized;
 		UnityPurchasing.Initialize(instance, builder);
 	}
 
@@ -413,6 +416,10 @@ public class IAPManager : IStoreListener
 		}
 
 		PurchaseListener.notifyOnProductInited();
+		System.Action callbacks = pendingOnInitialized;
+		pendingOnInitialized = null;
+		if (callbacks != null)
+			callbacks();
 	}
 
 	public static ListNonConsumableProducts getLocalNonConsumableProducts()

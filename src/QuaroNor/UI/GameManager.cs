@@ -559,6 +559,7 @@ namespace QuaroNor.UI {
                 // With no song chosen, the scene runs in endless mode.
                 songData = new SongData();
                 songData.file = SongData.END_LESS;
+                songData.songId = SongData.END_LESS;
                 GameManager.gameMode = GameManager.MODE_ENDLESS;
             }
             if (gameMode == GameManager.MODE_CHALLENGE) {
@@ -732,6 +733,7 @@ namespace QuaroNor.UI {
             songAssetPath = "SongEndless/" + endlessSongData[endlessSongIndex][0];
             var trackIndex = (int)endlessSongData[endlessSongIndex][1];
             endlessSongData.RemoveAt(endlessSongIndex);
+            Log("next endless song: " + songAssetPath);
             var asset = Resources.Load(songAssetPath) as TextAsset;
             var jsonString = asset.text;
             // Parsing runs off the main thread. `mainTrack` is set from it only for the first
@@ -1216,8 +1218,10 @@ namespace QuaroNor.UI {
             } else {
                 var currentPlatformNoteIndex = platformNoteMapping[platformIndex].noteIndex;
                 var currentNoteList = gameMode == GameManager.MODE_ENDLESS ? endLessGenTrack.notes : mainTrack.notes;
-                // Note 0 and out-of-range notes fall back to the starting platform.
-                if (currentPlatformNoteIndex == 0 || currentPlatformNoteIndex >= currentNoteList.Count) {
+                // Note 0 and out-of-range notes fall back to the starting platform. Not in endless
+                // mode, where every chart numbers its notes from 0 again: there the ball is on the
+                // platform it landed on.
+                if (gameMode != GameManager.MODE_ENDLESS && (currentPlatformNoteIndex == 0 || currentPlatformNoteIndex >= currentNoteList.Count)) {
                     platformRollingOn = mainTrack.notes[0].time > 0 ? 4 : 3;
 
                 } else {
@@ -1235,6 +1239,7 @@ namespace QuaroNor.UI {
                 endlessModePlayNoteIndex = 0;
                 mainTrack = nextTrack;
                 gameSpeed += speedUpEndless;
+                Log("endless track played, speed = " + gameSpeed);
             }
 
             RaycastHit hit;
@@ -1301,6 +1306,9 @@ namespace QuaroNor.UI {
 
         internal void startRenderPlatforms() {
             StartCoroutine(CoroutSpawnCube());
+            if (gameMode == GameManager.MODE_ENDLESS) {
+                StartCoroutine(startAutoplayEndlessMode());
+            }
             findPlatformRollingOn(-1);
             canvasManager.readyToTap();
             GameObject.FindGameObjectWithTag("InputTouch").GetComponent<InputTouch>().OnGameStarted();
@@ -1867,6 +1875,19 @@ namespace QuaroNor.UI {
                 }
                 if (noteIndex >= mainTrack.notes.Count)
                     break;
+                yield return null;
+            }
+        }
+
+        // Endless platforms are not laid out by note time, so there autoplay taps where a perfect
+        // jump starts: half a jump before the far edge of the platform the ball rolls on.
+        IEnumerator startAutoplayEndlessMode() {
+            while (true) {
+                var platform = transform.Find(platformRollingOn + "");
+                if (GameSystem.instance.isAutoplay && platform != null
+                    && player.transform.position.z >= platform.position.z + platform.GetChild(0).localScale.z / 2 - distanceOverAnimation / 2) {
+                    player.MoveLeft();
+                }
                 yield return null;
             }
         }

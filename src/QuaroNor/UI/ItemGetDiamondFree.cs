@@ -95,9 +95,8 @@ namespace QuaroNor.UI
                 string zjznowt = PlayerPrefs.GetString("zjznowtime", "");
                 int zjzclickt = PlayerPrefs.GetInt("zjzclicktime", 0);
 
-                // This key concatenates parts without padding, so it differs in format from the
-                // yyyymmdd integer above and the two are not interchangeable.
-                string zjzm = "" + System.DateTime.Today.Year + System.DateTime.Today.Month + System.DateTime.Today.Day;
+                // This key is the date as a yyyyMMdd string, kept apart from the integer date above.
+                string zjzm = System.DateTime.Today.ToString("yyyyMMdd");
                 if (!zjznowt.Equals(zjzm))
                 {
                     // 如果当前日期和缓存保存的上次的点击数不是同一天，那么就会自动清0点击量，重新记录
@@ -166,10 +165,11 @@ namespace QuaroNor.UI
             re = "5";
 
             // 达到了3个时将不会领取，在onClickButtonGetDiamondfree函数中处理
-            Zjzclicktime += 1;
-            PlayerPrefs.SetInt("zjzclicktime", Zjzclicktime);
             // 记录每天的日期
-            string zjzm = "" + System.DateTime.Today.Year + System.DateTime.Today.Month + System.DateTime.Today.Day;
+            string zjzm = System.DateTime.Today.ToString("yyyyMMdd");
+            // Counts on from today's stored claims, so the cap holds across store visits.
+            Zjzclicktime = (PlayerPrefs.GetString("zjznowtime", "").Equals(zjzm) ? PlayerPrefs.GetInt("zjzclicktime", 0) : 0) + 1;
+            PlayerPrefs.SetInt("zjzclicktime", Zjzclicktime);
             PlayerPrefs.SetString("zjznowtime", zjzm);
             
             int amountdiamond = (int) float.Parse(re);

@@ -27,6 +27,24 @@ namespace QuaroNor.UI
             progressLabel.text = Mathf.RoundToInt(progress * 100) + "%";
         }
 
+        /// <summary>
+        /// Closing gives up the download, and the song list takes taps again.
+        /// </summary>
+        public override void onClickButtonClose()
+        {
+            SongHelper.cancelDownload();
+            Songbook songbook = FindObjectOfType<Songbook>();
+            if (songbook != null)
+                songbook.isAnimating = false;
+            base.onClickButtonClose();
+        }
+
+        public override bool onBackPress()
+        {
+            onClickButtonClose();
+            return true;
+        }
+
         protected override void removeSelf()
         {
             SceneManager.UnloadSceneAsync("TwistTheBall-PlatformJumper/Scene/LoadingSong");

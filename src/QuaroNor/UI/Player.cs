@@ -61,6 +61,7 @@ namespace QuaroNor.UI {
             BallData ball = BallHelper.getPrefabNameById(GameManager.testBall ? GameManager.testBallID : BallHelper.getCurrentBallId());
             GameObject model = ball == null ? null : Resources.Load("Balls/" + ball.prefabName) as GameObject;
             if (model != null) {
+                Log("ball " + ball.prefabName);
                 Instantiate(model, transform.GetChild(0).GetChild(0), false);
             }
         }

@@ -458,7 +458,8 @@ namespace QuaroNor.UI
 			descriptionText.updateValues(new string[] { "" + songData.starsToUnlock });
 			bool showIconDiamond = RemoteConfig.getInstance().getConfigUnlockSongByDiamond();
 			iconLock.SetActive(!showIconDiamond);
-			btnUnlock.GetComponentInChildren<Lean.Localization.LeanLocalizedText>().enabled = true;
+			// The locked group holding the button is still hidden here, so the search includes inactive children.
+			btnUnlock.GetComponentInChildren<Lean.Localization.LeanLocalizedText>(true).enabled = true;
 			btnUnlock.SetActive(showIconDiamond);
 
 			starLevel.gameObject.SetActive(false);

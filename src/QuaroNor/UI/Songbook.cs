@@ -331,6 +331,8 @@ namespace QuaroNor.UI
             // A notification launch goes straight to the challenge screen and skips every other
             // popup; the cached challenge time is dropped first.
             if(GameSystem.openFromOneSignalNotification) {
+                // Only this visit: later visits of the song list are not launches from the notification.
+                GameSystem.openFromOneSignalNotification = false;
                 PlayerPrefs.DeleteKey("challenge_remaining_time_cloud");
                 onClickButtonChallenge();
                 return;
@@ -618,6 +620,9 @@ namespace QuaroNor.UI
 
         void addItemSong()
         {
+            // The endless row is a fixed row of the scene, not a song of the list, so its data is made here.
+            if (FindObjectOfType<SongHolderEndless>() != null)
+                FindObjectOfType<SongHolderEndless>().setSongData(new SongData { songId = SongData.END_LESS, file = SongData.END_LESS });
             for (int i = 0; i < SongData.songList.Count; i++)
             {
                 SongData songData = SongData.songList[i];
@@ -1310,6 +1315,8 @@ namespace QuaroNor.UI
                                 // int.Parse throws on a non-numeric star_required; the entry is
                                 // then not removed and stays at the front of the list.
                                 songData.starsToUnlock = int.Parse(obj["star_required"]);
+                                // Sorting the list sets starsToUnlock from the star tier in use.
+                                songData.star1 = songData.star2 = songData.star3 = songData.starsToUnlock;
                                 songData.file = "encrypted/" + songData.songId;
                                 songData.mp3 = "encrypted/mp3/" + songData.songId;
                                 songData.title = obj["song_title"];

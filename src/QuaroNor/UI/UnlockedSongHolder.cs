@@ -6,10 +6,10 @@ using UnityEngine.SceneManagement;
 namespace QuaroNor.UI
 {
 	/// <summary>
-	/// Song row in the new-songs dialog. Play loads the song, closes the dialog and the songbook,
-	/// then loads gameplay.
+	/// Song row in the new-songs dialog, which sets it up as a SongHolder. Play loads the song,
+	/// closes the dialog (and with it the popup queue) and the songbook, then loads gameplay.
 	/// </summary>
-	public class UnlockedSongHolder : SongHolderGeneral
+	public class UnlockedSongHolder : SongHolder
 	{
 		public Text textSongTitle;
 

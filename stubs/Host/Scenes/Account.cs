@@ -16,7 +16,8 @@ namespace Host
         static void FirstLoginReward()
         {
             var reward = DialogRoot<LoginRewardScene>("FirstLoginReward");
-            reward.diamondIcon.gameObject.AddComponent<Image>();
+            // The icon's Image turns its Transform into a RectTransform: the field takes the new one.
+            reward.diamondIcon = reward.diamondIcon.gameObject.AddComponent<Image>().transform;
             // The holder the diamond icon flies in, over every scene; its touch block stops taps meanwhile.
             Kit.Child(Kit.Child(null, "DiamondHolder").transform, "TouchBlock", typeof(Image));
         }

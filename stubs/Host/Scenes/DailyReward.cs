@@ -1,4 +1,5 @@
-// Part of the stand-in for the Unity player: the DailyReward scene (the daily reward popup) with its six day cards.
+// Part of the stand-in for the Unity player: the DailyReward scene (the daily reward popup) with its six day cards, and the
+// holder the claimed card flies in.
 using QuaroNor.UI;
 using UnityEngine;
 using UnityEngine.UI;
@@ -9,8 +10,9 @@ namespace Host
     {
         static void DailyReward()
         {
-            var popup = Kit.Child(null, "DailyReward", typeof(Image)).AddComponent<DailyRewardScene>();
-            popup.transformRewardItems = Kit.Child(popup.transform, "RewardItems").transform;
+            // The root is the receiver the ad bridge's callback names ("Canvas").
+            var popup = Kit.Child(null, "Canvas", typeof(Image)).AddComponent<DailyRewardScene>();
+            popup.transformRewardItems = Kit.Child(Kit.Child(popup.transform, "Panel", typeof(RectTransform)).transform, "RewardItems").transform;
             for (int day = 0; day < 6; day++)
             {
                 Transform card = Kit.Child(popup.transformRewardItems, "Day" + (day + 1)).transform;
@@ -23,6 +25,8 @@ namespace Host
             Kit.Fill(popup);
             Kit.Child(popup.btnClaim.transform, "Text", typeof(Text));
             Kit.Child(popup.btnWatch.transform, "Text", typeof(Text));
+            // The holder the claimed card flies in, over every scene; its touch block stops taps meanwhile.
+            Kit.Child(Kit.Child(null, "DiamondHolder", typeof(CanvasGroup)).transform, "TouchBlock", typeof(Image));
         }
     }
 }

@@ -53,6 +53,7 @@ namespace Host
             // The Summary's star burst and the trail behind its flying seeds.
             Engine.Prefabs["Light Emitter"] = () => Kit.Prefab(() => Kit.Child(null, "Light Emitter", typeof(ParticleSystem)));
             Engine.Prefabs["Trail"] = () => Kit.Prefab(() => Kit.Child(null, "Trail", typeof(TrailRenderer)));
+            Engine.Prefabs["NewSongGlowSeed"] = () => Kit.Prefab(() => Kit.Child(null, "NewSongGlowSeed", typeof(RectTransform), typeof(UnityEngine.UI.Image), typeof(AutoRotate)));
         }
 
         /// <summary>Registers a scene stand-in; what it builds gets Unity's serialized defaults.</summary>
@@ -74,6 +75,7 @@ namespace Host
             Kit.Root<BackPressHandler>("BackPressHandler");
             Kit.Root<LeanLocalization>("LeanLocalization").gameObject.AddComponent<LeanLocalizationLoader>();
             Kit.Root<SoundManager>("SoundManager").gameObject.AddComponent<SongPreviewer>();
+            Kit.Root<OneSignalInitalizer>("OneSignal");
         }
     }
 }

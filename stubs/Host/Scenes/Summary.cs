@@ -45,6 +45,8 @@ namespace Host
             summary.buttonHome.GetComponent<Button>().onClick.AddListener(summary.onClickButtonHome);
             summary.btnDoubleBonus = Kit.Child(root, "BtnDoubleBonus", typeof(Image), typeof(Button));
             summary.btnDoubleBonus.GetComponent<Button>().onClick.AddListener(summary.onClickButtonDoubleBonus);
+            // The revive countdown ring.
+            summary.circleProgressBar = Kit.Add<CircleProgressBarSmooth>(root, "CircleProgressBar").gameObject;
             Kit.Fill(summary);
         }
 

@@ -70,13 +70,11 @@ namespace DG.Tweening
         internal void Kill(bool complete)
         {
             if (killed) return;
+            // Marked first, so a callback that kills the same tween again does not come back here.
+            killed = true;
             if (complete && loops >= 0 && !(target is UnityEngine.Object o && o == null)
                 && Safe(() => { StartOnce(); Goto(Duration()); }))
-            {
                 End();
-                return;
-            }
-            killed = true;
         }
 
         void End()
@@ -214,7 +212,7 @@ namespace DG.Tweening
             int count = 0;
             foreach (Tween t in active.ToArray())
             {
-                if (t.killed || !(targetOrId.Equals(t.id) || ReferenceEquals(targetOrId, t.target))) continue;
+                if (t.killed || !((t.id != null && targetOrId.Equals(t.id)) || ReferenceEquals(targetOrId, t.target))) continue;
                 t.Kill(complete);
                 count++;
             }

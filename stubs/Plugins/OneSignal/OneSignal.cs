@@ -13,6 +13,8 @@ public static class OneSignal
     public static OSInFocusDisplayOption inFocusDisplayType = OSInFocusDisplayOption.Notification;
 
     static NotificationOpened openedHandler;
+    // The notification the app was launched from waits for the handler, as the SDK holds it until init.
+    static OSNotificationOpenedResult launchedFrom;
 
     public static UnityBuilder StartInit(string appId) => new UnityBuilder(appId);
 
@@ -33,6 +35,7 @@ public static class OneSignal
         {
             openedHandler = opened;
             Debug.Log("OneSignal: initialised for app " + appId);
+            if (launchedFrom != null && openedHandler != null) { OSNotificationOpenedResult result = launchedFrom; launchedFrom = null; openedHandler(result); }
         }
     }
 
@@ -50,7 +53,7 @@ public static class OneSignal
             action = new OSNotificationAction { actionID = actionID },
         };
         if (openedHandler != null) openedHandler(result);
-        else Debug.Log("OneSignal: notification opened before init, dropped: " + body);
+        else launchedFrom = result;
     }
 }
 

@@ -1,0 +1,109 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using QuaroNor.UI;
+using TapBattle;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>Endless mode: the endless row's charts one after another, laps of a song, the row's best score.</summary>
+    public class EndlessTests : Fresh, EventListener<CollectingItemEvent>
+    {
+        int scoreAtFinish = -1;
+        void EventListener<CollectingItemEvent>.OnEvent(CollectingItemEvent e) { if (e.itemType == 2) scoreAtFinish = Game.canvasManager.getPoint(); }
+
+        static GameManager Game => Object.FindObjectOfType<GameManager>();
+        static bool Loaded(string scene) => SceneManager.GetSceneByName(scene).isLoaded;
+        static void Run(string command) => new Host.Commands(TextWriter.Null).Run(command);
+
+        /// <summary>A later launch; the row's Play opens the theme scene, a tap starts the run, autoplay plays it.</summary>
+        void PlayRow(string row)
+        {
+            GameManager.isPlaying = false;
+            GameManager.setGameMode(GameManager.MODE_NOMAL);
+            Directory.CreateDirectory(dataDir);
+            File.WriteAllText(Path.Combine(dataDir, "PlayerPrefs.json"), "{\"played_in_the_first_time\":1}");
+            Host.Program.Boot(dataDir);
+            this.StartEventListener<CollectingItemEvent>();
+            Run("wait 5");
+            Run("click " + row + ".onClickButtonPlay");
+            Run("wait 3");
+            Run("tap");
+            Run("autoplay on");
+        }
+
+        static void WaitForSummary()
+        {
+            for (int i = 0; i < 120 && !Loaded("Summary"); i++) Engine.Run(1);
+            Engine.Run(8);
+        }
+
+        public override void Dispose()
+        {
+            this.StopEventListener<CollectingItemEvent>();
+            base.Dispose();
+        }
+
+        [Fact]
+        public void TheEndlessRowPlaysChartAfterChartEachHalfAUnitFasterWithoutRepeats()
+        {
+            // A fresh draw (the list is static): every chart once before any comes again.
+            typeof(GameManager).GetField("endlessSongData", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            PlayRow("SongHolderEndless");
+            var speeds = new List<float>();
+            var songs = new List<SongModel.Song>();
+            for (int i = 0; i < 60 * 120 && speeds.Count < 3; i++)
+            {
+                Engine.Frame();
+                if (speeds.LastOrDefault() != GameManager.gameSpeed) speeds.Add(GameManager.gameSpeed);
+                if (Game.song != null && !songs.Contains(Game.song)) songs.Add(Game.song);
+            }
+            Assert.Equal(new[] { 4f, 4.5f, 5f }, speeds);
+            // The third chart was loaded before the second ran out; the charts differ in length.
+            Assert.Equal(3, songs.Select(s => s.tracks[0].notes.Count).Distinct().Count());
+            Assert.True(GameManager.isPlaying);
+            Assert.False(Game.canvasManager.transform.Find("CheckPointProgress").gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void WithEndlessModeOnASongGoesOnIntoALapTwentyPercentFasterAndAContinueKeepsTheLapScore()
+        {
+            PlayRow("SongHolder");
+            for (int i = 0; i < 90 && scoreAtFinish < 0; i++) Engine.Run(1);
+            var sign = Game.completionPoint.GetComponent<EndlessCheckPoint>();
+            Assert.Equal(("ENDLESS MODE", "Speed +20%"), (sign.title.text, sign.subtitle.text));
+            Assert.Equal(1, Game.endlessLap);
+            Assert.Equal(6, GameManager.gameSpeed, 3);
+            // Autoplay keeps lap 0's timing, so the ball falls on lap 1; a continue (where the summary's continue buttons
+            // lead) replays lap 1 from the score at the finish line.
+            WaitForSummary();
+            Assert.True(Game.canvasManager.getPoint() > scoreAtFinish);
+            Run("click Summary.continuePlay");
+            Run("wait 3");
+            Assert.False(Loaded("Summary"));
+            Assert.Equal(scoreAtFinish, Game.canvasManager.getPoint());
+            Assert.Equal(1, Game.endlessLap);
+            Assert.Equal(6, GameManager.gameSpeed, 3);
+        }
+
+        [Fact]
+        public void AnEndlessRunEndsInTheSummaryAndHomeShowsItsScoreOnTheEndlessRow()
+        {
+            PlayRow("SongHolderEndless");
+            Run("wait 8");
+            Run("autoplay off");
+            WaitForSummary();
+            int score = Game.canvasManager.getPoint();
+            Assert.True(score > 0);
+            Run("click Summary.onClickButtonHome");
+            Run("wait 3");
+            Assert.True(Loaded("Songbook"));
+            Assert.Equal(score.ToString(), Object.FindObjectOfType<SongHolderEndless>().textBestScore.text);
+        }
+    }
+}
