@@ -181,6 +181,8 @@ namespace QuaroNor.UI {
             System.GC.Collect();
 
             yield return null;
+            // The first endless chart is parsed on another thread, and the track is built from it.
+            while (gameMode == MODE_ENDLESS && mainTrack == null) yield return null;
 
             firstPlatform = GameObject.Find("CubeStart").transform;
             platformHeight = firstPlatform.GetComponentInChildren<Renderer>().bounds.size.y;
