@@ -385,7 +385,7 @@ public class SongData
                 return;
             }
         }
-        var host = string.IsNullOrEmpty(cloudSong.baseUrl) ? defaultFileHostUrl :cloudSong.baseUrl;
+        var host = string.IsNullOrEmpty(cloudSong.baseUrl) ? RemoteConfig.getInstance().getFileHostURL() :cloudSong.baseUrl;
         // Index 2 to 4 picks the alternate host only when that host is set; otherwise the base or
         // default host stays.
         var songUrlIndex = RemoteConfig.getInstance().getConfigSongUrlIndex();

@@ -45,6 +45,7 @@ namespace Tests
             string[] rows = Object.FindObjectsOfType<SongHolder>().Select(r => r.title.text).ToArray();
             Assert.Single(rows, "Night Drive");
             Assert.Contains("Pixel Rain", rows);
+            Assert.Contains("Renegade", rows);
             Assert.Contains("http://127.0.0.1:" + server.Port + "/tracks/Pixel_Rain.mid", SongData.songList.Select(s => s.urlTrack));
             Assert.Contains(IAPManager.products, p => p.value == 4000);
         }

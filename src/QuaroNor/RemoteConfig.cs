@@ -55,6 +55,12 @@ namespace QuaroNor
         public string getImageURL() { return settings.imageURL; }
 
         /// <summary>
+        /// Where a song's files are downloaded from when the server names no host for it (the built-in
+        /// default list): the studio's file host on the phone, the backend stand-in's files here.
+        /// </summary>
+        public string getFileHostURL() { return settings.fileHostURL; }
+
+        /// <summary>
         /// Seconds after which the song's notes are dropped; 0, also for unlisted songs, keeps all.
         /// </summary>
         public float getMaxDurationOfSong(string songId)
@@ -103,6 +109,7 @@ namespace QuaroNor
         {
             public string parseURL;
             public string imageURL;
+            public string fileHostURL;
             public Dictionary<string, float> maxDurationOfSong = new Dictionary<string, float>();
             public int starOrder;
             public int songUrlIndex;

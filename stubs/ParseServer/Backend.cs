@@ -255,6 +255,9 @@ namespace ParseServer
             }).ToList();
         }
 
+        /// <summary>Whether a song of the data file names this path (under files/) as its audio.</summary>
+        public bool ListsAudio(string path) => data["songs"].Any(s => (string)s["urlAudio"] == path);
+
         /// <summary>Ends the current challenge season now; the next call starts the next one.</summary>
         public void EndChallenge()
         {

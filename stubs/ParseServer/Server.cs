@@ -1,5 +1,6 @@
 // Stand-in for the game's backend server, its HTTP side: POST /parse/functions/<name> with form or JSON fields
-// answers {"result": ...} (errors: status 400 and {"code":..,"error":..}), GET /<path> serves files/<path>.
+// answers {"result": ...} (errors: status 400 and {"code":..,"error":..}), GET /<path> serves files/<path>
+// (a song audio path that data.json lists and files/ lacks gets the one silent placeholder, files/audio/silence.mp3).
 // Listens on 127.0.0.1 only; requests are handled one at a time.
 using System;
 using System.IO;
@@ -86,6 +87,7 @@ namespace ParseServer
             }
             string root = Path.GetFullPath(Path.Combine(folder, "files")) + Path.DirectorySeparatorChar;
             string file = Path.GetFullPath(Path.Combine(root, Uri.UnescapeDataString(path).TrimStart('/')));
+            if (!File.Exists(file) && backend.ListsAudio(Uri.UnescapeDataString(path).TrimStart('/'))) file = Path.Combine(root, "audio", "silence.mp3");
             if (request.HttpMethod == "GET" && file.StartsWith(root) && File.Exists(file))
             {
                 byte[] bytes = File.ReadAllBytes(file);

@@ -1309,8 +1309,8 @@ namespace QuaroNor.UI
                             {
                                 SongData songData = new SongData();
                                 songData.songId = obj["song_id"];
-                                songData.urlAudio = "https://cdn.example/" + obj["url_audio"];
-                                songData.urlTrack = "https://cdn.example/" + obj["url_track"];
+                                songData.urlAudio = RemoteConfig.getInstance().getFileHostURL() + obj["url_audio"];
+                                songData.urlTrack = RemoteConfig.getInstance().getFileHostURL() + obj["url_track"];
                                 songData.type = obj["song_type"];
                                 // int.Parse throws on a non-numeric star_required; the entry is
                                 // then not removed and stays at the front of the list.
