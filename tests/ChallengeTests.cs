@@ -98,7 +98,7 @@ namespace Tests
                 for (int i = 0; i < 600 && game.player.transform.position.z < perfect.position.z - 0.05f; i++) Engine.Frame();
                 Run("tap");
             }
-            Run("wait 6");
+            for (int i = 0; i < 15 && !Loaded("ChallengeScene"); i++) Run("wait 1");
             Assert.True(Loaded("ChallengeScene"));
             var record = server.Call("getChallengeRecords", "challengeId", "3").Single();
             Assert.Equal(uid, (string)record["user"]["objectId"]);

@@ -16,6 +16,8 @@ namespace Tests
         protected Fresh()
         {
             Engine.Reset(dataDir);
+            // The same track layouts and draws in every run, whatever ran before.
+            UnityEngine.Random.InitState(7);
         }
 
         public virtual void Dispose()
