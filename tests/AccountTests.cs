@@ -1,11 +1,9 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using QuaroNor;
 using QuaroNor.UI;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -29,22 +27,16 @@ namespace Tests
             User.main = null;
         }
 
-        static void Run(string command) => new Host.Commands(TextWriter.Null).Run(command);
-        static bool Loaded(string scene) => SceneManager.GetSceneByName(scene).isLoaded;
         static SongData FirstSong => SongData.songList.First(s => s.songId != SongData.END_LESS);
 
-        void Launch()
+        protected override void Boot()
         {
-            Directory.CreateDirectory(dataDir);
-            File.WriteAllText(Path.Combine(dataDir, "PlayerPrefs.json"), "{\"played_in_the_first_time\":1}");
-            User.main = null;
             // Statics an earlier test may have left: an unanswered request holding up the server calls, and objects
             // whose OnDisable failed still listening for sign-ins.
             const BindingFlags statics = BindingFlags.NonPublic | BindingFlags.Static;
             ((ActionQueue)typeof(ParseClient).GetField("sendingQueue", statics).GetValue(null)).clear();
             foreach (string e in new[] { "onLoggedIn", "onSongRecordsUpdated" }) typeof(AuthListener).GetField(e, statics).SetValue(null, null);
-            Host.Program.Boot(dataDir);
-            Run("wait 5");
+            base.Boot();
         }
 
         /// <summary>Opens the login dialog as the game's login row does and taps Facebook.</summary>

@@ -1,12 +1,10 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using CloudOnce;
 using QuaroNor;
 using QuaroNor.UI;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -15,19 +13,14 @@ namespace Tests
     /// <summary>Achievements: progress from play, the achievement screen, its claims and the badge.</summary>
     public class AchievementTests : Fresh
     {
-        static void Run(string command) => new Host.Commands(TextWriter.Null).Run(command);
         static string Badge => Object.FindObjectOfType<AchievementNotification>().GetComponentInChildren<Text>().text;
 
-        /// <summary>A later launch, with the song list up.</summary>
-        void Launch(string prefs = "")
+        protected override void Boot()
         {
+            // A run an earlier test left playing, or its game mode, must not carry over.
             GameManager.isPlaying = false;
             GameManager.setGameMode(GameManager.MODE_NOMAL);
-            User.main = null;
-            Directory.CreateDirectory(dataDir);
-            File.WriteAllText(Path.Combine(dataDir, "PlayerPrefs.json"), "{\"played_in_the_first_time\":1" + prefs + "}");
-            Host.Program.Boot(dataDir);
-            Run("wait 5");
+            base.Boot();
         }
 
         static AchievementItem Row(string name) => Object.FindObjectsOfType<AchievementItem>().Single(r => r.title.text == name);
@@ -43,8 +36,7 @@ namespace Tests
             Run("wait 10");
             Assert.True(Achievements.get_5_perfects_in_a_row.IsUnlocked);
             // The app closes mid-song (its objects leave the event bus) and starts again on the same data.
-            foreach (Transform t in Object.FindObjectsOfType<Transform>())
-                if (t.parent == null) Object.Destroy(t.gameObject);
+            CloseApp();
             Run("wait 0.1");
             Host.Program.Boot(dataDir);
             Assert.Equal(1, Achievements.get_5_perfects_in_a_row.getLocalLevel());
@@ -58,7 +50,7 @@ namespace Tests
             {
                 string uid = server.SignUp("Ann", "VN", "fb1");
                 ((ActionQueue)typeof(ParseClient).GetField("sendingQueue", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).clear();
-                Launch(",\"user_uid\":\"" + uid + "\",\"user_providerUid\":\"fb1\"");
+                Launch(("user_uid", uid), ("user_providerUid", "fb1"));
                 AchievementHelper.increaseAchievementProgress(new Dictionary<string, int> { ["retry_5"] = 3 });
                 Assert.False(Achievements.retry_5_times.IsUnlocked);
                 AchievementHelper.increaseAchievementProgress(new Dictionary<string, int> { ["retry_5"] = 5 });
@@ -97,7 +89,7 @@ namespace Tests
             Assert.False(row.buttonClaim.activeSelf);
             Run("back");
             Run("wait 2");
-            Assert.False(SceneManager.GetSceneByName("Achievement").isLoaded);
+            Assert.False(Loaded("Achievement"));
             Assert.Equal("Songbook", GameSystem.currentScene);
         }
 

@@ -1,13 +1,9 @@
-using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using Lean.Localization;
-using Newtonsoft.Json;
 using QuaroNor;
 using QuaroNor.UI;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using Xunit;
 
@@ -28,8 +24,6 @@ namespace Tests
             GameManager.setGameMode(GameManager.MODE_NOMAL);
         }
 
-        static void Run(string command) => new Host.Commands(TextWriter.Null).Run(command);
-        static bool Loaded(string scene) => SceneManager.GetSceneByName(scene).isLoaded;
         static ChallengeScene Scene => Object.FindObjectOfType<ChallengeScene>();
         static ChallengeSongItem[] Rows => new[] { Scene.itemSongUnfinished1, Scene.itemSongUnfinished2, Scene.itemSongUnfinished3 };
 
@@ -42,19 +36,13 @@ namespace Tests
         }
 
         /// <summary>A later launch, signed in as uid when given, then the song list's challenge entry.</summary>
-        void Open(string uid, Dictionary<string, object> prefs = null)
+        void Open(string uid, params (string key, object value)[] prefs)
         {
-            prefs = prefs ?? new Dictionary<string, object>();
-            prefs["played_in_the_first_time"] = 1;
-            if (uid != null) { prefs["user_uid"] = uid; prefs["user_providerId"] = "Facebook"; prefs["user_providerUid"] = "fb" + uid; }
-            Directory.CreateDirectory(dataDir);
-            File.WriteAllText(Path.Combine(dataDir, "PlayerPrefs.json"), JsonConvert.SerializeObject(prefs));
-            User.main = null;
+            if (uid != null) prefs = prefs.Concat(new (string, object)[] { ("user_uid", uid), ("user_providerId", "Facebook"), ("user_providerUid", "fb" + uid) }).ToArray();
             ChallengeScene.challengeData = null;
             // A request an earlier test left unanswered holds up the queue.
             ((ActionQueue)typeof(ParseClient).GetField("sendingQueue", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).clear();
-            Host.Program.Boot(dataDir);
-            Run("wait 5");
+            Launch(prefs);
             Run("click Songbook.onClickButtonChallenge");
             Run("wait 3");
         }
@@ -90,7 +78,7 @@ namespace Tests
             Assert.Equal(GameManager.MODE_CHALLENGE, GameManager.getGameMode());
             // Two perfect hops, then none: the ball falls after the second note, 2% into the song.
             Run("tap");
-            GameManager game = Object.FindObjectOfType<GameManager>();
+            GameManager game = Game;
             for (int hop = 0; hop < 2; hop++)
             {
                 Run("wait 0.4");
@@ -124,7 +112,7 @@ namespace Tests
         public void AfterTheFreePlaysReplaysGoByAdAndByRisingDiamondPrices()
         {
             string uid = server.SignUp("Ann", "VN", "fbAnn");
-            Open(uid, new Dictionary<string, object> { ["challenge_play_count3" + Song1] = 4, ["user_diamonds"] = 20 });
+            Open(uid, ("challenge_play_count3" + Song1, 4), ("user_diamonds", 20));
             Assert.True(Rows[0].buttonReplay.activeSelf);
             Assert.Equal("-5", Rows[0].textDiamondPrice.text);
             Run("click ChallengeSongItem.onClickButtonReplayByDiamond");

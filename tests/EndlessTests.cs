@@ -1,11 +1,9 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using QuaroNor.UI;
 using TapBattle;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using Xunit;
 
@@ -17,20 +15,13 @@ namespace Tests
         int scoreAtFinish = -1;
         void EventListener<CollectingItemEvent>.OnEvent(CollectingItemEvent e) { if (e.itemType == 2) scoreAtFinish = Game.canvasManager.getPoint(); }
 
-        static GameManager Game => Object.FindObjectOfType<GameManager>();
-        static bool Loaded(string scene) => SceneManager.GetSceneByName(scene).isLoaded;
-        static void Run(string command) => new Host.Commands(TextWriter.Null).Run(command);
-
         /// <summary>A later launch; the row's Play opens the theme scene, a tap starts the run, autoplay plays it.</summary>
         void PlayRow(string row)
         {
             GameManager.isPlaying = false;
             GameManager.setGameMode(GameManager.MODE_NOMAL);
-            Directory.CreateDirectory(dataDir);
-            File.WriteAllText(Path.Combine(dataDir, "PlayerPrefs.json"), "{\"played_in_the_first_time\":1}");
-            Host.Program.Boot(dataDir);
             this.StartEventListener<CollectingItemEvent>();
-            Run("wait 5");
+            Launch();
             Run("click " + row + ".onClickButtonPlay");
             Run("wait 3");
             Run("tap");

@@ -1,11 +1,8 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using QuaroNor;
 using QuaroNor.UI;
 using TapBattle;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using Xunit;
 
@@ -18,21 +15,14 @@ namespace Tests
         void EventListener<GameEvent>.OnEvent(GameEvent e) => events.Add(e.EventName);
         void EventListener<CollectingItemEvent>.OnEvent(CollectingItemEvent e) => events.Add("item " + e.itemType);
 
-        static GameManager Game => Object.FindObjectOfType<GameManager>();
-        static bool Loaded(string scene) => SceneManager.GetSceneByName(scene).isLoaded;
-        static void Run(string command) => new Host.Commands(TextWriter.Null).Run(command);
-
-        void Launch(bool firstTime)
+        protected override void Boot()
         {
             // A run that an earlier test left playing must not swallow this one's first tap.
             GameManager.isPlaying = false;
             GameManager.setGameMode(GameManager.MODE_NOMAL);
-            Directory.CreateDirectory(dataDir);
-            if (!firstTime) File.WriteAllText(Path.Combine(dataDir, "PlayerPrefs.json"), "{\"played_in_the_first_time\":1}");
-            Host.Program.Boot(dataDir);
             this.StartEventListener<GameEvent>();
             this.StartEventListener<CollectingItemEvent>();
-            Run("wait 5");
+            base.Boot();
         }
 
         public override void Dispose()
@@ -57,7 +47,7 @@ namespace Tests
         [Fact]
         public void ASongRowOpensItsThemeSceneWithTheTrack()
         {
-            Launch(firstTime: false);
+            Launch();
             SongData song = Object.FindObjectOfType<SongHolder>().songData;
             Run("click SongHolder.onClickButtonPlay");
             Run("wait 3");
@@ -70,7 +60,7 @@ namespace Tests
         [Fact]
         public void EachNotePlatformEndsWhereTheBallMeetsItsNoteOneLaneFromTheLast()
         {
-            Launch(firstTime: true);
+            Boot();
             GameManager game = Game;
             var notes = game.mainTrack.notes;
             Assert.True(notes.Zip(notes.Skip(1), (a, b) => a.time < b.time).All(ascending => ascending));
@@ -88,7 +78,7 @@ namespace Tests
         [Fact]
         public void ATapStartsTheRunAndATapAtTheNoteHopsToTheNextPlatformAndItsDiamond()
         {
-            Launch(firstTime: true);
+            Boot();
             Run("tap");
             GameManager game = Game;
             Transform perfect = game.transform.Find(game.platformRollingOn.ToString()).Find("ComboHolder");
@@ -108,7 +98,7 @@ namespace Tests
         [Fact]
         public void AHopIsPerfectOnlyWithinThreeTenthsOfItsPoint()
         {
-            Launch(firstTime: true);
+            Boot();
             Run("tap");
             Run("wait 1");
             Assert.Equal(new[] { 1, 2, 0, 0 }, new[] { 0.29f, -0.29f, 0.31f, -0.31f }.Select(HopAt).ToArray());
@@ -118,7 +108,7 @@ namespace Tests
         [Fact]
         public void FirstLaunchPlaysTheFirstSongAndAutoplayTakesItPastTheFinish()
         {
-            Launch(firstTime: true);
+            Boot();
             Assert.Equal(SongData.songList.First(s => s.songId != SongData.END_LESS), GameManager.songData);
             Assert.True(Loaded("TwistTheme1") || Loaded("TwistTheme2"));
             Run("tap");
@@ -133,7 +123,7 @@ namespace Tests
         [Fact]
         public void WithoutTapsTheBallFallsAndTheRunEndsOnce()
         {
-            Launch(firstTime: true);
+            Boot();
             Run("tap");
             Run("wait 10");
             Run("tap");
@@ -145,7 +135,7 @@ namespace Tests
         [Fact]
         public void TheFirstSongTeachesItsFirstHopsOnce()
         {
-            Launch(firstTime: true);
+            Boot();
             Run("tap");
             Run("autoplay on");
             Run("wait 2");

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using QuaroNor;
 using QuaroNor.UI;
@@ -14,21 +13,14 @@ namespace Tests
     /// <summary>The daily reward, gift boxes, the spinner and the gift-box page.</summary>
     public class RewardsTests : Fresh
     {
-        static void Run(string command) => new Host.Commands(TextWriter.Null).Run(command);
-        static bool Loaded(string scene) => SceneManager.GetSceneByName(scene).isLoaded;
         static int Day(int offset) { DateTime d = DateTime.Now.AddDays(offset); return d.Year * 10000 + d.Month * 100 + d.Day; }
         static bool Owned(BallData ball) => PlayerPrefs.GetInt("prefs_ball_isactive_" + ball.id, 0) == 1;
-        static string Today => "\"prefs_claim_daily\":" + Day(0);
 
-        /// <summary>Boots past the first launch with these PlayerPrefs entries and waits for the song list.</summary>
-        void Launch(string prefs = "")
+        protected override void Boot()
         {
-            Directory.CreateDirectory(dataDir);
-            File.WriteAllText(Path.Combine(dataDir, "PlayerPrefs.json"), "{\"played_in_the_first_time\":1" + (prefs == "" ? "" : "," + prefs) + "}");
-            User.main = null;
+            // A popup an earlier test left open must not hold back this one's.
             PopupQueue.clear();
-            Host.Program.Boot(dataDir);
-            Run("wait 5");
+            base.Boot();
         }
 
         public override void Dispose()
@@ -59,7 +51,7 @@ namespace Tests
         [InlineData(2, 10)] // two days later: the streak restarts at day 1
         public void TheStreakFollowsTheCalendarDays(int daysAgo, int paid)
         {
-            Launch("\"prefs_claim_daily\":" + Day(-daysAgo) + ",\"prefs_last_daily_reward\":1");
+            Launch(("prefs_claim_daily", Day(-daysAgo)), ("prefs_last_daily_reward", 1));
             Assert.Equal(paid > 0, Loaded("DailyReward"));
             if (paid == 0)
             {
@@ -77,7 +69,7 @@ namespace Tests
         [InlineData(true)]  // after the day 2 claim, the video gives day 2 once more
         public void TheVideoClaimDoublesADueClaimOrGivesTheDayOnceMoreAfterIt(bool claimFirst)
         {
-            Launch("\"prefs_claim_daily\":" + Day(-1) + ",\"prefs_last_daily_reward\":1");
+            Launch(("prefs_claim_daily", Day(-1)), ("prefs_last_daily_reward", 1));
             if (claimFirst)
             {
                 Run("click DailyRewardScene.onBtnClick");
@@ -123,7 +115,7 @@ namespace Tests
         [Fact]
         public void AGiftBoxOpenedFromItsButtonSpinsOwnsABallAndIsUsedUp()
         {
-            Launch(Today + ",\"user_giftboxes\":2");
+            Launch(ClaimedToday, ("user_giftboxes", 2));
             var button = Object.FindObjectOfType<GiftBoxButton>();
             Assert.Equal("x2", button.textGiftBox.text);
             for (int left = 1; left >= 0; left--)
@@ -151,7 +143,7 @@ namespace Tests
         [InlineData(2)]
         public void TheSpinnerOffersSixBallsOfTheTiersClassAndOwnsTheOneItStopsOn(int tier)
         {
-            Launch(Today);
+            Launch(ClaimedToday);
             SceneManager.LoadSceneAsync("TwistTheBall-PlatformJumper/Scene/RewardSpinner", LoadSceneMode.Additive);
             Run("wait 0.1");
             var spinner = Object.FindObjectOfType<DialogSpinner>();
@@ -171,7 +163,7 @@ namespace Tests
             ParseServer.Server server = Backend.StartServer();
             try
             {
-                Launch(Today);
+                Launch(ClaimedToday);
                 Run("click Songbook.onClickButtonChallenge");
                 Run("wait 3");
                 Run("click ChallengeScene.showGiftboxDetails " + GiftBoxDetailScene.CLASS_GOLDEN);

@@ -1,7 +1,4 @@
-using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using Newtonsoft.Json;
 using QuaroNor;
 using QuaroNor.UI;
 using UnityEngine;
@@ -26,22 +23,11 @@ namespace Tests
             base.Dispose();
         }
 
-        /// <summary>Boots past the first launch with these PlayerPrefs and runs 5 s.</summary>
-        void Launch(Dictionary<string, object> prefs)
-        {
-            prefs["played_in_the_first_time"] = 1;
-            Directory.CreateDirectory(dataDir);
-            File.WriteAllText(Path.Combine(dataDir, "PlayerPrefs.json"), JsonConvert.SerializeObject(prefs));
-            User.main = null;
-            Host.Program.Boot(dataDir);
-            new Host.Commands(TextWriter.Null).Run("wait 5");
-        }
-
         [Fact]
         public void BootTakesTheSongListAndProductsFromTheServer()
         {
             // Night Drive was also pushed to this phone before (a cached new song): still one row.
-            Launch(new Dictionary<string, object> { ["s_new_songs_"] = "{\"newSongs\":[{\"songId\":\"Night_Drive\",\"title\":\"Night Drive\",\"file\":\"encrypted/Night_Drive\",\"mp3\":\"encrypted/mp3/Night_Drive\",\"type\":\"stars\"}]}" });
+            Launch(("s_new_songs_", "{\"newSongs\":[{\"songId\":\"Night_Drive\",\"title\":\"Night Drive\",\"file\":\"encrypted/Night_Drive\",\"mp3\":\"encrypted/mp3/Night_Drive\",\"type\":\"stars\"}]}"));
             string[] rows = Object.FindObjectsOfType<SongHolder>().Select(r => r.title.text).ToArray();
             Assert.Single(rows, "Night Drive");
             Assert.Contains("Pixel Rain", rows);
@@ -55,9 +41,9 @@ namespace Tests
         {
             string uid = server.SignUp("Ann", "VN", "fb1");
             server.Call("updateNewSongRecord", "uid", uid, "songId", Song, "score", "500", "stars", "2");
-            Launch(new Dictionary<string, object> { ["user_uid"] = uid, ["user_providerUid"] = "fb1" });
+            Launch(("user_uid", uid), ("user_providerUid", "fb1"));
             ParseClient.updateNewSongRecord(Song, 300, 3);
-            new Host.Commands(TextWriter.Null).Run("wait 1");
+            Run("wait 1");
             Assert.Equal(500, Score.loadBestScore(Song));
             Assert.Equal(3, Score.loadBestStars(Song));
         }

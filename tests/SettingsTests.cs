@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using QuaroNor;
 using QuaroNor.UI;
@@ -16,31 +15,20 @@ namespace Tests
     /// <summary>Settings, the back key, generic dialogs, push notifications and the tuning panel.</summary>
     public class SettingsTests : Fresh
     {
-        static void Run(string command) => new Host.Commands(TextWriter.Null).Run(command);
-        static bool Loaded(string scene) => SceneManager.GetSceneByName(scene).isLoaded;
         static SettingScene Settings => Object.FindObjectOfType<SettingScene>();
 
-        /// <summary>Past the first launch, with the day's reward claimed, so the song list opens with no popup.</summary>
-        void Launch()
+        public SettingsTests()
         {
-            User.main = null;
+            // Notifications an earlier test left; here, not at each Boot, since a restart keeps them.
             GameSystem.pendingNotifications.Clear();
             GameSystem.openFromOneSignalNotification = false;
-            Directory.CreateDirectory(dataDir);
-            File.WriteAllText(Path.Combine(dataDir, "PlayerPrefs.json"),
-                "{\"played_in_the_first_time\":1,\"prefs_claim_daily\":" + DateTime.Now.ToString("yyyyMMdd") + "}");
-            Host.Program.Boot(dataDir);
-            Run("wait 5");
         }
 
         /// <summary>The app closes and starts again on the same data.</summary>
         void Restart()
         {
-            foreach (Transform t in Object.FindObjectsOfType<Transform>())
-                if (t.parent == null) Object.Destroy(t.gameObject);
-            Engine.Frame();
-            Host.Program.Boot(dataDir);
-            Run("wait 5");
+            CloseApp();
+            Boot();
         }
 
         static void OpenSettings()
@@ -60,7 +48,7 @@ namespace Tests
         [Fact]
         public void SoundAndMusicOffAreKeptAndSilenceClicksAndThePreviewAfterARestart()
         {
-            Launch();
+            Launch(ClaimedToday);
             Assert.True(SongPreviewer.instance.isPreviewing);
             OpenSettings();
             Run("click SettingScene.toggleSoundfx");
@@ -81,7 +69,7 @@ namespace Tests
         [Fact]
         public void TheSlidersSetTheLatencyAndTheGraphicLevelWhichLevelZeroRemovesTheStarsAndIsKept()
         {
-            Launch();
+            Launch(ClaimedToday);
             OpenSettings();
             Assert.Equal("0.30s", Settings.latencyValue.text);
             Press(Settings.sliderLatencySetting, 0.25f);
@@ -106,7 +94,7 @@ namespace Tests
         [Fact]
         public void CreditsShowAndHideRestoreShowsTheDialogRateOpensTheStoreAndStartKeepsItsGroupsHidden()
         {
-            Launch();
+            Launch(ClaimedToday);
             OpenSettings();
             Assert.Equal("version " + Application.version, Settings.textVersion.text);
             Assert.False(Settings.transform.Find("Root/Settings/Buttons").gameObject.activeSelf);
@@ -131,7 +119,7 @@ namespace Tests
         [Fact]
         public void BackClosesTheTopDialogThenLeavesTheSettingsThenAsksToQuitAndYesQuits()
         {
-            Launch();
+            Launch(ClaimedToday);
             OpenSettings();
             Run("click SettingScene.restorePurchase");
             Run("wait 1");
@@ -152,7 +140,7 @@ namespace Tests
         [Fact]
         public void AConfirmDialogShowsItsTextsCallsBackAndCloses()
         {
-            Launch();
+            Launch(ClaimedToday);
             var calls = new List<string>();
             DialogUtil.showDialogConfirm("Title", "Body", "OK").setOnButton1Click(() => calls.Add("ok")).setOnDismissed(() => calls.Add("dismissed"));
             Run("wait 1");
@@ -173,7 +161,7 @@ namespace Tests
         [Fact]
         public void ASongNotificationAddsTheSongToTheListOnce()
         {
-            Launch();
+            Launch(ClaimedToday);
             OneSignal.DeliverNotificationOpened("A new song", NewSong);
             OneSignal.DeliverNotificationOpened("A new song", NewSong);
             Assert.Equal(2, GameSystem.pendingNotifications.Count);
@@ -194,7 +182,7 @@ namespace Tests
             ParseServer.Server server = Backend.StartServer();
             try
             {
-                Launch();
+                Launch(ClaimedToday);
                 OneSignal.DeliverNotificationOpened("This week's challenge", new Dictionary<string, object> { { "type", "challenge" } });
                 Assert.Empty(GameSystem.pendingNotifications);
                 Restart();
@@ -207,13 +195,13 @@ namespace Tests
         [Fact]
         public void TheTuningPanelChangesWhatTheRunningGameReadsAndCloseUnloadsIt()
         {
-            Launch();
+            Launch(ClaimedToday);
             Run("click SongHolder.onClickButtonPlay");
             Run("wait 3");
             SceneManager.LoadSceneAsync("TwistTheBall-PlatformJumper/Scene/ExpansionSettings", LoadSceneMode.Additive);
             Run("wait 1");
             var panel = Object.FindObjectOfType<ExpansionSettings>();
-            var game = Object.FindObjectOfType<GameManager>();
+            var game = Game;
             panel.sliderBallSize.value = 20;
             panel.sliderHeadLength.value = 0.5f;
             panel.sliderTailLength.value = 0.25f;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using QuaroNor;
@@ -10,8 +9,6 @@ using QuaroNor.UI;
 using TapBattle;
 using UnityEngine;
 using UnityEngine.Purchasing;
-using UnityEngine.SceneManagement;
-using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -26,8 +23,6 @@ namespace Tests
         void PurchaseObserver.onPurchaseFailure(Product p, PurchaseFailureReason r) => purchases.Add("failed " + p.definition.id);
         void PurchaseObserver.onProductInited() { }
 
-        static bool Loaded(string scene) => SceneManager.GetSceneByName(scene).isLoaded;
-        static void Run(string command) => new Host.Commands(TextWriter.Null).Run(command);
         static int Diamonds => User.main.diamonds;
         static ItemBallSingleScript CardOf(string ball) => Object.FindObjectsOfType<ItemBallSingleScript>().Single(c => c.ballName.text == ball);
         static bool Owned(string ball) => CardOf(ball).btnSelect.activeSelf;
@@ -43,22 +38,11 @@ namespace Tests
             base.Dispose();
         }
 
-        /// <summary>A later launch with the day's reward claimed, so the song list opens with no popup.</summary>
-        void Launch(string prefs = "")
-        {
-            Directory.CreateDirectory(dataDir);
-            File.WriteAllText(Path.Combine(dataDir, "PlayerPrefs.json"),
-                "{\"played_in_the_first_time\":1,\"prefs_claim_daily\":" + DateTime.Now.ToString("yyyyMMdd") + prefs + "}");
-            Boot();
-        }
-
         /// <summary>The app starts (again) on the data folder: a new process holds only the default ball in memory, and no
         /// object an earlier test's engine reset cut off (say, a GameManager) still listens on the event bus.</summary>
-        void Boot()
+        protected override void Boot()
         {
-            foreach (Transform t in Object.FindObjectsOfType<Transform>())
-                if (t.parent == null) Object.Destroy(t.gameObject);
-            Engine.Frame();
+            CloseApp();
             var bus = (IDictionary)typeof(EventManager).GetField("_subscribersList", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
             foreach (IList listeners in bus.Values)
                 for (int i = listeners.Count - 1; i >= 0; i--)
@@ -66,13 +50,12 @@ namespace Tests
             foreach (BallData ball in BallHelper.ballList.Concat(BallHelper.ballListNewPrice).Concat(BallHelper.eggList))
                 ball.isActive = false;
             GameManager.isPlaying = GameManager.testBall = false;
-            Host.Program.Boot(dataDir);
-            Run("wait 5");
+            base.Boot();
         }
 
-        void OpenShop(int diamonds, string prefs = "")
+        void OpenShop(int diamonds, params (string key, object value)[] prefs)
         {
-            Launch(",\"user_diamonds\":" + diamonds + prefs);
+            Launch(new[] { ClaimedToday, ("user_diamonds", diamonds) }.Concat(prefs).ToArray());
             Run("click Songbook.openShop");
             Run("wait 2");
         }
@@ -123,7 +106,7 @@ namespace Tests
         [Fact]
         public void FreeGemsGiveFiveDiamondsAtMostThreeTimesADayAcrossStoreVisits()
         {
-            Launch();
+            Launch(ClaimedToday);
             for (int i = 0; i < 4; i++)
             {
                 Run("click Songbook.onClickButtonBuyMoreDiamond");
@@ -144,7 +127,7 @@ namespace Tests
         [Fact]
         public void SelectMakesAnOwnedBallTheOneTheNextSongPlays()
         {
-            OpenShop(0, ",\"prefs_ball_isactive_1\":1");
+            OpenShop(0, ("prefs_ball_isactive_1", 1));
             Card("The Earth", "onClickButtonSelect");
             Assert.Equal("Current", CardOf("The Earth").btnSelect.GetComponent<Text>().text);
             Assert.Equal("Select", CardOf("Grey Ball").btnSelect.GetComponent<Text>().text);
@@ -191,7 +174,7 @@ namespace Tests
         [Fact]
         public void TheFreeShopListsTheFreeBallsAndTheAdSongsAndUnlocksThemByAd()
         {
-            Launch();
+            Launch(ClaimedToday);
             Run("click Songbook.openFreeShop");
             Run("wait 2");
             var shop = Object.FindObjectOfType<FreeShop>();

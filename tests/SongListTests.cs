@@ -1,8 +1,6 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Newtonsoft.Json;
 using QuaroNor;
 using QuaroNor.UI;
 using UnityEngine;
@@ -18,26 +16,17 @@ namespace Tests
     {
         ParseServer.Server server;
 
-        static void Run(string command) => new Host.Commands(TextWriter.Null).Run(command);
-        static bool Loaded(string scene) => SceneManager.GetSceneByName(scene).isLoaded;
         static bool InTheme => Loaded("TwistTheme1") || Loaded("TwistTheme2");
         /// <summary>The song list's own row of a song (popups have rows too).</summary>
         static SongHolder Row(string title) => Object.FindObjectsOfType<SongHolder>().First(r => r.title.text == title && r.GetComponentInParent<Songbook>() != null);
         static string[] PopupRows => Object.FindObjectOfType<UnlockedSongScene>().GetComponentsInChildren<SongHolder>().Select(r => r.title.text).ToArray();
 
-        /// <summary>Boots past the first launch, with today's daily reward, the free-shop intro and the rate question
-        /// behind, and these PlayerPrefs; runs 5 s.</summary>
-        void Launch(params (string key, object value)[] prefs)
+        /// <summary>A later launch with today's daily reward, the free-shop intro and the rate question behind, and these
+        /// PlayerPrefs.</summary>
+        new void Launch(params (string key, object value)[] prefs)
         {
-            var all = new Dictionary<string, object> { ["played_in_the_first_time"] = 1, ["introduce_free_shop"] = 1, ["rate_us_asked"] = 1,
-                ["prefs_claim_daily"] = int.Parse(DateTime.Now.ToString("yyyyMMdd")) };
-            foreach (var (key, value) in prefs) all[key] = value;
-            Directory.CreateDirectory(dataDir);
-            File.WriteAllText(Path.Combine(dataDir, "PlayerPrefs.json"), JsonConvert.SerializeObject(all));
-            User.main = null;
             PopupQueue.clear();
-            Host.Program.Boot(dataDir);
-            Run("wait 5");
+            base.Launch(new[] { ClaimedToday, ("introduce_free_shop", 1), ("rate_us_asked", 1) }.Concat(prefs).ToArray());
         }
 
         /// <summary>With 3 stars on the first song, so "stars" rows up to 3 are open.</summary>

@@ -1,8 +1,6 @@
-using System.IO;
 using QuaroNor;
 using QuaroNor.UI;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using Xunit;
 
@@ -14,8 +12,6 @@ namespace Tests
         GameManager game;
         int diamondsBefore, starsBefore;
 
-        static bool Loaded(string scene) => SceneManager.GetSceneByName(scene).isLoaded;
-        static void Run(string command) => new Host.Commands(TextWriter.Null).Run(command);
         static string SongFile => GameManager.songData.file;
 
         /// <summary>A later launch; the first song row's Play opens its theme, and a tap starts the run.</summary>
@@ -23,13 +19,10 @@ namespace Tests
         {
             GameManager.isPlaying = false;
             GameManager.setGameMode(GameManager.MODE_NOMAL);
-            Directory.CreateDirectory(dataDir);
-            File.WriteAllText(Path.Combine(dataDir, "PlayerPrefs.json"), "{\"played_in_the_first_time\":1}");
-            Host.Program.Boot(dataDir);
-            Run("wait 5");
+            Launch();
             Run("click SongHolder.onClickButtonPlay");
             Run("wait 3");
-            game = Object.FindObjectOfType<GameManager>();
+            game = Game;
             diamondsBefore = User.main.diamonds;
             starsBefore = User.main.stars;
             Run("tap");
