@@ -37,7 +37,6 @@ public class SongData
         new object[] {"Make Them Move", "Unknown", 5, "Make_Them_Move", null, 0.35f, true, 0f, TYPE_STAR}
     };
    
-    public const string defaultFileHostUrl = "https://songs-cdn.example/";
     
     public static List<object[]> endlessSongData = new List<object[]>
     {

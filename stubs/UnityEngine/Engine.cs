@@ -38,7 +38,6 @@ namespace UnityEngine.StandIn
             // The objects of an earlier run close as when the app quits (OnDisable, OnDestroy), so they leave the static
             // events they joined, and compare equal to null from now on.
             foreach (GameObject g in objects.Where(g => g.transform._parent == null).ToList()) DestroyNow(g);
-            foreach (GameObject g in objects) { g.destroyed = true; foreach (Component c in g.components) c.destroyed = true; }
             objects.Clear(); builtPrefabs.Clear(); pendingDestroy.Clear(); invokes.Clear(); deferred.Clear(); frameHooks.Clear();
             loadedScenes.Clear(); deferDepth = 0; frameCount = 0; QuitRequested = false;
             Time.Reset(); Physics.Reset(); AudioSource.ResetAll(); SceneManagement.SceneManager.Reset();

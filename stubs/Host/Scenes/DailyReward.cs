@@ -11,8 +11,8 @@ namespace Host
         static void DailyReward()
         {
             // The root is the receiver the ad bridge's callback names ("Canvas").
-            var popup = Kit.Child(null, "Canvas", typeof(Image)).AddComponent<DailyRewardScene>();
-            popup.transformRewardItems = Kit.Child(Kit.Child(popup.transform, "Panel", typeof(RectTransform)).transform, "RewardItems").transform;
+            var popup = DialogRoot<DailyRewardScene>("Canvas", false);
+            popup.transformRewardItems = Kit.Child(popup.transform.GetChild(0), "RewardItems").transform;
             for (int day = 0; day < 6; day++)
             {
                 Transform card = Kit.Child(popup.transformRewardItems, "Day" + (day + 1)).transform;

@@ -8,13 +8,14 @@ namespace Host
 {
     public static partial class Scenes
     {
-        /// <summary>A dialog's root: the backdrop Image, the panel as child 0, then T with its fields filled.</summary>
-        static T DialogRoot<T>(string name) where T : Component
+        /// <summary>A dialog's root: the backdrop Image, the panel as child 0, then T with its fields filled (or left for
+        /// the caller to fill once it has set its own).</summary>
+        static T DialogRoot<T>(string name, bool fill = true) where T : Component
         {
             GameObject root = Kit.Child(null, name, typeof(Image));
             Kit.Child(root.transform, "Panel", typeof(RectTransform));
             T dialog = root.AddComponent<T>();
-            Kit.Fill(dialog);
+            if (fill) Kit.Fill(dialog);
             return dialog;
         }
 

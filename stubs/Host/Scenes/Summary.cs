@@ -62,8 +62,8 @@ namespace Host
         /// <summary>The diamond reward popup: the backdrop Image on the root, the panel as child 0.</summary>
         static void DialogDiamondRewarded()
         {
-            var dialog = Kit.Child(null, "DialogDiamondRewarded", typeof(Image)).AddComponent<global::DialogDiamondRewarded>();
-            Transform panel = Kit.Child(dialog.transform, "Panel", typeof(Image)).transform;
+            var dialog = DialogRoot<global::DialogDiamondRewarded>("DialogDiamondRewarded", false);
+            Transform panel = dialog.transform.GetChild(0);
             dialog.content = Kit.Child(panel, "Content", typeof(RectTransform)).transform;
             dialog.rewardValue = Kit.Child(dialog.content, "RewardValue", typeof(Text)).GetComponent<Text>();
             dialog.textGotReward = Kit.Child(dialog.content, "TextGotReward", typeof(Text)).AddComponent<LocalizedMappingText>();
