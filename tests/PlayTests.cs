@@ -9,11 +9,12 @@ using Xunit;
 namespace Tests
 {
     /// <summary>Playing a song: its start, the track, taps, autoplay, the fall, the tutorial.</summary>
-    public class PlayTests : Fresh, EventListener<GameEvent>, EventListener<CollectingItemEvent>
+    public class PlayTests : Fresh, EventListener<GameEvent>, EventListener<CollectingItemEvent>, EventListener<PlayerJumpingEvent>
     {
         readonly List<string> events = new List<string>();
         void EventListener<GameEvent>.OnEvent(GameEvent e) => events.Add(e.EventName);
         void EventListener<CollectingItemEvent>.OnEvent(CollectingItemEvent e) => events.Add("item " + e.itemType);
+        void EventListener<PlayerJumpingEvent>.OnEvent(PlayerJumpingEvent e) => events.Add("hop " + e.isPerfect);
 
         protected override void Boot()
         {
@@ -22,6 +23,7 @@ namespace Tests
             GameManager.setGameMode(GameManager.MODE_NOMAL);
             this.StartEventListener<GameEvent>();
             this.StartEventListener<CollectingItemEvent>();
+            this.StartEventListener<PlayerJumpingEvent>();
             base.Boot();
         }
 
@@ -29,6 +31,7 @@ namespace Tests
         {
             this.StopEventListener<GameEvent>();
             this.StopEventListener<CollectingItemEvent>();
+            this.StopEventListener<PlayerJumpingEvent>();
             base.Dispose();
         }
 
@@ -93,6 +96,17 @@ namespace Tests
             Assert.Equal((lane + 360) % 360, game.player.transformParent.eulerAngles.z, 2);
             // A perfect hop scores 1 plus the combo of 1.
             Assert.Equal(2, game.canvasManager.getPoint());
+        }
+
+        [Fact]
+        public void ATapOnTheStartPlatformIsAHopFromIt()
+        {
+            Boot();
+            Run("tap");
+            Run("wait 1");
+            Run("tap");
+            // Far from the first note's point: no perfect.
+            Assert.Equal(new[] { "hop False" }, events.Where(e => e.StartsWith("hop")));
         }
 
         [Fact]

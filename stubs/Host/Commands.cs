@@ -2,7 +2,10 @@
 //   wait S                  runs frames for S seconds of game time
 //   click Type.member args  calls the handler `member` of the active component of type Type (as an inspector OnClick
 //                           does), or invokes the onClick of its Button field `member` (of a group of buttons: the
-//                           first, or the i-th when i is given); Type[i] picks the i-th component
+//                           first, or the i-th when i is given), unless that button is hidden or not interactable;
+//                           Type[i] picks the i-th component
+//   open SCENE              loads a scene over the open ones, as the developer does in the editor
+//   set Type.field V        drags a Slider field to V, or turns a Toggle field on|off
 //   tap [left|right]        touches the screen for one frame
 //   back                    presses the device back key
 //   autoplay on|off         sets the GameSystem flag that lets the game play by itself
@@ -38,6 +41,8 @@ namespace Host
                 {
                     case "wait": Engine.Run(words.Length > 1 ? float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture) : 1f); break;
                     case "click": Click(words[1], words.Skip(2).ToArray()); Engine.Frame(); break;
+                    case "open": SceneManager.LoadScene(words[1], LoadSceneMode.Additive); Engine.Frame(); break;
+                    case "set": Set(words[1], words[2]); Engine.Frame(); break;
                     case "tap": Tap(words.Length > 1 ? words[1] : "left"); break;
                     case "back": Input.KeysDown.Add(KeyCode.Escape); Engine.Frame(); break;
                     case "notify": Notify(line.Substring(line.IndexOf("notify") + 6)); break;
@@ -68,18 +73,8 @@ namespace Host
         public static void Click(string target, params string[] args)
         {
             int dot = target.LastIndexOf('.');
-            string typeName = target.Substring(0, dot), member = target.Substring(dot + 1);
-            int index = 0;
-            if (typeName.EndsWith("]"))
-            {
-                int open = typeName.IndexOf('[');
-                index = int.Parse(typeName.Substring(open + 1, typeName.Length - open - 2));
-                typeName = typeName.Substring(0, open);
-            }
-            MonoBehaviour[] found = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Where(m => m.GetType().Name == typeName).ToArray();
-            if (found.Length <= index) throw new InvalidOperationException("no active " + typeName + (index > 0 ? "[" + index + "]" : ""));
-            MonoBehaviour mb = found[index];
-            const BindingFlags all = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+            string member = target.Substring(dot + 1);
+            MonoBehaviour mb = Component(target.Substring(0, dot));
             for (Type t = mb.GetType(); t != null; t = t.BaseType)
             {
                 FieldInfo field = t.GetField(member, all | BindingFlags.DeclaredOnly);
@@ -90,6 +85,9 @@ namespace Host
                     ? holder.GetComponentsInChildren<Button>()[int.Parse(args[0])] : holder?.GetComponentInChildren<Button>());
                 if (button != null)
                 {
+                    // A touch misses a button that the game hides or greys out.
+                    if (!button.gameObject.activeInHierarchy || !button.interactable)
+                        throw new InvalidOperationException(target + " is hidden or not interactable: the tap misses it");
                     button.onClick.Invoke();
                     return;
                 }
@@ -101,7 +99,36 @@ namespace Host
                     return;
                 }
             }
-            throw new InvalidOperationException(typeName + " has no handler or button " + member);
+            throw new InvalidOperationException(mb.GetType().Name + " has no handler or button " + member);
+        }
+
+        const BindingFlags all = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+
+        /// <summary>The active component named by "Type" or "Type[i]" (the i-th one).</summary>
+        static MonoBehaviour Component(string typeName)
+        {
+            int index = 0;
+            if (typeName.EndsWith("]"))
+            {
+                int open = typeName.IndexOf('[');
+                index = int.Parse(typeName.Substring(open + 1, typeName.Length - open - 2));
+                typeName = typeName.Substring(0, open);
+            }
+            MonoBehaviour[] found = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Where(m => m.GetType().Name == typeName).ToArray();
+            if (found.Length <= index) throw new InvalidOperationException("no active " + typeName + (index > 0 ? "[" + index + "]" : ""));
+            return found[index];
+        }
+
+        /// <summary>Drags the Slider field "Type.field" to a value, or turns its Toggle on or off: its onValueChanged
+        /// runs, as a touch's does.</summary>
+        static void Set(string target, string value)
+        {
+            int dot = target.LastIndexOf('.');
+            MonoBehaviour mb = Component(target.Substring(0, dot));
+            object control = mb.GetType().GetField(target.Substring(dot + 1), all)?.GetValue(mb);
+            if (control is Slider slider) slider.value = float.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
+            else if (control is Toggle toggle) toggle.isOn = value == "on";
+            else throw new InvalidOperationException(target + " is no Slider or Toggle");
         }
 
         void Screen()

@@ -116,7 +116,7 @@ namespace UnityEngine.StandIn
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     object v = f.GetValue(comp);
-                    if (v is Events.UnityEventBase ev) f.SetValue(comp, ev.Copy());
+                    if (v is Events.UnityEventBase ev) f.SetValue(comp, ev.Copy(o => Map(o, map)));
                     else if (f.DeclaringType.Assembly != typeof(Object).Assembly && !f.IsInitOnly) f.SetValue(comp, Map(v, map));
                 }
         }

@@ -13,7 +13,11 @@ namespace UnityEngine.Events
 
     public abstract class UnityEventBase
     {
-        internal abstract UnityEventBase Copy();
+        internal abstract UnityEventBase Copy(Func<object, object> map);
+
+        /// <summary>A listener on an object of the copied hierarchy calls the copy, as Unity remaps an inspector's call.</summary>
+        protected static List<T> Rebind<T>(List<T> listeners, Func<object, object> map) where T : Delegate
+            => listeners.Select(a => a.Target == null || map(a.Target) == a.Target ? a : (T)Delegate.CreateDelegate(typeof(T), map(a.Target), a.Method)).ToList();
         public abstract int GetPersistentEventCount();
     }
 
@@ -25,7 +29,7 @@ namespace UnityEngine.Events
         public void RemoveAllListeners() => listeners.Clear();
         public void Invoke() { foreach (UnityAction a in listeners.ToArray()) a(); }
         internal int Count => listeners.Count;
-        internal override UnityEventBase Copy() { var e = (UnityEvent)MemberwiseClone(); e.listeners = listeners.ToList(); return e; }
+        internal override UnityEventBase Copy(Func<object, object> map) { var e = (UnityEvent)MemberwiseClone(); e.listeners = Rebind(listeners, map); return e; }
         public override int GetPersistentEventCount() => 0;
     }
 
@@ -36,7 +40,7 @@ namespace UnityEngine.Events
         public void RemoveListener(UnityAction<T0> call) => listeners.Remove(call);
         public void RemoveAllListeners() => listeners.Clear();
         public void Invoke(T0 arg) { foreach (UnityAction<T0> a in listeners.ToArray()) a(arg); }
-        internal override UnityEventBase Copy() { var e = (UnityEvent<T0>)MemberwiseClone(); e.listeners = listeners.ToList(); return e; }
+        internal override UnityEventBase Copy(Func<object, object> map) { var e = (UnityEvent<T0>)MemberwiseClone(); e.listeners = Rebind(listeners, map); return e; }
         public override int GetPersistentEventCount() => 0;
     }
 }

@@ -31,6 +31,7 @@ namespace Host
             row.GetComponent<RectTransform>().sizeDelta = new Vector2(1000, 150); // the screen divides by a row's height
             row.buttonClaim = Kit.Child(row.transform, "ButtonClaim", typeof(Image), typeof(Button));
             row.progressFill = row.buttonClaim.GetComponent<Image>();
+            row.buttonClaim.GetComponent<Button>().onClick.AddListener(row.claimReward);
             row.buttonLabel = Kit.Child(row.buttonClaim.transform, "Text", typeof(Text)).GetComponent<Text>();
             var claim = Kit.Inspector(row.buttonLabel.gameObject.AddComponent<LeanLocalizedTextArgs>(), "phraseName", "claim");
             claim.enabled = false;

@@ -24,6 +24,7 @@ namespace Host
             {
                 var item = Kit.Add<ChallengeSongItem>(root, row);
                 item.previewProgress.AddComponent<Image>();
+                item.buttonPlay.AddComponent<Button>().onClick.AddListener(item.onClickButtonPlay);
                 item.discRotateOverTime = Kit.Add<AutoRotate>(item.transform, "Disc");
                 typeof(global::ChallengeScene).GetField(row).SetValue(scene, item);
             }

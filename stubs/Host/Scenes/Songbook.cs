@@ -80,6 +80,7 @@ namespace Host
             Kit.Child(row.btnUnlock.transform, "Icon", typeof(Image));
             Kit.Inspector(Kit.Child(row.btnUnlock.transform, "Text", typeof(Text), typeof(LeanLocalizedText)).GetComponent<LeanLocalizedText>(), "phraseName", "unlock");
             row.previewProgress.AddComponent<Image>();
+            row.buttonPlay.AddComponent<Button>().onClick.AddListener(row.onClickButtonPlay);
             row.discRotateOverTime = Kit.Add<AutoRotate>(row.transform, "Disc");
             // At rest a row is locked, not counting down, not new and not previewing: the code only switches these on.
             foreach (GameObject off in new[] { row.buttonPlay, row.starLevel.gameObject, row.textCountdown.gameObject, row.iconNew, row.previewProgress })

@@ -59,10 +59,12 @@ namespace Host
             destroyer.GetComponent<BoxCollider>().isTrigger = true;
             destroyer.GetComponent<BoxCollider>().size = new Vector3(20, 20, 1);
 
-            // The start platform, 20 long under the ball; GameManager puts its body at the platforms' height.
-            GameObject start = Kit.Child(null, "CubeStart");
+            // The start platform, 20 long under the ball, a platform like the others (a tap on it is judged as on one);
+            // GameManager puts its body at the platforms' height.
+            var start = new GameObject("CubeStart").AddComponent<AnimationCube>();
             start.transform.position = Vector3.forward * 5;
-            Body(start.transform, "Cube0", 20);
+            start.cube = Body(start.transform, "Cube0", 20);
+            start.landingPrefab = Landing();
 
             var manager = new GameObject("GameManager").AddComponent<GameManager>();
             var items = manager.gameObject.AddComponent<ItemManager>();
@@ -126,9 +128,11 @@ namespace Host
                 platform.headCube = Body(platform.transform, "Cube1", 1);
                 platform.headCube.gameObject.SetActive(false);
             }
-            platform.landingPrefab = Kit.Prefab(() => Kit.Child(null, "Landing", typeof(SpriteRenderer)));
+            platform.landingPrefab = Landing();
             return platform.gameObject;
         }
+
+        static GameObject Landing() => Kit.Prefab(() => Kit.Child(null, "Landing", typeof(SpriteRenderer)));
 
         static GameObject Pickup(string name) => Kit.Prefab(() =>
         {
