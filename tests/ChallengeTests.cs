@@ -69,11 +69,11 @@ namespace Tests
         }
 
         [Fact]
-        public void ARunEndingBelowThreePercentReturnsToTheChallengeAndSendsItsScore()
+        public void ARunReturnsToTheChallengeAtOnceBelowThreePercentAndPastItFromTheSummarysHomeSendingItsScore()
         {
             string uid = server.SignUp("Ann", "VN", "fbAnn");
             Open(uid);
-            Run("click ChallengeSongItem.onClickButtonPlay");
+            Run("click ChallengeSongItem.buttonPlay");
             Run("wait 3");
             Assert.Equal(GameManager.MODE_CHALLENGE, GameManager.getGameMode());
             // Two perfect hops, then none: the ball falls after the second note, 2% into the song.
@@ -93,6 +93,19 @@ namespace Tests
             Assert.Equal(Rows[0].textScore.text, ((int)record["score1"]).ToString());
             Assert.Equal("2%", Rows[0].textProgress.text);
             Assert.Equal("1", Scene.textRank.text);
+            // The second free play goes past 3 %: the summary, whose Home sends the better score and the completion.
+            Run("click ChallengeSongItem.buttonPlay");
+            Run("wait 3");
+            Run("tap");
+            Run("autoplay on");
+            Run("wait 60");
+            Assert.True(Loaded("Summary"));
+            Run("click Summary.onClickButtonHome");
+            Run("wait 3");
+            Assert.True(Loaded("ChallengeScene"));
+            record = server.Call("getChallengeRecords", "challengeId", "3").Single();
+            Assert.Equal(Rows[0].textScore.text, ((int)record["score1"]).ToString());
+            Assert.Equal("100%", Rows[0].textProgress.text);
         }
 
         [Fact]

@@ -21,6 +21,8 @@ namespace Tests
         protected Fresh()
         {
             Engine.Reset(dataDir);
+            // A new process: a run that an earlier test left playing must not swallow this one's first tap.
+            GameManager.isPlaying = false;
             // The same track layouts and draws in every run, whatever ran before.
             UnityEngine.Random.InitState(7);
         }

@@ -18,8 +18,6 @@ namespace Tests
 
         protected override void Boot()
         {
-            // A run that an earlier test left playing must not swallow this one's first tap.
-            GameManager.isPlaying = false;
             GameManager.setGameMode(GameManager.MODE_NOMAL);
             this.StartEventListener<GameEvent>();
             this.StartEventListener<CollectingItemEvent>();

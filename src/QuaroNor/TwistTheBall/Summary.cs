@@ -1556,6 +1556,11 @@ namespace QuaroNor.TwistTheBall {
 		public void onClickButtonHome ()
 		{
       SoundManager.playSoundOnClick();
+			if (GameManager.getGameMode() == GameManager.MODE_CHALLENGE)
+			{
+				GameManager.gobackToChallengeScene (gameManager);
+				return;
+			}
 		    var sceneName = "TwistTheBall-PlatformJumper/Scene/TwistTheme" + ((GameSystem.currentTheme == Themes.Theme1) ? "1" : "2");
 		    if (SceneManager.GetSceneByName(sceneName).isLoaded)
 		    {
