@@ -72,7 +72,7 @@ public class FacebookHelper {
     }
 
     public static void inviteFriends() {
-        FB.AppRequest("Come and play Twist the Ball with me!");
+        FB.AppRequest("Come and play with me!");
     }
 }
 

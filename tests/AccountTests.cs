@@ -39,12 +39,12 @@ namespace Tests
             base.Boot();
         }
 
-        /// <summary>Opens the login dialog as the game's login row does and taps Facebook.</summary>
+        /// <summary>Signs in with Facebook from the song list, as the song leaderboard's connect button does.</summary>
         static void SignInWithFacebook()
         {
-            new GameObject("ItemLogin").AddComponent<ItemLogin>().onClickButtonLogin();
-            Run("wait 1");
-            Run("click DialogLoginScript.signInFacebook");
+            Run("click SongHolder.onClickButtonLeaderboard");
+            Run("wait 2");
+            Run("click LeaderboardScene.onClickButtonConnect");
             Run("wait 2");
         }
 
@@ -150,6 +150,7 @@ namespace Tests
                 ParseClient.CODE_USER_EXISTED, SignupResponse.SIGNUP_FAIL_BECAUSE_EMAIL_IS_ALREADY_EXIST,
                 ParseClient.CODE_USER_EXISTED, SignupResponse.USER_CAN_NOT_MIGRATE }, codes);
 
+            User.main.onSignOut();
             server.Stop();
             SignInWithFacebook();
             Assert.Equal("Error", Object.FindObjectOfType<DialogSampleScript>().dialogTitle.text);

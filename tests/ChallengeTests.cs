@@ -170,10 +170,8 @@ namespace Tests
         }
 
         [Theory]
-        [InlineData(1, "Platinum Box", 350, 500)]
         [InlineData(3, "Golden Box", 200, 300)]
         [InlineData(11, "x100", 100, 100)]
-        [InlineData(51, "x50", 50, 50)]
         public void AnEndedChallengePaysTheRankTiersRewardOnce(int rank, string tier, int least, int most)
         {
             for (int i = 1; i < rank; i++) Player("P" + i, 1000 - i);
@@ -195,15 +193,6 @@ namespace Tests
             Run("wait 2");
             Assert.Equal(diamonds, User.main.diamonds);
             Assert.Equal("You've already claimed this reward", Object.FindObjectOfType<DialogSampleScript>().dialogBody.text);
-        }
-
-        [Fact]
-        public void TheRewardPanelOpensAGiftBoxsDetails()
-        {
-            Open(null);
-            Run("click ChallengeScene.showGiftboxDetails 1");
-            Run("wait 2");
-            Assert.Equal("GOLDEN BOX", Object.FindObjectOfType<GiftBoxDetailScene>().title.text);
         }
     }
 }

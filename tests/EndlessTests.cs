@@ -15,7 +15,7 @@ namespace Tests
         int scoreAtFinish = -1;
         void EventListener<CollectingItemEvent>.OnEvent(CollectingItemEvent e) { if (e.itemType == 2) scoreAtFinish = Game.canvasManager.getPoint(); }
 
-        /// <summary>A later launch; the row's Play opens the theme scene, a tap starts the run, autoplay plays it.</summary>
+        /// <summary>A later launch; the row's Play opens the theme scene, a tap starts the run.</summary>
         void PlayRow(string row)
         {
             GameManager.isPlaying = false;
@@ -25,7 +25,22 @@ namespace Tests
             Run("click " + row + ".onClickButtonPlay");
             Run("wait 3");
             Run("tap");
-            Run("autoplay on");
+        }
+
+        int tappedOn = -1;
+
+        /// <summary>A frame, or a tap where a player taps on an endless platform (they are not laid out by note time):
+        /// once a platform, where a perfect hop starts, half a hop before the far edge of the platform the ball rolls on.</summary>
+        void Step(GameManager game)
+        {
+            Transform platform = game.transform.Find(game.platformRollingOn.ToString());
+            if (platform != null && tappedOn != game.platformRollingOn
+                && game.player.transform.position.z >= platform.position.z + platform.GetChild(0).localScale.z / 2 - game.player.animationTime * GameManager.gameSpeed / 2)
+            {
+                tappedOn = game.platformRollingOn;
+                Run("tap");
+            }
+            else Engine.Frame();
         }
 
         static void WaitForSummary()
@@ -48,9 +63,10 @@ namespace Tests
             PlayRow("SongHolderEndless");
             var speeds = new List<float>();
             var songs = new List<SongModel.Song>();
+            GameManager game = Game;
             for (int i = 0; i < 60 * 120 && speeds.Count < 3; i++)
             {
-                Engine.Frame();
+                Step(game);
                 if (speeds.LastOrDefault() != GameManager.gameSpeed) speeds.Add(GameManager.gameSpeed);
                 if (Game.song != null && !songs.Contains(Game.song)) songs.Add(Game.song);
             }
@@ -65,6 +81,7 @@ namespace Tests
         public void WithEndlessModeOnASongGoesOnIntoALapTwentyPercentFasterAndAContinueKeepsTheLapScore()
         {
             PlayRow("SongHolder");
+            Run("autoplay on");
             for (int i = 0; i < 90 && scoreAtFinish < 0; i++) Engine.Run(1);
             var sign = Game.completionPoint.GetComponent<EndlessCheckPoint>();
             Assert.Equal(("ENDLESS MODE", "Speed +20%"), (sign.title.text, sign.subtitle.text));
@@ -86,8 +103,8 @@ namespace Tests
         public void AnEndlessRunEndsInTheSummaryAndHomeShowsItsScoreOnTheEndlessRow()
         {
             PlayRow("SongHolderEndless");
-            Run("wait 8");
-            Run("autoplay off");
+            GameManager game = Game;
+            for (int i = 0; i < 60 * 8; i++) Step(game);
             WaitForSummary();
             int score = Game.canvasManager.getPoint();
             Assert.True(score > 0);

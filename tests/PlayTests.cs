@@ -121,6 +121,7 @@ namespace Tests
         public void FirstLaunchPlaysTheFirstSongAndAutoplayTakesItPastTheFinish()
         {
             Boot();
+            Assert.False(Loaded("Songbook"));
             Assert.Equal(SongData.songList.First(s => s.songId != SongData.END_LESS), GameManager.songData);
             Assert.True(Loaded("TwistTheme1") || Loaded("TwistTheme2"));
             Run("tap");

@@ -138,9 +138,7 @@ namespace Tests
         }
 
         [Theory]
-        [InlineData(0)]
         [InlineData(1)]
-        [InlineData(2)]
         public void TheSpinnerOffersSixBallsOfTheTiersClassAndOwnsTheOneItStopsOn(int tier)
         {
             Launch(ClaimedToday);

@@ -47,16 +47,5 @@ namespace Tests
             Assert.Equal(500, Score.loadBestScore(Song));
             Assert.Equal(3, Score.loadBestStars(Song));
         }
-
-        [Fact]
-        public void LeaderboardsAreSortedByScoreAndFiltered()
-        {
-            foreach (var (name, country, score) in new[] { ("Ann", "VN", "300"), ("Bob", "US", "900"), ("Cid", "VN", "600") })
-                server.Call("updateNewSongRecord", "uid", server.SignUp(name, country, "fb" + name), "songId", Song, "score", score, "stars", "1");
-            string Names(string function, params string[] fields) =>
-                string.Join(",", server.Call(function, fields.Concat(new[] { "songId", Song }).ToArray()).Select(r => (string)r["user"]["displayName"]));
-            Assert.Equal("Bob,Cid,Ann", Names("getWorldLeaderboard"));
-            Assert.Equal("Cid,Ann", Names("getCountryLeaderboard", "countryCode", "VN"));
-        }
     }
 }

@@ -17,13 +17,5 @@ namespace Tests
             Assert.Equal(songs, rows);
             Assert.Equal("0", GameObject.Find("Diamonds").GetComponent<UnityEngine.UI.Text>().text);
         }
-
-        [Fact]
-        public void FirstLaunchGoesToTheFirstSongInsteadOfTheSongList()
-        {
-            Boot();
-            Assert.False(Loaded("Songbook"));
-            Assert.Equal(SongData.songList.First(s => s.songId != SongData.END_LESS), GameManager.songData);
-        }
     }
 }

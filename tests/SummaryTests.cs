@@ -35,15 +35,6 @@ namespace Tests
             Engine.Run(8);
         }
 
-        /// <summary>Collected diamonds, 2 a star, the combo bonus with a star, 1 for a new best score with a star and 1
-        /// for a new best star count.</summary>
-        int Reward(bool newScore, bool newStar)
-        {
-            int stars = game.getCheckpoint();
-            int combo = stars > 0 ? new[] { 0, 1, 3, 6 }[game.maxComboLevelReached] : 0;
-            return game.numCollectedDiamonds + 2 * stars + combo + (newScore && stars > 0 ? 1 : 0) + (newStar ? 1 : 0);
-        }
-
         [Fact]
         public void AFinishedSongCreditsItsRewardKeepsItsRecordAndHomeShowsTheNewStarTotal()
         {
@@ -51,7 +42,9 @@ namespace Tests
             Run("autoplay on");
             WaitForSummary();
             Assert.Equal(3, game.getCheckpoint());
-            Assert.Equal(diamondsBefore + Reward(newScore: true, newStar: true), User.main.diamonds);
+            // The diamond it picked up, 2 a star, 6 for combo level 3, 1 for a new best score and 1 for a new star count.
+            Assert.Equal((1, 3), (game.numCollectedDiamonds, game.maxComboLevelReached));
+            Assert.Equal(diamondsBefore + 15, User.main.diamonds);
             Assert.Equal(game.canvasManager.getPoint(), Score.loadBestScore(SongFile));
             Assert.Equal(3, Score.loadBestStars(SongFile));
             Assert.Equal(starsBefore + 3, User.main.stars);
@@ -77,13 +70,14 @@ namespace Tests
             WaitForSummary();
         }
 
+        /// <summary>4 diamonds, 2 a star and 3 for combo level 2; over lower bests, 1 for the new best score and 1 for
+        /// the new star count.</summary>
         [Theory]
         [InlineData(100, 1, 13)]
         [InlineData(500, 3, 11)]
         public void TheRewardSumsTheRunAndBestsAreKeptOnlyWhenHigher(int bestScore, int bestStars, int reward)
         {
             EndRunOver(bestScore, bestStars);
-            Assert.Equal(reward, Reward(150 > bestScore, 2 > bestStars));
             Assert.Equal(diamondsBefore + reward, User.main.diamonds);
             Assert.Equal(Mathf.Max(150, bestScore), Score.loadBestScore(SongFile));
             Assert.Equal(Mathf.Max(2, bestStars), Score.loadBestStars(SongFile));

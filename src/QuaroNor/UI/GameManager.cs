@@ -1308,9 +1308,6 @@ namespace QuaroNor.UI {
 
         internal void startRenderPlatforms() {
             StartCoroutine(CoroutSpawnCube());
-            if (gameMode == GameManager.MODE_ENDLESS) {
-                StartCoroutine(startAutoplayEndlessMode());
-            }
             findPlatformRollingOn(-1);
             canvasManager.readyToTap();
             GameObject.FindGameObjectWithTag("InputTouch").GetComponent<InputTouch>().OnGameStarted();
@@ -1877,19 +1874,6 @@ namespace QuaroNor.UI {
                 }
                 if (noteIndex >= mainTrack.notes.Count)
                     break;
-                yield return null;
-            }
-        }
-
-        // Endless platforms are not laid out by note time, so there autoplay taps where a perfect
-        // jump starts: half a jump before the far edge of the platform the ball rolls on.
-        IEnumerator startAutoplayEndlessMode() {
-            while (true) {
-                var platform = transform.Find(platformRollingOn + "");
-                if (GameSystem.instance.isAutoplay && platform != null
-                    && player.transform.position.z >= platform.position.z + platform.GetChild(0).localScale.z / 2 - distanceOverAnimation / 2) {
-                    player.MoveLeft();
-                }
                 yield return null;
             }
         }
