@@ -6,19 +6,14 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum AudioType { UNKNOWN = 0, MPEG = 13, OGGVORBIS = 14, WAV = 20 }
-    public enum AudioDataLoadState { Unloaded, Loading, Loaded, Failed }
+    public enum AudioType { MPEG = 13 }
 
     public class AudioClip : Object
     {
         // Long enough for any song.
-        public float length { get; private set; } = 600f;
-        public int samples => (int)(length * frequency);
-        public int frequency => 44100;
-        public AudioDataLoadState loadState => AudioDataLoadState.Loaded;
+        public float length { get; } = 600f;
         internal static AudioClip Silent(string name) => new AudioClip { name = name };
         public bool UnloadAudioData() => true;
-        public bool LoadAudioData() => true;
     }
 
     public class AudioSource : Behaviour
@@ -28,8 +23,7 @@ namespace UnityEngine
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1;
         public float pitch { get; set; } = 1;
-        public bool loop { get; set; }
-        public bool mute { get; set; }
+        public bool loop { get; }
         public bool playOnAwake { get; set; } = true;
         public bool isPlaying { get; private set; }
         public float time
@@ -37,16 +31,11 @@ namespace UnityEngine
             get { return _time; }
             set { _time = Math.Max(0, value); }
         }
-        public int timeSamples { get { return (int)(_time * 44100); } set { _time = value / 44100f; } }
 
         public void Play() { if (clip == null) return; isPlaying = true; if (!playing.Contains(this)) playing.Add(this); }
-        public void Play(ulong delay) => Play();
-        public void PlayDelayed(float delay) => Play();
         public void Stop() { isPlaying = false; _time = 0; playing.Remove(this); }
         public void Pause() { isPlaying = false; playing.Remove(this); }
         public void UnPause() => Play();
-        public void PlayOneShot(AudioClip c) { }
-        public void PlayOneShot(AudioClip c, float volumeScale) { }
 
         internal static void ResetAll() => playing.Clear();
 
@@ -63,11 +52,5 @@ namespace UnityEngine
                 }
             }
         }
-    }
-
-    public class AudioListener : Behaviour
-    {
-        public static float volume { get; set; } = 1;
-        public static bool pause { get; set; }
     }
 }

@@ -173,7 +173,6 @@ namespace UnityEngine.StandIn
             => invokes.Add(new InvokeEntry { target = mb, method = method, at = Time.time + time, repeat = repeat });
         internal static void CancelInvoke(MonoBehaviour mb, string method)
             => invokes.RemoveAll(i => i.target == (object)mb && (method == null || i.method == method));
-        internal static bool IsInvoking(MonoBehaviour mb, string method) => invokes.Any(i => i.target == (object)mb && i.method == method);
 
         static IEnumerable<MonoBehaviour> Behaviours()
             => AllObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<MonoBehaviour>()).ToList();

@@ -26,12 +26,7 @@ namespace UnityEngine
             co.Step();
             return co;
         }
-        public Coroutine StartCoroutine(string methodName) => StartCoroutine((IEnumerator)Messages.Call(this, methodName, null));
         public void StopCoroutine(Coroutine co) { if (co != null) co.Stop(); }
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (Coroutine co in coroutines.ToArray()) if (co.Root == routine) co.Stop();
-        }
         public void StopCoroutine(string methodName)
         {
             foreach (Coroutine co in coroutines.ToArray()) if (co.Root.GetType().Name.Contains("<" + methodName + ">")) co.Stop();
@@ -40,9 +35,6 @@ namespace UnityEngine
 
         public void Invoke(string methodName, float time) => Engine.AddInvoke(this, methodName, time, -1);
         public void InvokeRepeating(string methodName, float time, float repeatRate) => Engine.AddInvoke(this, methodName, time, repeatRate);
-        public void CancelInvoke() => Engine.CancelInvoke(this, null);
-        public void CancelInvoke(string methodName) => Engine.CancelInvoke(this, methodName);
-        public bool IsInvoking(string methodName) => Engine.IsInvoking(this, methodName);
 
         public static void print(object message) => Debug.Log(message);
     }
@@ -55,14 +47,7 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
-    public sealed class WaitForSecondsRealtime : YieldInstruction
-    {
-        internal float seconds;
-        public WaitForSecondsRealtime(float time) { seconds = time; }
-    }
-
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
 
     public abstract class CustomYieldInstruction : IEnumerator
     {
@@ -70,20 +55,6 @@ namespace UnityEngine
         public object Current => null;
         public bool MoveNext() => keepWaiting;
         public void Reset() { }
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => !predicate();
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => predicate();
     }
 
     /// <summary>A running coroutine: a stack of enumerators, resumed by the engine's frame loop.</summary>
@@ -112,7 +83,6 @@ namespace UnityEngine
             {
                 case null: return phase == 0 && Engine.frameCount > readyFrame;
                 case WaitForSeconds w: return phase == 0 && Time.time >= resumeAt;
-                case WaitForSecondsRealtime w: return phase == 0 && Time.realtimeSinceStartup >= resumeAt;
                 case WaitForEndOfFrame _: return phase == 1;
                 case Coroutine c: return phase == 0 && c.done;
                 case AsyncOperation op: return phase == 0 && op.isDone;
@@ -147,7 +117,6 @@ namespace UnityEngine
                 waitingOn = y;
                 readyFrame = Engine.frameCount;
                 if (y is WaitForSeconds w) resumeAt = Time.time + w.seconds;
-                else if (y is WaitForSecondsRealtime r) resumeAt = Time.realtimeSinceStartup + r.seconds;
                 else if (y is AsyncOperation op) op.Started();
                 return;
             }
@@ -158,10 +127,7 @@ namespace UnityEngine
     {
         internal Func<bool> doneCheck;
         bool finished;
-        public bool allowSceneActivation { get; set; } = true;
         public virtual bool isDone { get { if (!finished && doneCheck != null && doneCheck()) Finish(); return finished; } }
-        public virtual float progress => isDone ? 1f : 0f;
-        public int priority { get; set; }
         public event Action<AsyncOperation> completed;
         internal virtual void Started() { }
         internal void Finish()

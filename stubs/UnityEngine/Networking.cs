@@ -90,7 +90,6 @@ namespace UnityEngine
             get { var t = new Texture2D(2, 2) { name = url }; t.LoadImage(bytes); return t; }
         }
         public AudioClip GetAudioClip(bool threeD, bool stream, AudioType type) => AudioClip.Silent(Path.GetFileNameWithoutExtension(url));
-        public AudioClip GetAudioClip(bool threeD, bool stream) => GetAudioClip(threeD, stream, AudioType.UNKNOWN);
         public static string EscapeURL(string s) => System.Net.WebUtility.UrlEncode(s);
         public void Dispose() { }
     }
@@ -101,7 +100,6 @@ namespace UnityEngine.Networking
     public class DownloadHandler
     {
         internal byte[] bytes = new byte[0];
-        public byte[] data => bytes;
         public string text => System.Text.Encoding.UTF8.GetString(bytes);
     }
 
@@ -111,7 +109,6 @@ namespace UnityEngine.Networking
     {
         internal byte[] body;
         public string contentType { get; set; }
-        public byte[] data => body;
     }
 
     public class UploadHandlerRaw : UploadHandler
@@ -132,7 +129,7 @@ namespace UnityEngine.Networking
         public string url { get; set; }
         public string method { get; set; }
         public UploadHandler uploadHandler { get; set; }
-        public DownloadHandler downloadHandler { get; set; } = new DownloadHandlerBuffer();
+        public DownloadHandler downloadHandler { get; } = new DownloadHandlerBuffer();
 
         public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
 
@@ -176,11 +173,8 @@ namespace UnityEngine.Networking
             }
         }
         public string error => isDone ? task.Result.error : null;
-        public long responseCode => isDone ? task.Result.status : 0;
         public bool isNetworkError => isDone && task.Result.status == 0;
         public bool isHttpError => isDone && task.Result.status >= 400;
-        public float downloadProgress => isDone ? 1 : 0;
-        public void Abort() { }
         public void Dispose() { }
     }
 }

@@ -23,14 +23,13 @@ namespace UnityEngine
 
     public abstract class Collider : Component
     {
-        public bool enabled { get; set; } = true;
+        public bool enabled { get; } = true;
         public bool isTrigger { get; set; }
-        public Vector3 center { get; set; }
+        public Vector3 center { get; }
         internal bool Live => !destroyed && enabled && gameObject.activeInHierarchy;
         /// <summary>The collider's world box (a sphere is taken as its box for overlaps).</summary>
         internal abstract Bounds WorldBounds();
         internal abstract float? Hit(Ray ray);
-        public Bounds bounds => WorldBounds();
 
         internal static float? HitBox(Ray r, Bounds b)
         {
@@ -61,7 +60,7 @@ namespace UnityEngine
 
     public class SphereCollider : Collider
     {
-        public float radius { get; set; } = 0.5f;
+        public float radius { get; } = 0.5f;
         float WorldRadius { get { Vector3 s = transform.lossyScale; return radius * Math.Max(Math.Abs(s.x), Math.Max(Math.Abs(s.y), Math.Abs(s.z))); } }
         internal override Bounds WorldBounds() => new Bounds(transform.TransformPoint(center), Vector3.one * 2 * WorldRadius);
         internal override float? Hit(Ray ray)
@@ -75,18 +74,7 @@ namespace UnityEngine
         }
     }
 
-    public class MeshCollider : BoxCollider { }
-
-    public class Rigidbody : Component
-    {
-        public bool isKinematic { get; set; }
-        public bool useGravity { get; set; } = true;
-        public Vector3 velocity { get; set; }
-    }
-
-    public class Collision2D { public GameObject gameObject { get; internal set; } public Collider2D collider { get; internal set; } }
-    public class Collider2D : Component { public bool isTrigger { get; set; } }
-    public class Collision { public GameObject gameObject { get; internal set; } public Collider collider { get; internal set; } }
+    public class Collision2D { }
 
     public static class Physics
     {
@@ -94,19 +82,12 @@ namespace UnityEngine
 
         static IEnumerable<Collider> Colliders() => Object.FindObjectsOfType<Collider>().Where(c => c.Live);
 
-        public static bool Raycast(Vector3 origin, Vector3 direction) => Raycast(origin, direction, out RaycastHit _, float.PositiveInfinity);
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance) => Raycast(origin, direction, out RaycastHit _, maxDistance);
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit) => Raycast(origin, direction, out hit, float.PositiveInfinity);
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float maxDistance)
         {
             RaycastHit[] all = RaycastAll(origin, direction, maxDistance);
             hit = all.OrderBy(h => h.distance).FirstOrDefault();
             return all.Length > 0;
         }
-        public static bool Raycast(Ray ray, out RaycastHit hit) => Raycast(ray.origin, ray.direction, out hit);
-        public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance) => Raycast(ray.origin, ray.direction, out hit, maxDistance);
-        public static RaycastHit[] RaycastAll(Ray ray) => RaycastAll(ray.origin, ray.direction, float.PositiveInfinity);
-        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction) => RaycastAll(origin, direction, float.PositiveInfinity);
         public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance)
         {
             var ray = new Ray(origin, direction);

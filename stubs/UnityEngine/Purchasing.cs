@@ -8,15 +8,14 @@ using UnityEngine.StandIn;
 
 namespace UnityEngine.Purchasing
 {
-    public enum ProductType { Consumable, NonConsumable, Subscription }
-    public enum PurchaseProcessingResult { Complete, Pending }
-    public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
-    public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
+    public enum ProductType { Consumable, NonConsumable }
+    public enum PurchaseProcessingResult { Complete }
+    public enum PurchaseFailureReason { PaymentDeclined }
+    public enum InitializationFailureReason { }
 
     public class ProductDefinition
     {
         public string id { get; }
-        public string storeSpecificId => id;
         public ProductType type { get; }
         public ProductDefinition(string id, ProductType type) { this.id = id; this.type = type; }
     }
@@ -27,7 +26,6 @@ namespace UnityEngine.Purchasing
         public string localizedPriceString { get; } = "";
         public string localizedTitle { get; internal set; } = "";
         public string localizedDescription { get; } = "";
-        public string isoCurrencyCode { get; } = "";
     }
 
     public class Product
@@ -60,13 +58,10 @@ namespace UnityEngine.Purchasing
     {
         ProductCollection products { get; }
         void InitiatePurchase(Product product);
-        void InitiatePurchase(string productId);
-        void ConfirmPendingPurchase(Product product);
     }
 
     public interface IStoreListener
     {
-        void OnInitializeFailed(InitializationFailureReason error);
         PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e);
         void OnPurchaseFailed(Product i, PurchaseFailureReason p);
         void OnInitialized(IStoreController controller, IExtensionProvider extensions);
@@ -127,8 +122,6 @@ namespace UnityEngine.Purchasing
                 foreach (ProductDefinition d in builder.products) products.list.Add(new Product(d));
             }
             public void InitiatePurchase(Product product) => listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
-            public void InitiatePurchase(string productId) => InitiatePurchase(products.WithID(productId));
-            public void ConfirmPendingPurchase(Product product) { }
         }
     }
 }

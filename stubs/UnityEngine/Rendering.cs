@@ -8,92 +8,60 @@ using UnityEngine.StandIn;
 
 namespace UnityEngine
 {
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
+    public enum CameraClearFlags { Skybox = 1, Depth = 3 }
 
     public class Camera : Behaviour
     {
         public static Camera main => GameObject.FindWithTag("MainCamera")?.GetComponent<Camera>() ?? Object.FindObjectOfType<Camera>();
-        public Color backgroundColor { get; set; } = Color.black;
         public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
-        public float orthographicSize { get; set; } = 5;
-        public bool orthographic { get; set; }
-        public float fieldOfView { get; set; } = 60;
+        public float orthographicSize { get; } = 5;
         public float depth { get; set; }
         public int cullingMask { get; set; } = -1;
         public float aspect => (float)Screen.width / Screen.height;
         // No projection is modelled: screen and world points map one to one, with the camera's depth in z.
         public Vector3 ScreenToWorldPoint(Vector3 p) => new Vector3(p.x, p.y, p.z);
         public Vector3 WorldToScreenPoint(Vector3 p) => new Vector3(p.x, p.y, p.z);
-        public Vector3 WorldToViewportPoint(Vector3 p) => new Vector3(p.x / Screen.width, p.y / Screen.height, p.z);
-        public Vector3 ViewportToWorldPoint(Vector3 p) => new Vector3(p.x * Screen.width, p.y * Screen.height, p.z);
     }
-
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
 
     public class Canvas : Behaviour
     {
         public bool overrideSorting { get; set; }
         public int sortingOrder { get; set; }
-        public RenderMode renderMode { get; set; }
-        public Camera worldCamera { get; set; }
-        public float scaleFactor { get; set; } = 1;
-        public static void ForceUpdateCanvases() { }
     }
 
     public class CanvasGroup : Behaviour
     {
         public float alpha { get; set; } = 1;
-        public bool interactable { get; set; } = true;
-        public bool blocksRaycasts { get; set; } = true;
     }
 
     public class Renderer : Component
     {
         public bool enabled { get; set; } = true;
         public Material material { get; set; } = new Material((Shader)null);
-        public Material sharedMaterial { get { return material; } set { material = value; } }
-        public Material[] materials { get { return new[] { material }; } set { material = value.Length > 0 ? value[0] : null; } }
         public Bounds bounds => new Bounds(transform.position, transform.lossyScale);
-        public int sortingOrder { get; set; }
     }
 
     public class SpriteRenderer : Renderer
     {
-        public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
         public Vector2 size { get; set; } = Vector2.one;
     }
 
     public class MeshRenderer : Renderer { }
-    public class MeshFilter : Component { public Mesh mesh { get; set; } = new Mesh(); public Mesh sharedMesh { get { return mesh; } set { mesh = value; } } }
+    public class MeshFilter : Component { public Mesh mesh { get; set; } = new Mesh(); }
 
     public class Mesh : Object
     {
         public Vector3[] vertices { get; set; } = new Vector3[0];
         public Color[] colors { get; set; } = new Color[0];
         public int[] triangles { get; set; } = new int[0];
-        public Vector2[] uv { get; set; } = new Vector2[0];
-        public void Clear() { vertices = new Vector3[0]; colors = new Color[0]; triangles = new int[0]; uv = new Vector2[0]; }
-        public void RecalculateNormals() { }
-        public void RecalculateBounds() { }
     }
 
     public class TrailRenderer : Renderer
     {
-        public float time { get; set; } = 5;
-        public float startWidth { get; set; } = 1;
-        public float endWidth { get; set; }
         public float widthMultiplier { get; set; } = 1;
         public Color startColor { get; set; } = Color.white;
         public Color endColor { get; set; } = Color.white;
-        public bool emitting { get; set; } = true;
-        public void Clear() { }
-    }
-
-    public class LineRenderer : Renderer
-    {
-        public int positionCount { get; set; }
-        public void SetPosition(int index, Vector3 p) { }
     }
 
     public class TextMesh : Component
@@ -106,9 +74,6 @@ namespace UnityEngine
     {
         public bool isPlaying { get; private set; }
         public void Play() => isPlaying = true;
-        public void Stop() => isPlaying = false;
-        public void Clear() { }
-        public void Emit(int count) { }
         public EmissionModule emission => new EmissionModule();
         public MainModule main => new MainModule();
         public struct MinMaxCurve
@@ -117,17 +82,10 @@ namespace UnityEngine
             public MinMaxCurve(float c) { constant = c; }
             public static implicit operator MinMaxCurve(float c) => new MinMaxCurve(c);
         }
-        public class EmissionModule { public MinMaxCurve rateOverTime { get; set; } public bool enabled { get; set; } = true; }
+        public class EmissionModule { public MinMaxCurve rateOverTime { get; set; } }
         public class MainModule
         {
             public float simulationSpeed { get; set; } = 1;
-            public MinMaxCurve startSize { get; set; }
-            public MinMaxCurveColor startColor { get; set; }
-        }
-        public struct MinMaxCurveColor
-        {
-            public Color color;
-            public static implicit operator MinMaxCurveColor(Color c) => new MinMaxCurveColor { color = c };
         }
     }
 
@@ -140,17 +98,12 @@ namespace UnityEngine
     {
         readonly Dictionary<string, object> props = new Dictionary<string, object>();
         public Material(Shader shader) { this.shader = shader; }
-        public Material(Material source) { shader = source.shader; props = new Dictionary<string, object>(source.props); }
         public Shader shader { get; set; }
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-        public Texture mainTexture { get; set; }
         public void SetFloat(string name, float value) => props[name] = value;
         public float GetFloat(string name) => props.TryGetValue(name, out object v) && v is float f ? f : 0;
         public void SetColor(string name, Color value) => props[name] = value;
         public Color GetColor(string name) => props.TryGetValue(name, out object v) && v is Color c ? c : Color.white;
-        public void SetVector(string name, Vector4 value) => props[name] = value;
-        public void SetTexture(string name, Texture value) => props[name] = value;
-        public bool HasProperty(string name) => props.ContainsKey(name);
     }
 
     public class Texture : Object
@@ -159,13 +112,9 @@ namespace UnityEngine
         public virtual int height { get; set; }
     }
 
-    public enum TextureFormat { RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
-
     public class Texture2D : Texture
     {
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
-        public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { }
-        public void Apply() { }
         public bool LoadImage(byte[] data)
         {
             // A PNG's header holds its size; pixels are not decoded.
@@ -175,7 +124,6 @@ namespace UnityEngine
             return true;
         }
         public byte[] EncodeToPNG() => BlankPng.Encode(Math.Max(1, width), Math.Max(1, height));
-        public void ReadPixels(Rect source, int destX, int destY) { }
     }
 
     public class Sprite : Object
@@ -183,7 +131,6 @@ namespace UnityEngine
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture, rect = rect, name = texture?.name };
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) => Create(texture, rect, pivot);
     }
 
     public static class ScreenCapture

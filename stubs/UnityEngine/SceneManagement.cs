@@ -17,7 +17,6 @@ namespace UnityEngine.SceneManagement
         internal Scene(SceneData data) { this.data = data; }
         public string name => data?.name;
         public bool isLoaded => data != null && data.loaded;
-        public bool IsValid() => data != null;
         public GameObject[] GetRootGameObjects() { SceneData d = data; return Engine.Roots().Where(g => g.sceneData == d).ToArray(); }
     }
 
@@ -40,7 +39,6 @@ namespace UnityEngine.SceneManagement
             queue.Add((name, mode, op, false));
             return op;
         }
-        public static void LoadScene(string name) => LoadScene(name, LoadSceneMode.Single);
         public static void LoadScene(string name, LoadSceneMode mode) => LoadSceneAsync(name, mode);
 
         public static AsyncOperation UnloadSceneAsync(string name)
@@ -50,14 +48,11 @@ namespace UnityEngine.SceneManagement
             queue.Add((name, LoadSceneMode.Additive, op, true));
             return op;
         }
-        public static AsyncOperation UnloadSceneAsync(Scene scene) => UnloadSceneAsync(scene.name);
 
         static string SceneName(string pathOrName) => pathOrName.Split('/').Last().Replace(".unity", "");
 
         public static Scene GetSceneByName(string name)
             => new Scene(Engine.loadedScenes.FirstOrDefault(s => s.name == SceneName(name)));
-        public static Scene GetActiveScene() => new Scene(Engine.activeScene);
-        public static bool SetActiveScene(Scene scene) { if (scene.data == null) return false; Engine.activeScene = scene.data; return true; }
         public static Scene GetSceneAt(int i) => new Scene(Engine.loadedScenes[i]);
 
         /// <summary>Loads a scene now, outside any frame: the host's boot.</summary>

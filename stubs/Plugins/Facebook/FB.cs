@@ -31,11 +31,6 @@ namespace Facebook.Unity
             if (callback != null) callback(new LoginResult(AccessToken.CurrentAccessToken));
         }
 
-        public static void LogOut()
-        {
-            AccessToken.CurrentAccessToken = null;
-        }
-
         /// <summary>Graph API: the signed-in account's profile ("/me...") and friends ("/me/friends").</summary>
         public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null)
         {

@@ -8,7 +8,7 @@ using UnityEngine;
 
 public class iTween
 {
-    public enum EaseType { easeOutQuad, easeOutSine }
+    public enum EaseType { easeOutSine }
 
     public static Hashtable Hash(params object[] args)
     {
