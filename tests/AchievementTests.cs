@@ -17,8 +17,7 @@ namespace Tests
 
         protected override void Boot()
         {
-            // A run an earlier test left playing, or its game mode, must not carry over.
-            GameManager.isPlaying = false;
+            // The game mode an earlier test left must not carry over.
             GameManager.setGameMode(GameManager.MODE_NOMAL);
             base.Boot();
         }

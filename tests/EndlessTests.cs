@@ -18,7 +18,6 @@ namespace Tests
         /// <summary>A later launch; the row's Play opens the theme scene, a tap starts the run.</summary>
         void PlayRow(string row)
         {
-            GameManager.isPlaying = false;
             GameManager.setGameMode(GameManager.MODE_NOMAL);
             this.StartEventListener<CollectingItemEvent>();
             Launch();

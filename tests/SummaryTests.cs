@@ -17,7 +17,6 @@ namespace Tests
         /// <summary>A later launch; the first song row's Play opens its theme, and a tap starts the run.</summary>
         void StartSong()
         {
-            GameManager.isPlaying = false;
             GameManager.setGameMode(GameManager.MODE_NOMAL);
             Launch();
             Run("click SongHolder.onClickButtonPlay");
