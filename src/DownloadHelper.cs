@@ -15,22 +15,26 @@ public class DownloadHelper {
 	}
 
 	/// <summary>
-	/// The callback receives the texture unless reading it throws. A non-null texture is then
-	/// re-encoded as PNG and written to filePath. The parent folder is not created here.
+	/// The callback receives the texture, or null when the download fails or reading it throws. A
+	/// non-null texture is then re-encoded as PNG and written to filePath. The parent folder is not
+	/// created here.
 	/// </summary>
 	public static IEnumerator downloadTexture (string url, string filePath, OnCompleteTexture onComplete) {
-		WWW www = new WWW(url);
+		using WWW www = new WWW(url);
 		yield return www;
 		Texture2D texture = null;
 		try {
-			texture = www.texture;
-			if(onComplete != null) {
-				onComplete(texture);
+			if(www.error == null) {
+				texture = www.texture;
 			}
 		} catch {
 			if(onComplete != null) {
 				onComplete(null);
 			}
+			yield break;
+		}
+		if(onComplete != null) {
+			onComplete(texture);
 		}
 
 		if(texture != null) {
@@ -47,12 +51,12 @@ public class DownloadHelper {
 	/// removed.
 	/// </summary>
 	public static IEnumerator downloadTextFile (string url, string filePath, OnCompleteString onComplete) {
-		string parentFolder = filePath.Replace(Path.GetFileName(filePath), string.Empty);
+		string parentFolder = Path.GetDirectoryName(filePath);
 		QuaroNor.Utils.ensureFolderExists (parentFolder);
 
-		WWW www = new WWW(url);
+		using WWW www = new WWW(url);
 		yield return www;
-		string data = www.text;
+		string data = www.error == null ? www.text : null;
 
 		if(data != null) {
 			File.WriteAllText(filePath, data);
@@ -74,7 +78,7 @@ public class DownloadHelper {
 	/// </summary>
 	public static IEnumerator download (string url, string filePath, OnComplete onComplete) {
 		Log("download start:" + url);
-		WWW www = new WWW(url);
+		using WWW www = new WWW(url);
 		yield return www;
 		if (www.error != null)
 		{
@@ -88,14 +92,14 @@ public class DownloadHelper {
 		try {
 			Log("Download complete to " + filePath);
 			File.WriteAllBytes(filePath, www.bytes);
-			if(onComplete != null) {
-				onComplete(true);
-			}
-			yield break;
 		} catch {
 			if(onComplete != null) {
 				onComplete(false);
 			}
+			yield break;
+		}
+		if(onComplete != null) {
+			onComplete(true);
 		}
 	}
 
@@ -108,7 +112,7 @@ public class DownloadHelper {
 
 		// create folder
 
-		string parentFolder = filePath.Replace(Path.GetFileName(filePath), string.Empty);
+		string parentFolder = Path.GetDirectoryName(filePath);
 		Log("parentFolder:" + parentFolder);
 
 		QuaroNor.Utils.ensureFolderExists (parentFolder);
@@ -128,14 +132,14 @@ public class DownloadHelper {
 		try {
 			Log("Download complete to " + filePath);
 			File.WriteAllBytes(filePath, www.bytes);
-			if(onComplete != null) {
-				onComplete(true);
-			}
-			yield break;
 		} catch {
 			if(onComplete != null) {
 				onComplete(false);
 			}
+			yield break;
+		}
+		if(onComplete != null) {
+			onComplete(true);
 		}
 	}
 

@@ -51,7 +51,9 @@ public class NetworkAvatar : MonoBehaviour {
         WWW www = new WWW(url);
         yield return www;
         Texture2D tex = null;
-        tex = www.texture;
+        if (www.error == null) {
+            tex = www.texture;
+        }
         if (onComplete != null) {
             onComplete.Invoke(tex);
         }
@@ -147,7 +149,8 @@ public class NetworkAvatar : MonoBehaviour {
                         monoBehaviourReference.StartCoroutine(fetchAvatarUrl(data.url, (realUrl) => {
                             if (realUrl != null) {
                                 downloadAvatarFromNetwork(realUrl);
-                            } else {
+                            } else if (onDownloadComplete != null) {
+                                onDownloadComplete = null;
                                 onComplete();
                             }
                         }));
@@ -162,10 +165,16 @@ public class NetworkAvatar : MonoBehaviour {
 
     /// <summary>
     /// Only stops coroutines started on this component; ones started on the fallback monoBehaviour
-    /// keep running.
+    /// keep running. A download of this component that holds the shared queue gives its place to
+    /// the next one.
     /// </summary>
     public void cancelLoad() {
         StopAllCoroutines();
+        if (onDownloadComplete != null) {
+            Action onComplete = onDownloadComplete;
+            onDownloadComplete = null;
+            onComplete();
+        }
     }
 
     private void downloadAvatarFromNetwork(string url) {
@@ -191,7 +200,9 @@ public class NetworkAvatar : MonoBehaviour {
             // Called whether or not the download succeeded, so the queue moves on after failures
             // too.
             if (onDownloadComplete != null) {
-                onDownloadComplete();
+                Action onComplete = onDownloadComplete;
+                onDownloadComplete = null;
+                onComplete();
             }
         }));
     }

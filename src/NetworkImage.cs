@@ -27,7 +27,9 @@ public class NetworkImage : MonoBehaviour {
         WWW www = new WWW(url);
         yield return www;
         Texture2D tex = null;
-        tex = www.texture;
+        if (www.error == null) {
+            tex = www.texture;
+        }
         if (onComplete != null) {
             onComplete.Invoke(tex);
         }

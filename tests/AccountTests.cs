@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using QuaroNor;
@@ -125,6 +126,33 @@ namespace Tests
             Run("click LeaderboardScene.onClickButtonBack");
             Run("wait 1");
             Assert.Equal("900", OpenWorldTab().top1.textScore.text);
+        }
+
+        [Fact]
+        public void APictureThatFailsKeepsTheDefaultUncachedAndACancelledAvatarLetsTheNextOneLoad()
+        {
+            Launch();
+            string png = Path.Combine(dataDir, "picture.png");
+            File.WriteAllBytes(png, new Texture2D(4, 4).EncodeToPNG());
+            NetworkAvatar.clearQueue();
+            NetworkImage.clearQueue();
+            NetworkAvatar Avatar(string url, string name)
+            {
+                var avatar = new GameObject(name).AddComponent<NetworkAvatar>();
+                avatar.load(new AvatarUIData { url = url, folder = "avatars/", filename = name + ".jpg", alternativeImagePath = "avatar_default" });
+                return avatar;
+            }
+            Avatar("file://" + png, "cancelled").cancelLoad();
+            NetworkAvatar missing = Avatar(server.BaseUrl + "images/facebook/none", "missing");
+            Avatar("file://" + png, "next");
+            var flag = new GameObject("Flag").AddComponent<NetworkImage>();
+            flag.load(new NetworkImageData(server.BaseUrl + "images/flags/VN.png", "flag_VN.gif"));
+            Run("wait 1");
+            Assert.Equal("avatar_default", missing.GetComponent<Image>().sprite.name);
+            Assert.False(File.Exists(Path.Combine(dataDir, "avatars/missing.jpg")));
+            Assert.Null(flag.GetComponent<Image>().sprite);
+            Assert.False(File.Exists(Path.Combine(dataDir, "flag_VN.gif")));
+            Assert.True(File.Exists(Path.Combine(dataDir, "avatars/next.jpg")));
         }
 
         [Fact]

@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using QuaroNor;
 using QuaroNor.UI;
@@ -34,6 +35,25 @@ namespace Tests
             Assert.Contains("Renegade", rows);
             Assert.Contains("http://127.0.0.1:" + server.Port + "/tracks/Pixel_Rain.mid", SongData.songList.Select(s => s.urlTrack));
             Assert.Contains(IAPManager.products, p => p.value == 4000);
+        }
+
+        [Fact]
+        public void AFailedDownloadLeavesTheCachedFileAndGivesNoData()
+        {
+            Launch();
+            string text = Path.Combine(dataDir, "Localization", "EN.txt"), picture = Path.Combine(dataDir, "picture.png");
+            Directory.CreateDirectory(Path.GetDirectoryName(text));
+            File.WriteAllText(text, "cached");
+            File.WriteAllText(picture, "cached");
+            string gotText = "";
+            Texture gotPicture = new Texture2D(1, 1);
+            GameSystem.instance.StartCoroutine(DownloadHelper.downloadTextFile(server.BaseUrl + "lang/XX.txt", text, s => gotText = s));
+            GameSystem.instance.StartCoroutine(DownloadHelper.downloadTexture(server.BaseUrl + "images/none.png", picture, t => gotPicture = t));
+            Run("wait 1");
+            Assert.Null(gotText);
+            Assert.Equal("cached", File.ReadAllText(text));
+            Assert.Null(gotPicture);
+            Assert.Equal("cached", File.ReadAllText(picture));
         }
 
         [Fact]

@@ -107,9 +107,9 @@ namespace QuaroNor
             // cannot reopen or run the callback.
             if (hiding)
                 return;
-            // Once both files have reported, success or not, the stall timer has nothing left to
-            // watch.
-            if (completeFileAudio && completeFileTrack && waitCoroutine != null)
+            // Once the audio, the one download the stall timer watches, has reported, success or
+            // not, the timer has nothing left to watch.
+            if (completeFileAudio && waitCoroutine != null)
             {
                 GameSystem.instance.StopCoroutine(waitCoroutine);
                 waitCoroutine = null;

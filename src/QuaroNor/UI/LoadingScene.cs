@@ -217,7 +217,7 @@ namespace QuaroNor.UI
                         // Only a newer server revision starts a download.
                         if (currentRevision < revision)
 			            {
-				            loadNewLanguageFile(code, url);
+				            loadNewLanguageFile(code, url, revision);
 			            }
 		            }
                     // The check time is saved even when some downloads are still running or fail
@@ -232,7 +232,7 @@ namespace QuaroNor.UI
             });
         }
 
-        void loadNewLanguageFile(String languageCode, String url)
+        void loadNewLanguageFile(String languageCode, String url, int revision)
         {
 
             string path = Application.persistentDataPath;
@@ -243,6 +243,12 @@ namespace QuaroNor.UI
             GameSystem.instance.StartCoroutine(DownloadHelper.downloadTextFile(url, filePath, (String text) =>
             {
             	Log("loadNewLanguageFile complete: " + languageCode + ", file = " + filePath);
+                // Only a saved file takes the server revision, so a failed download is fetched again at the
+                // next check.
+                if (text != null)
+                {
+                    PlayerPrefs.SetInt(Constant.KEY_REVISION_LANGUAGE + "_" + languageCode, revision);
+                }
 
                 // The live language is reloaded only when the downloaded file matches the user's
                 // language.
