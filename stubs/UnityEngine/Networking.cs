@@ -109,6 +109,7 @@ namespace UnityEngine.Networking
     {
         internal byte[] body;
         public string contentType { get; set; }
+        public void Dispose() { }
     }
 
     public class UploadHandlerRaw : UploadHandler

@@ -37,7 +37,7 @@ namespace QuaroNor.Parse {
 			var url = env + "/functions/" + cloudFunction;
 			// Form fields are sent url-encoded; the function name is appended to the configured
 			// base URL after "/functions/".
-			var request = UnityWebRequest.Post(url, formFields);
+			using var request = UnityWebRequest.Post(url, formFields);
 
 			request.SetRequestHeader("X-Parse-Application-Id", "YOUR_PARSE_APP_ID");
 			request.SetRequestHeader("X-Parse-REST-API-Key", "YOUR_PARSE_REST_API_KEY");
@@ -55,8 +55,7 @@ namespace QuaroNor.Parse {
 			}
 			else
 			{
-				// Unlike the error branch, response itself is not null-checked here.
-				if (response.onSuccess != null)
+				if (response != null && response.onSuccess != null)
 					response.onSuccess(request.downloadHandler.text);
 			}
 		}
@@ -72,7 +71,7 @@ namespace QuaroNor.Parse {
 			var url = env + "/functions/" + cloudFunction;
 
 			// The form body is replaced by the raw JSON upload handler set below.
-			var request = UnityWebRequest.Post(url, "POST");
+			using var request = UnityWebRequest.Post(url, "POST");
 
 			request.SetRequestHeader("X-Parse-Application-Id", "YOUR_PARSE_APP_ID");
 			request.SetRequestHeader("X-Parse-REST-API-Key", "YOUR_PARSE_REST_API_KEY");
@@ -81,6 +80,7 @@ namespace QuaroNor.Parse {
 			UploadHandlerRaw uploadHandler = new UploadHandlerRaw(jsonByte);
 			// Marks the body as JSON so the server parses the UTF-8 bytes as parameters.
 			uploadHandler.contentType = "application/json";
+			request.uploadHandler.Dispose();
 			request.uploadHandler = uploadHandler;
 
 			yield return request.SendWebRequest();
@@ -96,7 +96,7 @@ namespace QuaroNor.Parse {
 			}
 			else
 			{
-				if (response.onSuccess != null && response.onSuccess != null)
+				if (response != null && response.onSuccess != null)
 				{
                     // Exceptions thrown by the success callback are logged here instead of
                     // escaping the coroutine.

@@ -53,7 +53,7 @@ namespace TapBattle.Networking
 
 		private static IEnumerator sendGetRequestCoroutine (string url, Response response)
 		{
-			UnityWebRequest www = UnityWebRequest.Get (url);
+			using UnityWebRequest www = UnityWebRequest.Get (url);
 			yield return www.SendWebRequest ();
 
 			// Covers both transport failures and HTTP error status codes.
