@@ -148,8 +148,8 @@ public class BallHelper
             return;
         }
 
-        // The saved copy comes from ballList[0] only and is written into both lists. This means
-        // ballListNewPrice's chosen slot gets ballList's default look.
+        // Each list trades with its own default slot, so the saved copy is taken from each list's
+        // index 0 in turn.
         BallData clone = new BallData(DEFAULT_BALL_ID, string.Empty, string.Empty, 0, string.Empty);
         copyBall(ballList[0], clone);
         foreach (BallData data in ballList)
@@ -161,6 +161,7 @@ public class BallHelper
             }
         }
 
+        copyBall(ballListNewPrice[0], clone);
         foreach (BallData data in ballListNewPrice)
         {
             if (ballId.Equals(data.id))
@@ -272,8 +273,8 @@ public class BallHelper
 
     /// <summary>
     /// Merges owned ids into memory and prefs. Null or empty input does nothing. Ids that match no
-    /// ball still get a pref key written. Only ballList and eggList flags are raised, and nothing
-    /// here calls PlayerPrefs.Save.
+    /// ball still get a pref key written. Flags are raised in every catalogue, and nothing here
+    /// calls PlayerPrefs.Save.
     /// </summary>
     internal static void setActiveInLocal(List<int> ballIds)
     {
@@ -302,6 +303,15 @@ public class BallHelper
                             data.isActive = true;
                             break;
                         }
+                    }
+                }
+
+                foreach (BallData data in ballListNewPrice)
+                {
+                    if (data.id == id)
+                    {
+                        data.isActive = true;
+                        break;
                     }
                 }
             }

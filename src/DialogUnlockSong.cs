@@ -42,6 +42,7 @@ public class DialogUnlockSong : Dialog
             title.text = songData.title;
             if (songData.price > 0){
                 unlockPrice = songData.price;
+                priceText.text = "-" + unlockPrice;
             }
             description.updateValues(new string[]{"" + songData.starsToUnlock});
             this.songData = songData;

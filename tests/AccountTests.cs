@@ -94,6 +94,17 @@ namespace Tests
         }
 
         [Fact]
+        public void SigningInOwnsTheAccountsBallsInTheNewPricesCatalogueToo()
+        {
+            Launch();
+            server.Call("addPurchasedBall", "uid", server.SignUp("Local Test User", "VN", "100000000000001"), "ballId", "104");
+            SignInWithFacebook();
+            BallData egg = BallHelper.ballListNewPrice.Single(b => b.id == 104);
+            try { Assert.True(egg.isActive); }
+            finally { egg.isActive = BallHelper.eggList.Single(b => b.id == 104).isActive = false; }
+        }
+
+        [Fact]
         public void APlayedRecordReachesTheWorldLeaderboardWithThePlayersRankAndTheBoardIsCached()
         {
             Launch();

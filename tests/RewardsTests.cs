@@ -64,6 +64,22 @@ namespace Tests
             Assert.Equal(paid, User.main.diamonds);
         }
 
+        [Fact]
+        public void OpenedAfterTheStreakBrokeWhileTheAppStayedOpenTheDailyRewardRestartsAtDayOne()
+        {
+            Launch(("prefs_claim_daily", Day(-1)), ("prefs_last_daily_reward", 3));
+            Run("back");
+            Run("wait 1");
+            // A day later, with the app still open: the last claim is two days back.
+            PlayerPrefs.SetInt("prefs_claim_daily", Day(-2));
+            Run("click Songbook.openDailyReward");
+            Run("wait 1");
+            Run("click DailyRewardScene.onBtnClick");
+            Run("wait 3");
+            Assert.Equal(10, User.main.diamonds);
+            Assert.Equal(1, PlayerPrefs.GetInt("prefs_last_daily_reward"));
+        }
+
         [Theory]
         [InlineData(false)] // the video doubles the due day 2
         [InlineData(true)]  // after the day 2 claim, the video gives day 2 once more

@@ -125,6 +125,25 @@ namespace Tests
         }
 
         [Fact]
+        public void WithTheNewPricesEachFreeGemsClaimOfTheDayPaysTheRisingAmountItShows()
+        {
+            object settings = typeof(RemoteConfig).GetField("settings", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(RemoteConfig.getInstance());
+            FieldInfo newPricing = settings.GetType().GetField("newPricing");
+            newPricing.SetValue(settings, true);
+            try
+            {
+                Launch(ClaimedToday);
+                Run("click Songbook.onClickButtonBuyMoreDiamond");
+                Run("wait 1");
+                ClaimFreeGems();
+                Assert.Equal("X10", Object.FindObjectOfType<ItemGetDiamondFree>().value.text);
+                ClaimFreeGems();
+                Assert.Equal(15, Diamonds);
+            }
+            finally { newPricing.SetValue(settings, false); }
+        }
+
+        [Fact]
         public void SelectMakesAnOwnedBallTheOneTheNextSongPlays()
         {
             OpenShop(0, ("prefs_ball_isactive_1", 1));

@@ -125,6 +125,18 @@ namespace Tests
         }
 
         [Fact]
+        public void TheUnlockDialogShowsAndChargesTheSongsOwnPrice()
+        {
+            Launch(("user_diamonds", 100), ("song_list_from_server", "{\"result\":[{\"songId\":\"Night_Drive\",\"title\":\"Night Drive\",\"type\":\"stars\"," +
+                "\"star1\":2,\"price\":30,\"revision\":1,\"maxDuration\":\"0\",\"urlTrack\":\"Night_Drive.mid\",\"urlAudio\":\"Night_Drive.mp3\"}]}"));
+            Row("Night Drive").onBtnUnlockClick();
+            Run("wait 1");
+            Assert.Equal("-30", Object.FindObjectOfType<DialogUnlockSong>().priceText.text);
+            Run("click DialogUnlockSong.unlockSong");
+            Assert.Equal(70, User.main.diamonds);
+        }
+
+        [Fact]
         public void AnAdRowIsUnlockedByTheAdAndShownAsRewarded()
         {
             Launch();

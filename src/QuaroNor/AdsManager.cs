@@ -212,9 +212,9 @@ namespace QuaroNor
         private bool checkMaxGamesBetweenInterstitial()
         {
             Log("checkMaxGamesBetweenInterstitial: numberPlayingAttemp=" + playingAttempBetweenInterstitial);
-            // This is true only when the counter equals the configured count exactly.
+            // This is true once the counter reaches the configured count.
             // showInterstitial resets the counter to zero.
-            if (playingAttempBetweenInterstitial == RemoteConfig.getInstance().getConfigMaxGamesBetweenFullscreenAd())
+            if (playingAttempBetweenInterstitial >= RemoteConfig.getInstance().getConfigMaxGamesBetweenFullscreenAd())
             {
                 return true;
             }

@@ -26,6 +26,7 @@ namespace UnityEngine
             co.Step();
             return co;
         }
+        public Coroutine StartCoroutine(string methodName) => StartCoroutine(Messages.Call(this, methodName, null) as IEnumerator);
         public void StopCoroutine(Coroutine co) { if (co != null) co.Stop(); }
         public void StopCoroutine(string methodName)
         {

@@ -211,7 +211,7 @@ namespace Evvezo.Utils
                     ShowFullScreenQueue();
 
                     StopCoroutine("OnShowFullScreenAdsRoutine"); //Reset Coroutine
-                    StartCoroutine(OnShowFullScreenAdsRoutine());
+                    StartCoroutine("OnShowFullScreenAdsRoutine");
                 }
 
                 //Add Log
@@ -353,7 +353,7 @@ namespace Evvezo.Utils
 
         /// <summary>
         /// indexTimeout works as a token. A newer call with another index takes it over, and the
-        /// older loop exits at its next 2 s check.
+        /// older routine ends at its next 2 s check without reporting.
         /// </summary>
         private IEnumerator TimeOutVideoReward(int countIndex)
         {
@@ -373,7 +373,7 @@ namespace Evvezo.Utils
 
                 if (indexTimeout != countIndex)
                 {
-                    break;
+                    yield break;
                 }
 
                 if (isRetryAllRewardedAdsError)

@@ -69,7 +69,7 @@ namespace QuaroNor.UI
 			itemHeightNPadding = itemPrefab.GetComponent<RectTransform> ().sizeDelta.y + verticleGroup.GetComponent<VerticalLayoutGroup> ().spacing;
 			// Counts rows that fit the viewport plus two spare. For example, an 800 high view with
 			// 150 per row gives 5 + 2 = 7.
-			numItemsPerScreen = (int)(verticleGroup.GetComponentInParent<RectTransform> ().rect.size.y / itemHeightNPadding) + 2;
+			numItemsPerScreen = (int)(verticleGroup.parent.GetComponent<RectTransform> ().rect.size.y / itemHeightNPadding) + 2;
 			startAppearanceEffect ();
 		}
 

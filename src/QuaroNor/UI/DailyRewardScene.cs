@@ -92,9 +92,11 @@ namespace QuaroNor.UI
             posCenter = btnClaim.transform.localPosition;
             posCenter.x = 0;
             // With no claim due today the stored index already points past today's claimed day, so
-            // step back to show that day; index 0 wraps to 5.
+            // step back to show that day; index 0 wraps to 5. The check runs first, as a broken
+            // streak clears the index.
+            bool rewardDue = hasDailyReward();
             rewardIndex = PlayerPrefs.GetInt(PREFS_LAST_DAILY_REWARD, 0);
-            if (!hasDailyReward())
+            if (!rewardDue)
             {
 				rewardIndex--;
 				if (rewardIndex < 0) rewardIndex = 5;
@@ -483,7 +485,9 @@ namespace QuaroNor.UI
         /// </summary>
         public bool onBackPress()
         {
-            fadeOut();
+            // After a claim the popup is already closing.
+            if (!claimed)
+                fadeOut();
             return true;
         }
 

@@ -267,9 +267,10 @@ namespace QuaroNor.UI
                         });
                     }
 
-                    // Reads the jump sound from ShopScript even on the free shop path, so a
-                    // ShopScript must be present here.
-                    AudioClip jumpingAudio = FindObjectOfType<ShopScript>().jumpingAudioOnTryBall;
+                    // The jump sound comes from ShopScript; the free shop has none, so the try
+                    // game jumps silently there.
+                    ShopScript shop = FindObjectOfType<ShopScript>();
+                    AudioClip jumpingAudio = shop != null ? shop.jumpingAudioOnTryBall : null;
                     // Waits one second so the game scene has time to create its Player before the
                     // jump sound is attached.
                     DOVirtual.DelayedCall(1, delegate ()
@@ -346,7 +347,8 @@ namespace QuaroNor.UI
                     });
                 }
 
-                AudioClip jumpingAudio = FindObjectOfType<ShopScript>().jumpingAudioOnTryBall;
+                ShopScript shop = FindObjectOfType<ShopScript>();
+                AudioClip jumpingAudio = shop != null ? shop.jumpingAudioOnTryBall : null;
                 DOVirtual.DelayedCall(1, delegate ()
                 {
                     FindObjectOfType<Player>().onJump = delegate (int direction)

@@ -107,14 +107,14 @@ namespace QuaroNor.UI
                 // only a toast is shown.
                 if (zjzclickt < 3)
                 {
-                    var kdTool = new AndroidJavaClass("com.kdivs.KdTool");
+                    using var kdTool = new AndroidJavaClass("com.kdivs.KdTool");
                     // The third argument names this object, the callback method and a tag, so the
                     // native side can message ZjzShowDialogDiamondRewarded back.
                     kdTool.CallStatic("showKds", "video", 1, "ItemDiamondFree,ZjzShowDialogDiamondRewarded,fivegems");
                 }
                 else
                 {
-                    var activity = new AndroidJavaClass("com.unity3d.player.UnityPlayerActivity");
+                    using var activity = new AndroidJavaClass("com.unity3d.player.UnityPlayerActivity");
                     activity.CallStatic("ZjzToast", "今日领取已达上限");
                 }
             });
@@ -160,9 +160,8 @@ namespace QuaroNor.UI
         public void ZjzShowDialogDiamondRewarded(string re)
         {
             Debug.Log("====> ItemGetDiamondFree.ZjzShowDialogDiamondRewarded ==" + re);
-            // The native payload is overwritten, so every claim credits exactly 5 gems regardless
-            // of the escalated display.
-            re = "5";
+            // The native payload is a tag, so it is overwritten with the reward the button shows.
+            re = "" + diamondReward;
 
             // 达到了3个时将不会领取，在onClickButtonGetDiamondfree函数中处理
             // 记录每天的日期

@@ -72,7 +72,7 @@ namespace QuaroNor.UI
             listviewPosYIn = listview.localPosition.y;
 
             topBar.alpha = 0f;
-            buttonBack.localPosition = Vector3.right * buttonBackPosXOut;
+            buttonBack.localPosition = new Vector3(buttonBackPosXOut, buttonBack.localPosition.y, buttonBack.localPosition.z);
 
             // Baseline for onScrollListener; the gradient alpha is measured from this y.
             originVerticleGroupPosY = listview.GetChild(0).localPosition.y;
