@@ -29,8 +29,8 @@ public class ChallengeCountDown : MonoBehaviour
             ParseClient.getChallengeRemainingTime((long timeMs) =>
             {
                 // The reply can arrive after this object is destroyed; Unity's overloaded null
-                // check stops StartCoroutine on a dead component.
-                if(gameObject != null)
+                // check on the component stops the work on a dead one, whose gameObject would throw.
+                if(this != null)
                 {
                     // A zero or negative answer other than -1 still starts the countdown, which
                     // then ends at once and raises Ended.
@@ -51,7 +51,9 @@ public class ChallengeCountDown : MonoBehaviour
                         ChallengeHelper.cacheRemainingTimeSeconds(timeMs / 1000);
                     }
                     print("getChallengeRemainingTime: timeMs = " + timeMs);
-                    StartCoroutine(countDown(timeMs/1000));
+                    // An inactive object cannot run a coroutine; OnEnable starts the countdown again.
+                    if (gameObject.activeInHierarchy)
+                        StartCoroutine(countDown(timeMs/1000));
                 }
                 
             });

@@ -55,7 +55,10 @@ public class ChallengeLeaderboardScene : MonoBehaviour, BackPressListener
                 if (newRecords != null)
                 {
                     this.records = newRecords;
-                    updateUI(isCacheValid);
+                    // Back may have unloaded this scene before the reply; the challenge scene still
+                    // refreshes.
+                    if (this != null)
+                        updateUI(isCacheValid);
                     GameObject.FindObjectOfType<ChallengeScene>().updateUI();
                 }
             });

@@ -17,10 +17,13 @@ public class ChallengeRewardUI : MonoBehaviour
     float maxY;
     float scaleFactor;
     bool isShowing;
+    float iconScaleY;
 
     void Awake()
     {
         Device.initialize();
+        // Read before any flip, so a flip started mid-tween still ends at the full size.
+        iconScaleY = Mathf.Abs(iconDropdown.localScale.y);
         swipeDetector.DLG_OnBeginDrag = onBeginDrag;
         swipeDetector.DLG_OnDrag = onDrag;
         swipeDetector.DLG_OnSwipeUp = onSwipeUp;
@@ -93,14 +96,14 @@ public class ChallengeRewardUI : MonoBehaviour
         transform.DOLocalMoveY(maxY, 0.35f).SetEase(Ease.OutBack);
         // Dropdown icon points by the sign of its Y scale: positive when shown, flipped when
         // hidden.
-        iconDropdown.DOScaleY(Mathf.Abs(iconDropdown.localScale.y), 0.2f);
+        iconDropdown.DOScaleY(iconScaleY, 0.2f);
     }
 
     public void animHide()
     {
         isShowing = false;
         transform.DOLocalMoveY(minY, 0.35f).SetEase(Ease.OutBack);
-        iconDropdown.DOScaleY(-Mathf.Abs(iconDropdown.localScale.y), 0.2f);
+        iconDropdown.DOScaleY(-iconScaleY, 0.2f);
     }
 
     public void setRewardData(List<ChallengeReward> rewardData)
@@ -108,8 +111,9 @@ public class ChallengeRewardUI : MonoBehaviour
         for (int i = 0; i < listItem.childCount; i++)
         {
             var item = listItem.GetChild(i).GetComponent<ChallengeRewardItem>();
-            item.gameObject.SetActive(true);
-            item.setData(i, rewardData);
+            item.gameObject.SetActive(i < rewardData.Count);
+            if (i < rewardData.Count)
+                item.setData(i, rewardData);
         }
         // Delayed so minY is set before maxY is computed from it.
         Invoke("updateUI", 0.5f);

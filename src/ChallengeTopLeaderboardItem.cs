@@ -47,12 +47,16 @@ public class ChallengeTopLeaderboardItem : MonoBehaviour
 
         flag.gameObject.SetActive(true);
         string countryCode = record.user.country;
-        // Flags are loaded only for a non-empty code other than "xx". The flag object is still
-        // made active, so whatever image it held before stays visible.
+        // Flags are loaded only for a non-empty code other than "xx". Otherwise the flag is
+        // hidden, so an image left from an earlier user does not show.
         if (!string.IsNullOrEmpty(countryCode) && !countryCode.Equals("xx"))
         {
             string name = "flag_" + countryCode + ".gif";
             flag.load(new NetworkImageData(QuaroNor.RemoteConfig.getInstance().getImageURL() + "flags/" + countryCode + ".png", name, "language_icon", null));
+        }
+        else
+        {
+            flag.gameObject.SetActive(false);
         }
     }
 

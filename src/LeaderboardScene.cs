@@ -261,6 +261,7 @@ public class LeaderboardScene : MonoBehaviour,BackPressListener {
             }
 
         } else {
+            textLoading.SetActive (false);
             if (currentTabId == MenuTab.Friend) {
                 top1.setStateInvite ();
             } else {

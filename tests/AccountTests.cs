@@ -128,6 +128,23 @@ namespace Tests
         }
 
         [Fact]
+        public void AnEmptyBoardHidesTheLoadingTextOnTheFriendTabAndOnceTheWorldRequestIsAnswered()
+        {
+            Launch();
+            Run("click SongHolder.onClickButtonLeaderboard");
+            Run("wait 2");
+            var board = Object.FindObjectOfType<LeaderboardScene>();
+            // The world tab shows the loading text until its request is answered; then the friend tab is chosen.
+            Run("click LeaderboardScene.onSelectTabWorld");
+            Run("click LeaderboardScene.onSelectTabFriend");
+            Assert.False(board.textLoading.activeSelf);
+            Run("wait 1");
+            Run("click LeaderboardScene.onSelectTabWorld");
+            Assert.False(board.textLoading.activeSelf);
+            Assert.True(board.textMoreComming.activeSelf);
+        }
+
+        [Fact]
         public void SignupCodesTellNewExistingAndRefusedAccountsAndAFailureShowsTheErrorDialog()
         {
             Launch();

@@ -194,5 +194,16 @@ namespace Tests
             Assert.Equal(diamonds, User.main.diamonds);
             Assert.Equal("You've already claimed this reward", Object.FindObjectOfType<DialogSampleScript>().dialogBody.text);
         }
+
+        [Fact]
+        public void AChallengeWithFewerTiersThanRewardRowsHidesTheRowsLeft()
+        {
+            Open(null);
+            ChallengeScene.challengeData.rewards.RemoveRange(3, 2);
+            Scene.updateUI();
+            var rows = Scene.challengeRewardUI.listItem.Cast<Transform>().Select(t => t.GetComponent<ChallengeRewardItem>()).ToArray();
+            Assert.Equal(new[] { true, true, true, false, false }, rows.Select(r => r.gameObject.activeSelf));
+            Assert.Equal("3+", rows[2].rank.text);
+        }
     }
 }

@@ -489,13 +489,13 @@ namespace QuaroNor.UI
             leaderboardScene.onFriendRankUpdated = () =>
             {
                 // This holder may have no leaderboard button. In that case the first holder with
-                // the same song id is updated instead.
+                // the same song id and a leaderboard button is updated instead.
                 if (buttonLeaderboard == null)
                 {
                     SongHolder[] holders = FindObjectsOfType<SongHolder>();
                     foreach (SongHolder holder in holders)
                     {
-                        if (holder.songData != null && holder.songData.songId.Equals(songData.songId))
+                        if (holder.buttonLeaderboard != null && holder.songData != null && holder.songData.songId.Equals(songData.songId))
                         {
                             holder.updateButtonLeaderboard();
                             break;
