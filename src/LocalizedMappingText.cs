@@ -46,21 +46,22 @@ public class LocalizedMappingText : LeanLocalizedBehaviour
 
                 Debug.Log("====> LocalizedMappingText====" + item + "====");
 
-                // These exact English phrases are swapped for fixed Chinese text before
-                // formatting, whatever the current language.
-                if (item.Equals("You need {0} additional diamonds"))
+                // With Chinese current, these exact English phrases (left untranslated) are
+                // swapped for fixed Chinese text before formatting.
+                bool chinese = LeanLocalization.CurrentLanguage.Equals("ZH");
+                if (chinese && item.Equals("You need {0} additional diamonds"))
                 {
                     item = "你还需要{0}钻石才可以购买";
                 }
-                if (item.Equals("Get {0} stars to unlock"))
+                if (chinese && item.Equals("Get {0} stars to unlock"))
                 {
                     item = "你还需要{0}星星才能解锁";
                 }
-                if (item.Equals("Get {0} stars to unlock this song"))
+                if (chinese && item.Equals("Get {0} stars to unlock this song"))
                 {
                     item = "获得{0}星星解锁此歌曲";
                 }
-                if (item.Equals("You got {0} diamonds"))
+                if (chinese && item.Equals("You got {0} diamonds"))
                 {
                     item = "你获得了{0}颗钻石";
                 }
@@ -133,7 +134,7 @@ public class LocalizedMappingText : LeanLocalizedBehaviour
             {
                 // Forces the parent layout to resize right away after a text change; exceptions
                 // here are ignored.
-                LayoutRebuilder.ForceRebuildLayoutImmediate (transform.GetComponentInParent<RectTransform> ());
+                LayoutRebuilder.ForceRebuildLayoutImmediate (transform.parent.GetComponent<RectTransform> ());
             }
             catch
             {

@@ -15,17 +15,23 @@ public class PopupQueue
 		// Shows only when the queue was empty; otherwise it waits for earlier dismissals.
 		if (popups.Count == 1 )
 		{
-			popup.show(onPopupDismiss);
+			popup.show(() => onPopupDismiss(popup));
 		}
 	}
 	
-	static void onPopupDismiss()
+	static void onPopupDismiss(Popup popup)
 	{
+		// A popup shown before clear() is no longer in the queue: its dismissal changes nothing.
+		if ( popups.Count == 0 || popups[popups.Count-1] != popup )
+		{
+			return;
+		}
 		popups.RemoveAt( popups.Count-1 );
 		
 		if ( popups.Count > 0 )
 		{
-			popups[popups.Count-1].show(onPopupDismiss);
+			Popup next = popups[popups.Count-1];
+			next.show(() => onPopupDismiss(next));
 		}
 	}
 	public static void clear()

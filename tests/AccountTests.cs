@@ -155,5 +155,21 @@ namespace Tests
             SignInWithFacebook();
             Assert.Equal("Error", Object.FindObjectOfType<DialogSampleScript>().dialogTitle.text);
         }
+
+        [Fact]
+        public void AnActionThatEndsAfterTheQueueWasClearedLeavesTheQueuedOnesWaitingInTurn()
+        {
+            var queue = new ActionQueue();
+            System.Action completeOld = null, completeNew = null;
+            int laterStarted = 0;
+            queue.enqueue(new DelegateAction().delegateStart(onComplete => completeOld = onComplete));
+            queue.clear();
+            queue.enqueue(new DelegateAction().delegateStart(onComplete => completeNew = onComplete));
+            queue.enqueue(new DelegateAction().delegateStart(onComplete => laterStarted++));
+            completeOld();
+            Assert.Equal(0, laterStarted);
+            completeNew();
+            Assert.Equal(1, laterStarted);
+        }
     }
 }

@@ -157,5 +157,20 @@ namespace Tests
             Run("wait 6");
             Assert.True(TutorialController.launchedTutorial());
         }
+
+        /// <summary>Stops listening when it hears an event, as an object that hides itself does.</summary>
+        class Quitter : EventListener<GameEvent>
+        {
+            public void OnEvent(GameEvent e) => this.StopEventListener<GameEvent>();
+        }
+
+        [Fact]
+        public void AListenerThatStopsListeningOnAnEventLeavesTheEventToTheOthers()
+        {
+            new Quitter().StartEventListener<GameEvent>();
+            this.StartEventListener<GameEvent>();
+            EventManager.TriggerEvent(new GameEvent(GameEvent.EVENT_GAMEOVER));
+            Assert.Equal(new[] { GameEvent.EVENT_GAMEOVER }, events);
+        }
     }
 }

@@ -216,5 +216,29 @@ namespace Tests
             Assert.False(Loaded("LoadingSong"));
             Assert.Equal("Error", Object.FindObjectOfType<DialogSampleScript>().dialogTitle.text);
         }
+
+        [Fact]
+        public void APopupDismissedAfterTheQueueWasClearedLeavesTheQueuedOnesWaitingInTurn()
+        {
+            Action dismissOld = null, dismissNew = null;
+            int laterShown = 0;
+            PopupQueue.enqueue(new DelegatePopup().delegateShow(onDismiss => dismissOld = onDismiss));
+            PopupQueue.clear();
+            PopupQueue.enqueue(new DelegatePopup().delegateShow(onDismiss => dismissNew = onDismiss));
+            PopupQueue.enqueue(new DelegatePopup().delegateShow(onDismiss => laterShown++));
+            dismissOld();
+            Assert.Equal(0, laterShown);
+            dismissNew();
+            Assert.Equal(1, laterShown);
+        }
+
+        [Fact]
+        public void ALockedRowShowsTheDownloadedEnglishPhraseAsItIs()
+        {
+            Directory.CreateDirectory(Path.Combine(dataDir, "Localization"));
+            File.WriteAllText(Path.Combine(dataDir, "Localization", "EN.txt"), "stars_to_unlock = Get {0} stars to unlock\n");
+            Launch();
+            Assert.Equal("Get 4 stars to unlock", Row("Make Them Move").descriptionText.GetComponent<UnityEngine.UI.Text>().text);
+        }
     }
 }

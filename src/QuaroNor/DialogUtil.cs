@@ -16,9 +16,9 @@ namespace QuaroNor {
             DialogListener listener = new DialogListener();
             GameSystem.instance.StartCoroutine(loadDialogScene(()=>{
                 DialogSampleScript[] dialogs = GameObject.FindObjectsOfType<DialogSampleScript>();
-                // Assumes the newest dialog is last in the array when several dialog scenes are
-                // loaded.
-                dialogs[dialogs.Length-1].showDialogConfirm(title, description, confirmButtonText, listener);
+                // The array's order is unspecified: the new dialog is the one that no show call
+                // has set up yet.
+                Array.Find(dialogs, d => d.listener == null).showDialogConfirm(title, description, confirmButtonText, listener);
             }));
             return listener;
         }
@@ -27,7 +27,7 @@ namespace QuaroNor {
             DialogListener listener = new DialogListener();
             GameSystem.instance.StartCoroutine(loadDialogScene(()=>{
                 DialogSampleScript[] dialogs = GameObject.FindObjectsOfType<DialogSampleScript>();
-                dialogs[dialogs.Length-1].showDialog2Buttons(title, description, leftButtonText, rightButtonText, listener);
+                Array.Find(dialogs, d => d.listener == null).showDialog2Buttons(title, description, leftButtonText, rightButtonText, listener);
             }));
             return listener;
         }
@@ -37,7 +37,7 @@ namespace QuaroNor {
 			DialogListener listener = new DialogListener();
 			GameSystem.instance.StartCoroutine(loadDialogScene(() => {
 				DialogSampleScript[] dialogs = GameObject.FindObjectsOfType<DialogSampleScript>();
-				dialogs[dialogs.Length - 1].showDialog3Buttons(title, description, topButtonLabel, midButtonLabel, bottomButtonLabel, listener);
+				Array.Find(dialogs, d => d.listener == null).showDialog3Buttons(title, description, topButtonLabel, midButtonLabel, bottomButtonLabel, listener);
 			}));
 			return listener;
 		}

@@ -34,18 +34,22 @@ namespace QuaroNor {
 			actions.Insert (0, action);
 			if(actions.Count == 1) {
 				action.start(() => {
-					onActionCompleted();
+					onActionCompleted(action);
 				});
 			}
 		}
 
-		void onActionCompleted() {
-			if (this.actions.Count > 0) {
-				actions.RemoveAt (actions.Count - 1);
+		void onActionCompleted(GeneralAction action) {
+			// An action still running when clear() was called is no longer in the queue: its completion
+			// changes nothing.
+			if (this.actions.Count == 0 || actions[actions.Count - 1] != action) {
+				return;
 			}
+			actions.RemoveAt (actions.Count - 1);
 			if(actions.Count > 0) {
-				actions[actions.Count - 1].start(() => {
-					onActionCompleted();
+				GeneralAction next = actions[actions.Count - 1];
+				next.start(() => {
+					onActionCompleted(next);
 				});
 			}
 		}

@@ -65,7 +65,8 @@ namespace TapBattle {
 
         /// <summary>
         /// Calls every listener of this exact struct type in the order they were added. With no
-        /// listeners it does nothing.
+        /// listeners it does nothing. It calls those listening when it starts, so a listener may add
+        /// or remove listeners, itself included, while it is called.
         /// </summary>
         public static void TriggerEvent<Event>(Event newEvent) where Event : struct {
             List<EventListenerBase> subscriberList;
@@ -74,7 +75,7 @@ namespace TapBattle {
                 return;
             }
 
-            foreach(EventListenerBase subscriber in subscriberList) {
+            foreach(EventListenerBase subscriber in subscriberList.ToArray()) {
                 (subscriber as EventListener<Event>).OnEvent(newEvent);
             }
         }

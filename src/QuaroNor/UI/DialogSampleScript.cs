@@ -22,7 +22,7 @@ namespace QuaroNor.UI
 
 		private Text bodyText;
 
-		private DialogListener listener;
+		internal DialogListener listener;
 
 		/// <summary>
 		/// Panel height never drops below this, however short the text.
