@@ -22,7 +22,7 @@ public bool debug;
         if(runningText != null) {
             runningText.checkOverlap();
         }
-        Debug.Log("====> ExpandableButton.Start==" + this.gameObject.transform.FindChild("RunningText/Text").gameObject.transform.position);
+        Debug.Log("====> ExpandableButton.Start==" + this.gameObject.transform.FindChild("RunningText/Text")?.gameObject.transform.position);
     }	
 	
 	void Update () {

@@ -28,7 +28,7 @@ public class TextShrinkDirector : MonoBehaviour {
                 {
                     // The parent layout is rebuilt now so its width follows the trimmed text in
                     // the same frame.
-                    LayoutRebuilder.ForceRebuildLayoutImmediate (GetComponentInParent<RectTransform> ());
+                    LayoutRebuilder.ForceRebuildLayoutImmediate (transform.parent.GetComponent<RectTransform> ());
                 }
             } 
             catch { }

@@ -19,6 +19,8 @@ namespace QuaroNor.UI
 
         public Transform developGroup;
 
+        private bool closing;
+
         // Use this for initialization
         void Start()
         {
@@ -37,6 +39,12 @@ namespace QuaroNor.UI
 
         public void onClickButtonBack()
         {
+            // A second press during the 0.3 s exit does nothing.
+            if (closing)
+            {
+                return;
+            }
+            closing = true;
             SoundManager.playSoundOnClick();
             sceneTitle.DOFade(0, 0.3f);
             iconGroup.DOFade(0, 0.3f);

@@ -21,7 +21,7 @@ namespace QuaroNor.UI
                 // width.
                 if (GetComponentInParent<HorizontalLayoutGroup>() != null)
                 {
-                    LayoutRebuilder.ForceRebuildLayoutImmediate(GetComponentInParent<RectTransform>());
+                    LayoutRebuilder.ForceRebuildLayoutImmediate(transform.parent.GetComponent<RectTransform>());
                 }
             }
             catch { }
