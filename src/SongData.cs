@@ -227,11 +227,12 @@ public class SongData
         {
             try
             {
-                // A parse failure drops all server songs silently, leaving just the built-in ones.
+                // A parse failure is logged and drops all server songs, leaving just the built-in ones.
                 songList.AddRange(parseSongListFromServer(songListFromServer));
             }
-            catch
+            catch (System.Exception e)
             {
+                Debug.LogError("parse song list from server error: " + e.ToString());
             }
         }
         else
@@ -367,7 +368,7 @@ public class SongData
         // Audio path mirrors the track path, e.g. "encrypted/X" gives "encrypted/mp3/X".
         localSong.mp3 = localSong.file.Replace("encrypted/", "encrypted/mp3/");
         // Throws on a null or non-numeric maxDuration, which aborts the whole server list parse.
-        localSong.maxDuration = float.Parse(cloudSong.maxDuration);
+        localSong.maxDuration = float.Parse(cloudSong.maxDuration, System.Globalization.CultureInfo.InvariantCulture);
         localSong.isNewSong = cloudSong.isNewSong;
         localSong.star1 = cloudSong.star1;
         localSong.star2 = cloudSong.star2;
@@ -407,19 +408,19 @@ public class SongData
     internal static void checkToReorderSongs()
     {
         // Moves Make_Them_Move to 1 star and forces it local, shifts EDM Party to 4, then
-        // re-sorts.
+        // re-sorts. The star tiers move too, as the sort takes starsToUnlock from them.
         if (RemoteConfig.getInstance().getConfigNewOrderSongMakeThemMove())
         {
             foreach (var song in songList)
             {
                 if (song.songId.Equals("Make_Them_Move"))
                 {
-                    song.starsToUnlock = 1;
+                    song.starsToUnlock = song.star1 = song.star2 = song.star3 = 1;
                     song.revision = BUILDIN_SONG_REVISION;
                 }
                 else if (song.songId.Equals("EDM Party"))
                 {
-                    song.starsToUnlock = 4;
+                    song.starsToUnlock = song.star1 = song.star2 = song.star3 = 4;
                 }
             }
 

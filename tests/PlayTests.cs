@@ -1,5 +1,8 @@
+using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using QuaroNor;
 using QuaroNor.UI;
 using TapBattle;
 using UnityEngine;
@@ -76,6 +79,22 @@ namespace Tests
             }
         }
 
+        /// <summary>A JSON chart that lists its own two checkpoints; a note file that is no MIDI file.</summary>
+        [Fact]
+        public void AChartKeepsItsTwoCheckpointsAndABrokenNoteFileThrowsItsReason()
+        {
+            Directory.CreateDirectory(dataDir);
+            string chart = Path.Combine(dataDir, "chart.json"), notes = Path.Combine(dataDir, "notes.mid");
+            File.WriteAllText(chart, "{\"tracks\": [{\"notes\": [{\"time\": 0.5}, {\"time\": 1.0}, {\"time\": 1.5}], \"checkPoints\": [1, 2]}]}");
+            SongModel.Song song = null;
+            IEnumerator load = SongModel.Song.fromFile(chart, s => song = s);
+            while (load.MoveNext()) Engine.Frame();
+            Assert.Equal(new[] { 1, 2 }, song.tracks[0].checkPoints);
+            Assert.Equal(1.5f, song.duration);
+            File.WriteAllText(notes, "not a note file");
+            Assert.Throws<InvalidDataException>(() => SongModel.Song.fromEncryptedFile(null, new SongData { file = notes, fromDevice = true }));
+        }
+
         [Fact]
         public void ATapStartsTheRunAndATapAtTheNoteHopsToTheNextPlatformAndItsDiamond()
         {
@@ -131,6 +150,21 @@ namespace Tests
             Assert.Equal(3, Game.getCheckpoint());
             Assert.Contains("item 2", events);
             Assert.True(Loaded("Summary"));
+        }
+
+        /// <summary>The switch out of the game (the summary's Home) after the in-game sky has faded in.</summary>
+        [Fact]
+        public void OnTheSecondThemeSwitchingOutOfTheGameBringsBackTheSkyWithoutTheStars()
+        {
+            Launch();
+            GameSystem.currentTheme = Themes.Theme2;
+            Run("click SongHolder.onClickButtonPlay");
+            Run("wait 3");
+            GradientController sky = GradientController.instance;
+            Assert.False(sky.outgameBackground.gameObject.activeSelf);
+            sky.switchToColorOutGame();
+            Assert.True(sky.outgameBackground.gameObject.activeSelf);
+            Assert.False(sky.starEmitter.activeSelf);
         }
 
         [Fact]

@@ -112,6 +112,21 @@ namespace Tests
             Assert.Equal(0, User.main.diamonds);
         }
 
+        /// <summary>Back a tenth of a second after it opens, as the song list shows it: the close ends within half a second.</summary>
+        [Fact]
+        public void ADailyRewardClosedAtOnceStillLetsTheNextPopupShow()
+        {
+            Launch(ClaimedToday);
+            bool shown = false;
+            Object.FindObjectOfType<Songbook>().showPopupDailyReward();
+            PopupQueue.enqueue(new DelegatePopup().delegateShow(onDismiss => shown = true));
+            Run("wait 0.1");
+            Run("back");
+            Run("wait 1");
+            Assert.False(Loaded("DailyReward"));
+            Assert.True(shown);
+        }
+
         [Fact]
         public void AGiftBoxOpenedFromItsButtonSpinsOwnsABallAndIsUsedUp()
         {

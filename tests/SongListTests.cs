@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using QuaroNor;
 using QuaroNor.UI;
 using UnityEngine;
@@ -65,6 +66,19 @@ namespace Tests
             bool shown = false;
             PopupQueue.enqueue(new DelegatePopup().delegateShow(onDismiss => shown = true));
             Assert.True(shown);
+        }
+
+        [Fact]
+        public void TheNewOrderOpensMakeThemMoveAtOneStarAndEdmPartyAtFour()
+        {
+            // RemoteConfig keeps the settings file's values in a private object.
+            object settings = typeof(RemoteConfig).GetField("settings", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(RemoteConfig.getInstance());
+            FieldInfo newOrder = settings.GetType().GetField("newOrderSongMakeThemMove");
+            newOrder.SetValue(settings, true);
+            try { LaunchWithStars(); }
+            finally { newOrder.SetValue(settings, false); }
+            Assert.True(Row("Make Them Move").buttonPlay.activeSelf);
+            Assert.False(Row("EDM Party").buttonPlay.activeSelf);
         }
 
         [Fact]

@@ -49,9 +49,15 @@ namespace Tests
             Assert.Equal(starsBefore + 3, User.main.stars);
             Assert.Equal(3, CloudOnce.Achievements.get_3_stars.getLocalLevel());
             Assert.Equal(1, CloudOnce.Achievements.complete_1st_song.getLocalLevel());
+            // Restart listed as a result button, as in the scene (the stand-in lists none): the result buttons move out
+            // with the leaderboard's, and Home still leaves once, so the next song gets the other theme.
+            var summary = Object.FindObjectOfType<QuaroNor.TwistTheBall.Summary>();
+            summary.resultButtons.Add(summary.btnRestart.gameObject);
+            Themes theme = GameSystem.currentTheme;
             Run("click Summary.onClickButtonHome");
             Run("wait 3");
             Assert.True(Loaded("Songbook"));
+            Assert.NotEqual(theme, GameSystem.currentTheme);
             Assert.Equal((starsBefore + 3).ToString(), Object.FindObjectOfType<StarUIDirector>().GetComponentInChildren<UnityEngine.UI.Text>().text);
         }
 

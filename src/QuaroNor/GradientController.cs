@@ -142,6 +142,10 @@ namespace QuaroNor {
 			if (GameSystem.currentTheme == Themes.Theme2) {
 
 				cancelTweening ();
+				// The in-game fade hid the out-game sky and lit the stars; as for the result scene,
+				// the sky comes back under the fading images and the stars go.
+				outgameBackground.gameObject.SetActive (true);
+				starEmitter.SetActive (false);
 				cover.material.DOFloat (0f, "_Slide", time).SetId (tweenerId);
 				fadeOutSunEffect (time);
 

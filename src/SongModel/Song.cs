@@ -34,13 +34,13 @@ namespace SongModel
         }
         /// <summary>
         /// Coroutine that loads a JSON chart from streaming assets and hands the song to the
-        /// callback; the callback is skipped when the request yields no text.
+        /// callback; the callback is skipped when the request fails.
         /// </summary>
         public static IEnumerator fromFile(string pathEndpoint, Action<Song> callback)
         {
-            WWW www = new WWW(Path.Combine(Application.streamingAssetsPath, pathEndpoint));
+            using WWW www = new WWW(Path.Combine(Application.streamingAssetsPath, pathEndpoint));
             yield return www;
-            if (www.text != null)
+            if (string.IsNullOrEmpty(www.error))
             {
                 Song song = JsonReader.Deserialize<Song>(www.text);
                 //process for track 1 (main track)
@@ -55,8 +55,7 @@ namespace SongModel
                     track.checkPoints.Add(2 * track.notes.Count / 3);
                     track.checkPoints.Add(track.notes.Count - 1);
                 }
-                // Assumes at least three checkpoints, so a chart listing fewer throws here.
-                Log("checkPoint = [" + track.checkPoints[0] + ", " + track.checkPoints[1] + ", " + track.checkPoints[2] + "]");
+                Log("checkPoint = [" + string.Join(", ", track.checkPoints) + "]");
 
                 //recalculate duration
                 song.duration = calculateSongDuration(song);
@@ -119,7 +118,7 @@ namespace SongModel
             }
 
             // The duration is computed right after parsing, so it relies on the parse callback
-            // having filled the notes by the time the parse call returns.
+            // having filled the notes by the time the parse call returns; a failed parse throws.
             song.duration = calculateSongDuration(song);
             Log("song duration = " + song.duration);
 
@@ -130,7 +129,7 @@ namespace SongModel
 
         /// <summary>
         /// A maxDuration of 0 keeps every note; otherwise notes appearing after it are dropped. On
-        /// error the track's notes stay unset.
+        /// error it throws with the reason.
         /// </summary>
         private static void parseNotesToTrack(Track track, byte[] fileData, float maxDuration = 0)
         {
@@ -161,6 +160,7 @@ namespace SongModel
             }, (resError) =>
             {
                 Debug.LogError("Error:" + resError);
+                throw new InvalidDataException(resError);
             });
         }
 

@@ -775,11 +775,12 @@ namespace QuaroNor.TwistTheBall {
 		void moveOutResultButtons (TweenCallback callback = null)
 		{
 			Debug.Log("====> Summary.moveOutResultButtons");
-			TweenUtils.moveObjects(resultButtons, -1080, Ease.InQuad, false, callback);
+			TweenUtils.moveObjects(resultButtons, -1080, Ease.InQuad, false);
 		
 
 			List<GameObject> listButton = new List<GameObject>();
 			listButton.Add(btnLeaderboard.gameObject);
+			// Only this one-button move carries the callback, so it runs once.
 			TweenUtils.moveObjects(listButton, -1080, Ease.InQuad, false, callback);
 			btnLeaderboard.gameObject.active = false;
 		}

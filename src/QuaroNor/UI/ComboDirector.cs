@@ -67,9 +67,10 @@ namespace QuaroNor.UI
         {
             comboGreeting.text = message;
             comboGreeting.gameObject.SetActive(true);
-            // Kills transform tweens only; the CanvasGroup fades are not killed and can overlap on
-            // rapid calls.
+            // Kills the transform tweens and the CanvasGroup fades, so an earlier greeting's fade-out
+            // cannot hide this one.
             comboGreeting.transform.DOKill();
+            comboGreeting.GetComponent<CanvasGroup>().DOKill();
             // Restarts from invisible for each message; the greeting shows about 0.3 + 1.5 + 0.3
             // seconds.
             comboGreeting.GetComponent<CanvasGroup>().alpha = 0;

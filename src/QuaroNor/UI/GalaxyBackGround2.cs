@@ -42,13 +42,14 @@ namespace QuaroNor.UI
             Transform ts = GetPooledCube();
             
             // Picks a spot in a 20 by 20 square. A spot in the central 10 by 10 area is shifted by
-            // +5 on both axes so it lands outside the middle; for example (2, -3) becomes (7, 2).
+            // 5 away from the centre on both axes so it lands outside the middle; for example
+            // (2, -3) becomes (7, -8).
             float x = UnityEngine.Random.Range(-1f * 10, 1f * 10);
             float y = UnityEngine.Random.Range(-1f * 10, 1f * 10);
             if(x >= -5 &&x <=5 && y >= -5 && y <= 5)
             {
-                y += 5;
-                x += 5;
+                y += y < 0 ? -5 : 5;
+                x += x < 0 ? -5 : 5;
             }
             vector3Temp.x = x;
             vector3Temp.y = y;

@@ -86,6 +86,7 @@ namespace QuaroNor.UI {
 
         internal SongModel.Track mainTrack;
         SongModel.Track nextTrack, endLessGenTrack;
+        System.Threading.Thread endlessSongParser;
 
         internal SongModel.Song song;
 
@@ -183,6 +184,7 @@ namespace QuaroNor.UI {
             yield return null;
             // The first endless chart is parsed on another thread, and the track is built from it.
             while (gameMode == MODE_ENDLESS && mainTrack == null) yield return null;
+            if (gameMode == MODE_ENDLESS) endlessSongParser.Join();
 
             firstPlatform = GameObject.Find("CubeStart").transform;
             platformHeight = firstPlatform.GetComponentInChildren<Renderer>().bounds.size.y;
@@ -739,8 +741,9 @@ namespace QuaroNor.UI {
             var asset = Resources.Load(songAssetPath) as TextAsset;
             var jsonString = asset.text;
             // Parsing runs off the main thread. `mainTrack` is set from it only for the first
-            // endless song; later songs wait in `nextTrack`.
-            new System.Threading.Thread(() => {
+            // endless song; later songs wait in `nextTrack`. The main thread joins the parse before
+            // it takes the new track, so it never reads one half written.
+            endlessSongParser = new System.Threading.Thread(() => {
                 song = Pathfinding.Serialization.JsonFx.JsonReader.Deserialize<SongModel.Song>(jsonString);
                 nextTrack = song.tracks[trackIndex];
                 if (endlessModePlayNoteIndex < 0) {
@@ -748,7 +751,8 @@ namespace QuaroNor.UI {
                     mainTrack = nextTrack;
                     endLessGenTrack = mainTrack;
                 }
-            }).Start();
+            });
+            endlessSongParser.Start();
 
         }
 
@@ -1108,7 +1112,7 @@ namespace QuaroNor.UI {
                 if (avgTimeBetweenEMs >= 0.25f)
                     multiplier = 0.6f;
                 player.animationTime = avgTimeBetweenEMs * multiplier;
-                restoreJumpingSpeedAt = endIndex - 2;
+                restoreJumpingSpeedAt = EMPlatformIndexes[endIndex] - 2;
             } else {
                 // Short runs keep the default speed until the run's last note.
                 player.animationTime = GameManager.INCREASED_SPEED_STEP;
@@ -1784,6 +1788,7 @@ namespace QuaroNor.UI {
                 {
                     nextTime = 0.5f;
                     renderedNoteIndex = -1;
+                    endlessSongParser.Join();
                     endLessGenTrack = nextTrack;
                     // Each new endless song shortens the extra gap by 0.1, down to a minimum of 0.
                     endLessModeDistanceExtend -= endLessModeDistanceExtendChange;

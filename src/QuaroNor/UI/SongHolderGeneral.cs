@@ -165,7 +165,7 @@ namespace QuaroNor.UI
 		{
 			// Any running badge tween is killed first, so pulses from notes close together do not
 			// stack.
-			DOTween.Kill(iconNew, false);
+			DOTween.Kill(iconNew.transform, false);
 
 			// Scale-up takes half the gap to the next note, at most 0.3 s. Scale-down takes a
 			// quarter of the gap, kept between 0.1 and 0.5 s. For a 0.4 s gap that is 0.2 s up and

@@ -676,14 +676,12 @@ namespace QuaroNor.UI
         {
             var popup = new DelegatePopup().delegateShow((onDismiss) =>
             {
-                SceneManager.LoadSceneAsync("TwistTheBall-PlatformJumper/Scene/DailyReward", LoadSceneMode.Additive);
-
-                // The DailyReward scene is loaded asynchronously; the half-second wait assumes it
-                // is ready by then, because FindObjectOfType returns null while it is not.
-                DOVirtual.DelayedCall(0.5f, () =>
+                // The DailyReward scene is loaded asynchronously; its dismiss is wired once the load
+                // completes, because FindObjectOfType returns null while it is not.
+                SceneManager.LoadSceneAsync("TwistTheBall-PlatformJumper/Scene/DailyReward", LoadSceneMode.Additive).completed += (load) =>
                 {
                     FindObjectOfType<DailyRewardScene>().onDismiss = onDismiss;
-                });
+                };
             });
             PopupQueue.enqueue(popup);
         }
