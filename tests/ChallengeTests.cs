@@ -196,6 +196,23 @@ namespace Tests
         }
 
         [Fact]
+        public void TheGiftBoxAfterAClaimSpinsTheEndedSeasonsTierNotTheNewSeasonsStanding()
+        {
+            string uid = Player("Ann", 1000);
+            server.EndChallenge();
+            Open(uid);
+            // In the new season (id 4) Ann stands third, a lower tier than her first place in the ended one.
+            foreach (var (id, score) in new[] { (server.SignUp("Bo", "VN", "fbBo"), 900), (server.SignUp("Cy", "VN", "fbCy"), 800), (uid, 700) })
+                server.Call("updateChallengeRecord", "uid", id, "challengeId", "4", "score1", score.ToString(), "score2", "0", "score3", "0", "completion", "-1");
+            Run("click ChallengeScene.onClickButtonClaim");
+            Run("wait 2");
+            Run("click DialogDiamondRewarded2.onClickButtonClose");
+            Run("wait 2");
+            var spinner = Object.FindObjectOfType<DialogSpinner>();
+            Assert.Equal(1, typeof(DialogSpinner).GetField("ballClass", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(spinner));
+        }
+
+        [Fact]
         public void AChallengeWithFewerTiersThanRewardRowsHidesTheRowsLeft()
         {
             Open(null);

@@ -21,8 +21,10 @@ namespace Tests
         protected Fresh()
         {
             Engine.Reset(dataDir);
-            // A new process: a run that an earlier test left playing must not swallow this one's first tap.
+            // A new process: a run that an earlier test left playing must not swallow this one's first tap,
+            // and a popup that it left showing must not hold up this one's.
             GameManager.isPlaying = false;
+            PopupQueue.clear();
             // The same track layouts and draws in every run, whatever ran before.
             UnityEngine.Random.InitState(7);
         }
