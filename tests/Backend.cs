@@ -16,11 +16,13 @@ namespace Tests
         {
             var server = new ParseServer.Server();
             server.Start(0);
-            // RemoteConfig keeps the settings file's values in a private object.
-            object settings = typeof(RemoteConfig).GetField("settings", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(RemoteConfig.getInstance());
+            object settings = Settings;
             settings.GetType().GetField("parseURL").SetValue(settings, server.ParseUrl);
             return server;
         }
+
+        /// <summary>RemoteConfig keeps the settings file's values in a private object: that object.</summary>
+        public static object Settings => typeof(RemoteConfig).GetField("settings", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(RemoteConfig.getInstance());
 
         /// <summary>Calls a cloud function with form fields (name, value, name, value ...), as the game does; gives "result".</summary>
         public static JToken Call(this ParseServer.Server server, string function, params string[] fields)

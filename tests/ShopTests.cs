@@ -127,7 +127,7 @@ namespace Tests
         [Fact]
         public void WithTheNewPricesEachFreeGemsClaimOfTheDayPaysTheRisingAmountItShows()
         {
-            object settings = typeof(RemoteConfig).GetField("settings", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(RemoteConfig.getInstance());
+            object settings = Backend.Settings;
             FieldInfo newPricing = settings.GetType().GetField("newPricing");
             newPricing.SetValue(settings, true);
             try

@@ -71,8 +71,7 @@ namespace Tests
         [Fact]
         public void TheNewOrderOpensMakeThemMoveAtOneStarAndEdmPartyAtFour()
         {
-            // RemoteConfig keeps the settings file's values in a private object.
-            object settings = typeof(RemoteConfig).GetField("settings", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(RemoteConfig.getInstance());
+            object settings = Backend.Settings;
             FieldInfo newOrder = settings.GetType().GetField("newOrderSongMakeThemMove");
             newOrder.SetValue(settings, true);
             try { LaunchWithStars(); }
