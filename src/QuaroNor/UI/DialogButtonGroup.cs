@@ -24,30 +24,30 @@ namespace QuaroNor.UI
 			{
 				return;
 			}
-			float num = 0f;
+			float maxLabelWidth = 0f;
 			// A first pass measures every label and a second pass applies the result, so no button
 			// is sized before the widest is known.
 			foreach (ContentSizeFitter fitter in fitters)
 			{
 				fitter.enabled = true;
-				RectTransform component = fitter.GetComponent<RectTransform>();
-				LayoutRebuilder.ForceRebuildLayoutImmediate(component);
-				float x = component.sizeDelta.x;
-				if (num < x)
+				RectTransform rect = fitter.GetComponent<RectTransform>();
+				LayoutRebuilder.ForceRebuildLayoutImmediate(rect);
+				float width = rect.sizeDelta.x;
+				if (maxLabelWidth < width)
 				{
-					num = x;
+					maxLabelWidth = width;
 				}
 				fitter.enabled = false;
 			}
 			// Example: labels 180 and 300 wide both become 300, and each parent becomes 420 with
 			// 60 padding on each side.
-			num = Mathf.Clamp(num, minWidth, maxWidth);
-			foreach (ContentSizeFitter fitter2 in fitters)
+			maxLabelWidth = Mathf.Clamp(maxLabelWidth, minWidth, maxWidth);
+			foreach (ContentSizeFitter fitter in fitters)
 			{
-				RectTransform component2 = fitter2.GetComponent<RectTransform>();
-				component2.sizeDelta = new Vector2(num, component2.sizeDelta.y);
-				component2 = fitter2.transform.parent.GetComponent<RectTransform>();
-				component2.sizeDelta = new Vector2(num + 2f * padding, component2.sizeDelta.y);
+				RectTransform rect = fitter.GetComponent<RectTransform>();
+				rect.sizeDelta = new Vector2(maxLabelWidth, rect.sizeDelta.y);
+				rect = fitter.transform.parent.GetComponent<RectTransform>();
+				rect.sizeDelta = new Vector2(maxLabelWidth + 2f * padding, rect.sizeDelta.y);
 			}
 		}
 	}

@@ -148,12 +148,12 @@ namespace QuaroNor.UI
 		{
 			// Rebuilds the body first so its height reflects the text just assigned.
 			LayoutRebuilder.ForceRebuildLayoutImmediate(bodyText.GetComponent<RectTransform>());
-			float y = dialogTitle.transform.parent.GetComponent<RectTransform>().sizeDelta.y;
-			float y2 = bodyText.GetComponent<RectTransform>().sizeDelta.y;
-			float num = y + y2 + 150f + additionalHeight;
-			float num2 = Mathf.Max(num, minDialogHeight);
-			RectTransform component = base.transform.GetChild(0).GetComponent<RectTransform>();
-			component.sizeDelta = new Vector2(component.sizeDelta.x, num2);
+			float titleHeight = dialogTitle.transform.parent.GetComponent<RectTransform>().sizeDelta.y;
+			float bodyHeight = bodyText.GetComponent<RectTransform>().sizeDelta.y;
+			float height = titleHeight + bodyHeight + 150f + additionalHeight;
+			float panelHeight = Mathf.Max(height, minDialogHeight);
+			RectTransform panel = base.transform.GetChild(0).GetComponent<RectTransform>();
+			panel.sizeDelta = new Vector2(panel.sizeDelta.x, panelHeight);
 			UppercaseHelper.updateAllObjects();
 		}
 
