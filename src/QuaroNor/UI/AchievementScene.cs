@@ -185,7 +185,7 @@ namespace QuaroNor.UI
 
 		private void setupListAchievement(){
 			foreach (var item in AchievementHelper.achievementItemData) {
-				Transform clone =  (UnityEngine.Object.Instantiate (itemPrefab) as GameObject).transform;
+				Transform clone =  UnityEngine.Object.Instantiate (itemPrefab).transform;
 				clone.SetParent (verticleGroup);
 				clone.localScale = Vector3.one;
 				clone.GetComponent<AchievementItem> ().setData (item);

@@ -1703,7 +1703,7 @@ namespace QuaroNor.UI {
                     while (true) {
                         if (player.transform.position.z >= comboPositionTutorial[index]) {
                             Log("show tutorial " + index);
-                            var tut = Instantiate(Resources.Load("Tutorial") as GameObject, canvasManager.transform, false) as GameObject;
+                            var tut = Instantiate(Resources.Load("Tutorial") as GameObject, canvasManager.transform, false);
                             tut.SetActive(true);
                             tut.GetComponent<TutorialController>().initialize();
                             if (index == 0) {

@@ -144,7 +144,7 @@ namespace QuaroNor.UI
 
                 if (dialogDiamondStore != null)
                 {
-                    ((RectTransform)dialogDiamondStore.transform.GetChild(0)).GetComponent<CanvasGroup>().DOFade(1, 0.3f);
+                    dialogDiamondStore.transform.GetChild(0).GetComponent<CanvasGroup>().DOFade(1, 0.3f);
                     dialogDiamondStore.updateRequirement();
                 }
                

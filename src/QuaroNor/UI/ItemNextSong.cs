@@ -99,7 +99,7 @@ namespace QuaroNor.UI {
 		}
 
 		void loadGameplayScene() {
-			GameManager.setGameMode((int)GameManager.MODE_NOMAL);
+			GameManager.setGameMode(GameManager.MODE_NOMAL);
 
 			string scene = GameSystem.currentTheme == Themes.Theme1
 			? "TwistTheBall-PlatformJumper/Scene/TwistTheme1"

@@ -209,7 +209,7 @@ namespace QuaroNor.UI
 		            for (int i = 0; i < languageResponse.result.Count; i ++)
 		            {
                         String code = languageResponse.result[i].languageCode.ToUpper();
-                        int revision = (int) languageResponse.result[i].revision;
+                        int revision = languageResponse.result[i].revision;
                         String url = languageResponse.result[i].file.url;
                         // Revisions are stored per upper-cased code, e.g. KEY_REVISION_LANGUAGE +
                         // "_RU".

@@ -502,7 +502,7 @@ namespace QuaroNor.UI
                 sceneState = SceneState.Credit;
                 // Converts the marker's world position into bottomBg space so its y can be used as
                 // the target height.
-                var localPos = ((Transform)bottomBg).InverseTransformPoint(creditBgPosition.position);
+                var localPos = bottomBg.InverseTransformPoint(creditBgPosition.position);
                 bottomBg.DOSizeDelta(new Vector2(0, localPos.y), 0.3f).SetEase(Ease.OutElastic);
                 for (int i = 0; i < creditGroup.childCount; i++)
                 {

@@ -198,7 +198,7 @@ namespace QuaroNor.UI
             foreach (var ball in ballList)
             {
 
-                var itemBallGameObj = (GameObject)GameObject.Instantiate(prefabItemBall, gridViewItemBalls);
+                var itemBallGameObj = GameObject.Instantiate(prefabItemBall, gridViewItemBalls);
                 itemBallGameObj.transform.localScale = Vector3.one;
                 
                 var itemChild = itemBallGameObj.transform.GetChild(0);
@@ -237,7 +237,7 @@ namespace QuaroNor.UI
             for (int i = 0; i < BallHelper.eggList.Count; i++)
             {
                 var ball = BallHelper.eggList[i];
-                var itemBallGameObj = (GameObject)GameObject.Instantiate(prefabItemBall, gridViewItemEggs);
+                var itemBallGameObj = GameObject.Instantiate(prefabItemBall, gridViewItemEggs);
                 itemBallGameObj.transform.localScale = Vector3.one;
                 
                 var itemChild = itemBallGameObj.transform.GetChild(0);

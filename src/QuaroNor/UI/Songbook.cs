@@ -644,7 +644,7 @@ namespace QuaroNor.UI
                 }
                 else
                 {
-                    item = Instantiate(prefabItemSong, verticleGroup) as GameObject;
+                    item = Instantiate(prefabItemSong, verticleGroup);
                 }
                 var songHolder = item.GetComponent<SongHolder>();
                 songHolder.setSongData(songData);
