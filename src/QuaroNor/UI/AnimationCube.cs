@@ -40,8 +40,7 @@ namespace QuaroNor.UI
 			}
             
             trail = Instantiate(prefab, transform, false).transform;
-			Vector3 offSet = impactPoint;
-			trail.localPosition = offSet;
+			trail.localPosition = impactPoint;
             shadowMoving = true;
         }
 

@@ -16,8 +16,7 @@ namespace QuaroNor.UI
 
 		public static void updateAllObjects()
 		{
-			ButtonFitter[] array = Object.FindObjectsOfType<ButtonFitter>();
-			foreach (ButtonFitter buttonFitter in array)
+			foreach (ButtonFitter buttonFitter in Object.FindObjectsOfType<ButtonFitter>())
 			{
 				buttonFitter.StartCoroutine(buttonFitter.updateUI());
 			}

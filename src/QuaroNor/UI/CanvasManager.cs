@@ -594,8 +594,7 @@ namespace QuaroNor.UI
 			{
 				var pos = checkPointProgress.transform.Find("CheckPoint").GetChild(i);
 
-				var temp = pos.GetComponent<Image>();
-				temp.color = Color.white;
+				pos.GetComponent<Image>().color = Color.white;
 			}
 		}
 
@@ -606,9 +605,8 @@ namespace QuaroNor.UI
 			{
 				var pos = checkPointProgress.transform.Find("CheckPoint").GetChild(i);
 
-				var temp = pos.GetComponent<Image>();
 				// Grey marks a star not yet reached; setProgressStar turns reached ones white.
-				temp.color = new Color(145 / 255f, 145 / 255f, 145 / 255f);
+				pos.GetComponent<Image>().color = new Color(145 / 255f, 145 / 255f, 145 / 255f);
 			}
 		}
 

@@ -33,7 +33,7 @@ namespace QuaroNor.UI
                 {
                     continue;
                 }            
-                Transform t = SpawnCube();
+                SpawnCube();
             }
         }
         
