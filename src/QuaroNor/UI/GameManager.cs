@@ -320,11 +320,11 @@ namespace QuaroNor.UI {
         {
             // Platforms are found by their spawn-number name. A platform missing from the
             // hierarchy gives 0.
-            var plf = transform.Find((platformRollingOn + 1) + "");
-            if (plf != null){
-                float timeToNextPlatform = plf.position.z - plf.GetChild(0).localScale.z / 2 - player.transform.position.z;
+            var nextPlatform = transform.Find((platformRollingOn + 1) + "");
+            if (nextPlatform != null){
+                float distance = nextPlatform.position.z - nextPlatform.GetChild(0).localScale.z / 2 - player.transform.position.z;
                 // Distance to the next platform's near edge, divided by speed, gives seconds.
-                return timeToNextPlatform / gameSpeed;
+                return distance / gameSpeed;
             }
             else{
                 return 0;
@@ -872,15 +872,15 @@ namespace QuaroNor.UI {
                         // Music restarts `timeLoopbackOnRestart` seconds before the resume note,
                         // plus latency. For example, a note at 1.0 with loopback 2 and latency 0.4
                         // gives −0.6, so music seeks to 0 and starts 0.6 s late.
-                        float tmpTime = mainTrack.notes[noteIndex].time - timeLoopbackOnRestart + musicLatency;
-                        if (tmpTime < 0)
+                        float musicTime = mainTrack.notes[noteIndex].time - timeLoopbackOnRestart + musicLatency;
+                        if (musicTime < 0)
                         {
-                            delayedToStartMusic = -tmpTime;
+                            delayedToStartMusic = -musicTime;
                             SoundManager.instance.seekTo(0);
                         }
                         else
                         {
-                            SoundManager.instance.seekTo(tmpTime);
+                            SoundManager.instance.seekTo(musicTime);
                         }
                     }
                 }, true);
@@ -1004,20 +1004,20 @@ namespace QuaroNor.UI {
         }
 
         void onPlayerJumpNomalMode(int direction) {
-            Vector3 forward = player.transform.TransformDirection(Vector3.down);
-            RaycastHit[] hits = Physics.RaycastAll(player.transform.position, forward, 10);
+            Vector3 down = player.transform.TransformDirection(Vector3.down);
+            RaycastHit[] hits = Physics.RaycastAll(player.transform.position, down, 10);
             int i = 0;
             for (; i < hits.Length; i++) {
                 if (hits[i].transform.name.Equals("Cube0")) {
                     var platform = hits[i].transform.parent;
-                    var t = "";
+                    var platformName = "";
                     if (platform.name.Equals("CubeStart")) {
-                        t = "2";
+                        platformName = "2";
                     } else {
-                        t = platform.name;
+                        platformName = platform.name;
                     }
                     // The start cube counts as platform 2.
-                    var id = int.Parse(t);
+                    var id = int.Parse(platformName);
                     comingNoteIndex = platformNoteMapping[id].noteIndex;
 
                     // The last note's background segment runs to the end of the song.
@@ -1124,8 +1124,8 @@ namespace QuaroNor.UI {
         }
 
         bool onPlayerJumpDone() {
-            Vector3 forward = player.transform.TransformDirection(Vector3.down);
-            RaycastHit[] hits = Physics.RaycastAll(player.transform.position, forward, 10);
+            Vector3 down = player.transform.TransformDirection(Vector3.down);
+            RaycastHit[] hits = Physics.RaycastAll(player.transform.position, down, 10);
             for (int i = 0; i < hits.Length; i++) {
                 if (hits[i].transform.name.Equals("Cube0") || hits[i].transform.name.Equals("Cube1")) {
                     var platform = hits[i].transform.parent;
@@ -1249,8 +1249,8 @@ namespace QuaroNor.UI {
             }
 
             RaycastHit hit;
-            Vector3 forward = player.transform.TransformDirection(Vector3.down);
-            Physics.Raycast(player.transform.position, forward, out hit, 10);
+            Vector3 down = player.transform.TransformDirection(Vector3.down);
+            Physics.Raycast(player.transform.position, down, out hit, 10);
             var currentPlatform = hit.transform.parent;
             checkCombox(currentPlatform);
             platformsPass++;
@@ -1436,23 +1436,23 @@ namespace QuaroNor.UI {
         }
 
         Transform getAvailablePlatform(List<GameObject> list, GameObject prefab) {
-            var gb = list.Find(item => {
+            var platform = list.Find(item => {
                 // Only inactive instances are reused. Null entries can appear after Destroy and
                 // are skipped.
                 return item != null && item.activeSelf == false;
             });
-            if (gb == null) {
-                gb = Instantiate(prefab, transform);
-                list.Add(gb);
+            if (platform == null) {
+                platform = Instantiate(prefab, transform);
+                list.Add(platform);
             } else {
                 // Tweens left over from the instance's last use are killed so they don't move it
                 // after it is repositioned.
-                DOTween.Kill(gb.transform);
+                DOTween.Kill(platform.transform);
             }
-            gb.SetActive(true);
+            platform.SetActive(true);
             // Keeps sibling order in step with spawn order.
-            gb.transform.SetAsLastSibling();
-            return gb.transform;
+            platform.transform.SetAsLastSibling();
+            return platform.transform;
         }
 
         void setPlatformPositionByTwistMode(Transform platform, PlatformData platformData) {
@@ -1533,8 +1533,8 @@ namespace QuaroNor.UI {
         int CoroutSpawnCubeNomalMode(out Transform t) {
             if (spawnCount < 3) {
                 // The lead-in gap is 3 on endless laps and 2 otherwise.
-                var calculateLaneResult = endlessLap > 0 ? 3 : 2;
-                t = SpawnPlatform(calculateLaneResult, 0);
+                var leadInDistance = endlessLap > 0 ? 3 : 2;
+                t = SpawnPlatform(leadInDistance, 0);
                 platformNoteMapping[spawnCount].distanceChannel = positionCube;
                 setPlatformPositionByTwistMode(t, platformNoteMapping[spawnCount]);
                 // When the first note is at time 0, the third spawn is the first note's platform,
@@ -1544,8 +1544,8 @@ namespace QuaroNor.UI {
                     createComboHolder(t);
                     StartCoroutine(checkToShowTutorial());
                 } else {
-                    var pp = t.GetComponent<AnimationCube>().perfectPoint;
-                    if (pp != null) Destroy(pp.gameObject);
+                    var perfectPoint = t.GetComponent<AnimationCube>().perfectPoint;
+                    if (perfectPoint != null) Destroy(perfectPoint.gameObject);
                 }
             } else if (spawnCount == 3 && mainTrack.notes[0].time > 0) {//xu ly rieng de dam bao vi tri cubeStart, dau tien = 0-0
                 Log("first note start time > 0: " + mainTrack.notes[0].time);
