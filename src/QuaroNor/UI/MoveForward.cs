@@ -10,7 +10,7 @@ namespace QuaroNor.UI
     {
 	
         public bool isStarted = false;
-        private bool looked = false;
+        private bool locked = false;
 		/// <summary>
 		/// Subscribes on enable and unsubscribes on disable so disabled or destroyed objects get no
 		/// static events.
@@ -45,14 +45,14 @@ namespace QuaroNor.UI
 			isStarted=false;
 		}
 
-        public void lockMoving(bool look)
+        public void lockMoving(bool locked)
         {
-            looked = look;
+            this.locked = locked;
         }
 
         void Update()
         {
-            if (!isStarted || looked)
+            if (!isStarted || locked)
             {
                 return;
             }

@@ -226,7 +226,7 @@ namespace QuaroNor.UI
             DailyRewardNotification.setInvisible();
             verticleGroup.GetComponent<CanvasGroup>().alpha = 1;
             moveInAvatarNDiamondGroup(null);
-            fadeInChallengeButton();
+            fadeInGiftBoxButton();
             moveInListviewOfSong(() =>
             {
                 moveInFooterGroup(() =>
@@ -259,7 +259,7 @@ namespace QuaroNor.UI
             });
         }
 
-        void fadeInChallengeButton()
+        void fadeInGiftBoxButton()
         {
             if (User.main.giftboxes > 0)
             {
@@ -268,7 +268,7 @@ namespace QuaroNor.UI
             }
         }
 
-        void fadeOutChallengeButton()
+        void fadeOutGiftBoxButton()
         {
             if (giftBoxButton.gameObject.activeSelf)
             {
@@ -392,7 +392,7 @@ namespace QuaroNor.UI
             isFocus = false;
             moveOutFooterGroup(null);
             fadeOutTopGradient();
-            fadeOutChallengeButton();
+            fadeOutGiftBoxButton();
             moveOutAvatarGroup(null);
             moveOutDiamondGroup(null);
             // The callback runs when the list fade ends after 0.2 s. The other exit tweens also
@@ -417,7 +417,7 @@ namespace QuaroNor.UI
             // on screen.
             itemNextSong.zoomOut(() => { });
             moveOutAvatarGroup(null);
-            fadeOutChallengeButton();
+            fadeOutGiftBoxButton();
 
             verticleGroup.GetComponent<CanvasGroup>().DOFade(0, 0.2f).SetEase(Ease.OutSine).OnComplete(() =>
             {
