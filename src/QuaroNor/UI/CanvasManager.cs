@@ -312,9 +312,9 @@ namespace QuaroNor.UI
 		{
 			// Each hit scores one plus the current combo sound index, so points grow with the
 			// combo.
-			var index = 1 + gameManager.comboSoundIndex;
+			var points = 1 + gameManager.comboSoundIndex;
 
-			m_point += index;
+			m_point += points;
 			score.text = m_point.ToString();
 		}
 

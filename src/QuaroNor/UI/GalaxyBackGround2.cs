@@ -39,7 +39,7 @@ namespace QuaroNor.UI
         
         public Transform SpawnCube()
         {
-            Transform ts = GetPooledCube();
+            Transform cube = GetPooledCube();
             
             // Picks a spot in a 20 by 20 square. A spot in the central 10 by 10 area is shifted by
             // 5 away from the centre on both axes so it lands outside the middle; for example
@@ -56,8 +56,8 @@ namespace QuaroNor.UI
             // Places the cube 30 to 80 units ahead of the player in depth.
             vector3Temp.z = PlayerParent.transform.position.z + UnityEngine.Random.Range(30,80);
             
-            ts.position = vector3Temp;
-            return ts;
+            cube.position = vector3Temp;
+            return cube;
         }
         /// <summary>
         /// Deactivates every cube, which returns all of them to the pool.

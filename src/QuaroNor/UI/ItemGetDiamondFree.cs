@@ -37,12 +37,12 @@ namespace QuaroNor.UI
             }
 
             int numWatched = PlayerPrefs.GetInt("watchingCount", 0);
-            int lastWatchedDateStr = PlayerPrefs.GetInt("lastWatchedAdDate", 0);
+            int lastWatchedDate = PlayerPrefs.GetInt("lastWatchedAdDate", 0);
             // Date packed as yyyymmdd, e.g. 2024-03-07 becomes 20240307, so a later day always
             // compares greater.
-            var compairDate = System.DateTime.Now.Year * 10000 + System.DateTime.Now.Month * 100 + System.DateTime.Now.Day;
+            var today = System.DateTime.Now.Year * 10000 + System.DateTime.Now.Month * 100 + System.DateTime.Now.Day;
             // A new day resets the escalation count before any increase is applied.
-            if (compairDate - lastWatchedDateStr > 0)
+            if (today - lastWatchedDate > 0)
                 numWatched = 0;
 
             if (increase)
@@ -75,7 +75,7 @@ namespace QuaroNor.UI
             // Persisting today's date here is what lets the next call tell whether the day
             // changed.
             PlayerPrefs.SetInt("watchingCount", numWatched);
-            PlayerPrefs.SetInt("lastWatchedAdDate", compairDate);
+            PlayerPrefs.SetInt("lastWatchedAdDate", today);
             PlayerPrefs.Save();
         }
 
@@ -130,11 +130,11 @@ namespace QuaroNor.UI
                 dialogDiamondStore.transform.GetChild(0).GetComponent<CanvasGroup>().DOFade(0, 0.3f);
             }
             yield return SceneManager.LoadSceneAsync("TwistTheBall-PlatformJumper/Scene/DialogDiamondRewarded", LoadSceneMode.Additive);
-            DialogDiamondRewarded d = FindObjectOfType<DialogDiamondRewarded>();
+            DialogDiamondRewarded dialog = FindObjectOfType<DialogDiamondRewarded>();
             // Assumes the additive scene contains a DialogDiamondRewarded; none found would throw
             // here.
-            d.setDiamondAmount(diamondAmount);
-            d.setCallback(() =>
+            dialog.setDiamondAmount(diamondAmount);
+            dialog.setCallback(() =>
             {
                 // Gems are credited only when the dialog callback runs, then the next reward is
                 // escalated.
@@ -171,9 +171,9 @@ namespace QuaroNor.UI
             PlayerPrefs.SetInt("zjzclicktime", Zjzclicktime);
             PlayerPrefs.SetString("zjznowtime", zjzm);
             
-            int amountdiamond = (int) float.Parse(re);
+            int diamondAmount = (int) float.Parse(re);
             
-            StartCoroutine(showDialogDiamondRewarded(amountdiamond));
+            StartCoroutine(showDialogDiamondRewarded(diamondAmount));
             
         }
     }

@@ -237,8 +237,8 @@ namespace QuaroNor.UI
 
             string path = Application.persistentDataPath;
 
-            string loaclFileName = languageCode.ToUpper() + ".txt";
-            string filePath = Path.Combine(path, Path.Combine(Constant.LOCALIZATION_FOLDER , loaclFileName));
+            string localFileName = languageCode.ToUpper() + ".txt";
+            string filePath = Path.Combine(path, Path.Combine(Constant.LOCALIZATION_FOLDER , localFileName));
 
             GameSystem.instance.StartCoroutine(DownloadHelper.downloadTextFile(url, filePath, (String text) =>
             {
