@@ -1907,7 +1907,7 @@ namespace QuaroNor.UI {
         float getDistanceEndllessMode(float time) {
             // The factor 5 matches `DEFAULT_GAME_SPEED`. `endLessModeDistanceExtend` is added to
             // every endless gap.
-            return time * 5 + endLessModeDistanceExtend;
+            return time * DEFAULT_GAME_SPEED + endLessModeDistanceExtend;
         }
 
         /// <summary>
