@@ -1807,7 +1807,7 @@ namespace QuaroNor.UI {
                 var previousPlatform = transform.Find((spawnCount - 2) + "");
                 if (previousPlatform != null && positionCube == platformNoteMapping[spawnCount - 2].distanceChannel) {//chi check khi nguoc huong
                     // Same overlap check as in normal mode, with a margin of 0.2.
-                    if ((previousPlatform.position.z + previousPlatform.GetChild(0).localScale.z / 2 + BG_CUBE_DEFAULT_SPEED / 10)//0.2f ~ old head length
+                    if ((previousPlatform.position.z + previousPlatform.GetChild(0).localScale.z / 2 + 0.2f)//0.2f ~ old head length
                         > (t.position.z - t.GetChild(0).localScale.z / 2)) {
                         positionCube += -2 * (positionCube - lastDistanceChannel);
                     }
