@@ -357,18 +357,18 @@ namespace QuaroNor.UI
             int graphicLevels = Enum.GetNames(typeof(SettingGraphicLevel)).Length;
             // Slider value to level index, clamped so value 1.0 does not produce an index one past
             // the end; with 3 levels, 0.5 gives floor(1.5) = 1.
-            int unit = (int)Mathf.Clamp(value * graphicLevels, 0f, graphicLevels - 1);
+            int level = (int)Mathf.Clamp(value * graphicLevels, 0f, graphicLevels - 1);
             // Only acts when the level index changes, so dragging within one step does no work.
-            if (unit != GameSystem.graphicLevel)
+            if (level != GameSystem.graphicLevel)
             {
-                GameSystem.graphicLevel = unit;
-                PlayerPrefs.SetInt("graphic_level", unit);
-                graphicValue.GetComponent<LocalizedMappingText>().updatePhraseName(((SettingGraphicLevel)unit).ToString());
+                GameSystem.graphicLevel = level;
+                PlayerPrefs.SetInt("graphic_level", level);
+                graphicValue.GetComponent<LocalizedMappingText>().updatePhraseName(((SettingGraphicLevel)level).ToString());
                 graphicValue.GetComponent<LocalizedMappingText>().UpdateLocalization();
                 // Snaps the slider onto the exact step position of the chosen level.
-                sliderGraphicSetting.setValue(unit / ((float)graphicLevels - 1f));
+                sliderGraphicSetting.setValue(level / ((float)graphicLevels - 1f));
                 // Level 0 removes starlights and meteor showers; any higher level recreates them.
-                if (unit < 1)
+                if (level < 1)
                 {
                     GradientController.instance.destroyStarLights();
                     GradientController.instance.destroyMeteorShower();

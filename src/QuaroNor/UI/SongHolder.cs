@@ -441,8 +441,8 @@ namespace QuaroNor.UI
 				// than two fields.
 				if(System.DateTime.Now < timeToEndCountdown)
                 {
-					var ts = timeToEndCountdown.Subtract(System.DateTime.Now);
-					textCountdown.text = ts.Minutes + ":" + ts.Seconds.ToString("00");
+					var remaining = timeToEndCountdown.Subtract(System.DateTime.Now);
+					textCountdown.text = remaining.Minutes + ":" + remaining.Seconds.ToString("00");
 				}
 				else if(setUnlocked)
                 {

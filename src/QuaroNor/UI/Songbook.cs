@@ -1290,34 +1290,34 @@ namespace QuaroNor.UI
             Log("processNotification count=" + GameSystem.pendingNotifications.Count);
             if (GameSystem.pendingNotifications.Count > 0)
             {
-                Dictionary<string, string> obj = GameSystem.pendingNotifications[0];
-                if (obj.ContainsKey("type"))
+                Dictionary<string, string> notification = GameSystem.pendingNotifications[0];
+                if (notification.ContainsKey("type"))
                 {
-                    string type = obj["type"];
+                    string type = notification["type"];
                     switch (type)
                     {
                         case "song":
-                            if (obj.ContainsKey("song_id")
-                            && obj.ContainsKey("song_type")
-                            && obj.ContainsKey("url_audio")
-                            && obj.ContainsKey("url_track")
-                            && obj.ContainsKey("song_type")
-                            && obj.ContainsKey("star_required")
-                            && obj.ContainsKey("song_title"))
+                            if (notification.ContainsKey("song_id")
+                            && notification.ContainsKey("song_type")
+                            && notification.ContainsKey("url_audio")
+                            && notification.ContainsKey("url_track")
+                            && notification.ContainsKey("song_type")
+                            && notification.ContainsKey("star_required")
+                            && notification.ContainsKey("song_title"))
                             {
                                 SongData songData = new SongData();
-                                songData.songId = obj["song_id"];
-                                songData.urlAudio = RemoteConfig.getInstance().getFileHostURL() + obj["url_audio"];
-                                songData.urlTrack = RemoteConfig.getInstance().getFileHostURL() + obj["url_track"];
-                                songData.type = obj["song_type"];
+                                songData.songId = notification["song_id"];
+                                songData.urlAudio = RemoteConfig.getInstance().getFileHostURL() + notification["url_audio"];
+                                songData.urlTrack = RemoteConfig.getInstance().getFileHostURL() + notification["url_track"];
+                                songData.type = notification["song_type"];
                                 // int.Parse throws on a non-numeric star_required; the entry is
                                 // then not removed and stays at the front of the list.
-                                songData.starsToUnlock = int.Parse(obj["star_required"]);
+                                songData.starsToUnlock = int.Parse(notification["star_required"]);
                                 // Sorting the list sets starsToUnlock from the star tier in use.
                                 songData.star1 = songData.star2 = songData.star3 = songData.starsToUnlock;
                                 songData.file = "encrypted/" + songData.songId;
                                 songData.mp3 = "encrypted/mp3/" + songData.songId;
-                                songData.title = obj["song_title"];
+                                songData.title = notification["song_title"];
                                 songData.revision = 0;
                                 songData.isEncrypted = true;
                                 songData.isNewSong = true;
