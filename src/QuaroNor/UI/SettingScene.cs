@@ -112,7 +112,7 @@ namespace QuaroNor.UI
             graphicValue.GetComponent<LocalizedMappingText>().UpdateLocalization();
             // Level index to slider position: with 3 levels, index 2 gives 2/(3-1) = 1.0, the
             // right end.
-            sliderGraphicSetting.setValue(graphicLevel / ((float)graphicLevelsLength - 1f));
+            sliderGraphicSetting.setValue(graphicLevel / (graphicLevelsLength - 1f));
 
             buttonSoundFx.setActive(PlayerPrefs.GetInt("sound_fx", 1) == 1);
             buttonMusic.setActive(PlayerPrefs.GetInt("music_setting", 1) == 1);
@@ -366,7 +366,7 @@ namespace QuaroNor.UI
                 graphicValue.GetComponent<LocalizedMappingText>().updatePhraseName(((SettingGraphicLevel)level).ToString());
                 graphicValue.GetComponent<LocalizedMappingText>().UpdateLocalization();
                 // Snaps the slider onto the exact step position of the chosen level.
-                sliderGraphicSetting.setValue(level / ((float)graphicLevels - 1f));
+                sliderGraphicSetting.setValue(level / (graphicLevels - 1f));
                 // Level 0 removes starlights and meteor showers; any higher level recreates them.
                 if (level < 1)
                 {
