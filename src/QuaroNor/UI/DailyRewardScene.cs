@@ -49,8 +49,8 @@ namespace QuaroNor.UI
         /// </summary>
         List<Reward> rewards = new List<Reward>()
         {
-            new Reward("reward diamond", 10), new Reward("reward diamond", 20), new Reward("reward diamond", 30),
-            new Reward("reward diamond", 40), new Reward("reward diamond", 50), new Reward("reward diamond", 100)
+            new Reward(Reward.TYPE_DIAMOND, 10), new Reward(Reward.TYPE_DIAMOND, 20), new Reward(Reward.TYPE_DIAMOND, 30),
+            new Reward(Reward.TYPE_DIAMOND, 40), new Reward(Reward.TYPE_DIAMOND, 50), new Reward(Reward.TYPE_DIAMOND, 100)
         };
         Transform rewardItem;
         bool claimed;
