@@ -1182,30 +1182,30 @@ namespace QuaroNor.UI {
             if (twistMode == TwistMode.Twist) {
                 player.transformParent.eulerAngles = Vector3.zero;
                 for (var j = 0; j < children.Count; j++) {
-                    var chd = children[j];
-                    var id = int.Parse(chd.name);
+                    var platform = children[j];
+                    var id = int.Parse(platform.name);
                     var modeData = platformNoteMapping[id];
                     modeData.distanceChannel -= diffPosition;
-                    setPlatformPositionByTwistMode(chd, modeData);
+                    setPlatformPositionByTwistMode(platform, modeData);
 
                     // Platforms ahead of the ball wait one jump for each step of distance, so the
                     // switch ripples outward from the ball.
                     var delayTime = Mathf.Max(Mathf.Abs(id - platformRollingOn) - 1, 0) * player.animationTime;
-                    chd.DOLocalMoveX(modeData.distanceChannel * platformSpaceFlatMode, player.animationTime).SetDelay(delayTime);
-                    chd.DOLocalRotate(Vector3.zero, player.animationTime).SetDelay(delayTime);
+                    platform.DOLocalMoveX(modeData.distanceChannel * platformSpaceFlatMode, player.animationTime).SetDelay(delayTime);
+                    platform.DOLocalRotate(Vector3.zero, player.animationTime).SetDelay(delayTime);
                 }
                 twistMode = TwistMode.Flat;
             } else if (twistMode == TwistMode.Flat)  {
                 player.transformParent.localPosition -= Vector3.right * player.transformParent.localPosition.x;
                 for (var j = 0; j < children.Count; j++) {
-                    var chd = children[j];
-                    var id = int.Parse(chd.name);
+                    var platform = children[j];
+                    var id = int.Parse(platform.name);
                     var modeData = platformNoteMapping[id];
                     modeData.distanceChannel -= diffPosition;
-                    setPlatformPositionByTwistMode(chd, modeData);
+                    setPlatformPositionByTwistMode(platform, modeData);
                     var delayTime = Mathf.Max(Mathf.Abs(id - platformRollingOn) - 1, 0) * player.animationTime;
-                    chd.DOLocalMoveX(0, player.animationTime).SetDelay(delayTime);
-                    chd.DOLocalRotate(Vector3.forward * modeData.distanceChannel * 45, player.animationTime).SetDelay(delayTime);
+                    platform.DOLocalMoveX(0, player.animationTime).SetDelay(delayTime);
+                    platform.DOLocalRotate(Vector3.forward * modeData.distanceChannel * 45, player.animationTime).SetDelay(delayTime);
                 }
                 twistMode = TwistMode.Twist;
             } 
