@@ -539,10 +539,7 @@ namespace QuaroNor.TwistTheBall {
 						GameObject.Find("continueButtons").transform.DOLocalMoveY(90, 0.1f).SetRelative(true);
 					    Log ("expandBottomBackgrounds:move up continueButtons");
 					}
-					Vector2 sizeDelta;
-
-					sizeDelta = bgTranform.sizeDelta;
-					if(!sizeDelta.y.Equals(bgSize)) {
+					if(!bgTranform.sizeDelta.y.Equals(bgSize)) {
 						bgTranform.DOSizeDelta(new Vector2(bgTranform.sizeDelta.x, bgSize), 0.1f);
 						Log ("expandBottomBackgrounds:resize bottom bg");
 					}
@@ -581,7 +578,6 @@ namespace QuaroNor.TwistTheBall {
 		{
 			Debug.Log("====> Summary.collapseBottomBackgrounds");
 			float height_bottomLine = bottomLine.GetComponent<RectTransform>().sizeDelta.y;
-			Transform tr_bottomBackground = bottomBackgrounds.transform;
 			RectTransform bgTranform = btnBg.GetComponent<RectTransform> ();
 
 			bottomBackgrounds.GetComponent<CanvasGroup>().DOFade(1,0.1f).SetDelay(0.1f);
@@ -689,7 +685,6 @@ namespace QuaroNor.TwistTheBall {
 
 			moveInResultButtons();
 
-			int diamondBonus = bonusDiamonds;
 			starGroup.transform.DOScale (0.01f, 0.3f).From ().OnStart (() =>
 			{
 				starGroup.gameObject.SetActive (true);
@@ -871,8 +866,6 @@ namespace QuaroNor.TwistTheBall {
 		}
 
 		void calculateBonus() {
-			int diamond = User.main.diamonds;
-			int star = User.main.stars;
 			int checkpoint = gameManager.getCheckpoint ();
 
 			int bestStars = Score.loadBestStars (songData.file);
@@ -1148,8 +1141,7 @@ namespace QuaroNor.TwistTheBall {
 			Canvas starCanvas = star.gameObject.AddComponent<Canvas>();
 			starCanvas.overrideSorting = true;
 			starCanvas.sortingOrder = 11;
-			GameObject trailObj = Resources.Load("Trail") as GameObject;
-			GameObject trail = Instantiate(trailObj, star, false);
+			GameObject trail = Instantiate(Resources.Load("Trail") as GameObject, star, false);
 
 			DOVirtual.Float(1f, 0.3f, timeAnim, (x)=> 
 			{
