@@ -441,7 +441,7 @@ namespace QuaroNor {
 		public Meteor () {
 
 			delay = Random.Range (0, timeToAppear);
-			scale = (float)Random.Range (0.2f, 0.6f);
+			scale = Random.Range (0.2f, 0.6f);
 			rotation = Random.Range (20f, 40f);
 			// Height from 10% below centre up to 70% of expandedHeight above it.
 			position = new Vector3 (Device.expandedWidth * 0.51f, Random.Range(-0.1f, 0.7f) * Device.expandedHeight, 0);
