@@ -32,7 +32,7 @@ namespace QuaroNor
         {
             Log("loadSong: " + songData.file);
             // A revision of -99 marks a song bundled with the app, so nothing is checked on disk.
-            if (songData.revision == -99)
+            if (songData.revision == SongData.BUILDIN_SONG_REVISION)
             {
                 Log("load song local");
                 callback();

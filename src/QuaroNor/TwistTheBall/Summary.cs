@@ -729,7 +729,7 @@ namespace QuaroNor.TwistTheBall {
 
 		void moveInContinueButtons()
 		{
-			TweenUtils.moveObjects(continueButtons, 1080, Ease.OutQuad, true, ()=>
+			TweenUtils.moveObjects(continueButtons, Device.refWidth, Ease.OutQuad, true, ()=>
 			{
 			});
 		}
@@ -738,7 +738,7 @@ namespace QuaroNor.TwistTheBall {
 		{
 			DOVirtual.DelayedCall(0.15f, ()=>
 			{
-				TweenUtils.moveObjects(continueButtons, -1080, Ease.InQuad, false, callback);
+				TweenUtils.moveObjects(continueButtons, -Device.refWidth, Ease.InQuad, false, callback);
 			});
 		}
 
@@ -747,9 +747,9 @@ namespace QuaroNor.TwistTheBall {
 			List<GameObject> listButton = new List<GameObject>();
 			listButton.Add(btnLeaderboard.gameObject);
 
-			TweenUtils.moveObjects(listButton, 1080, Ease.OutQuad, true, ()=>
+			TweenUtils.moveObjects(listButton, Device.refWidth, Ease.OutQuad, true, ()=>
 			{
-				TweenUtils.moveObjects(resultButtons, 1080, Ease.OutQuad, true, ()=>
+				TweenUtils.moveObjects(resultButtons, Device.refWidth, Ease.OutQuad, true, ()=>
 				{
 						if(bannerVisible) {
 						    bgSize = orginalBgSize;
@@ -770,13 +770,13 @@ namespace QuaroNor.TwistTheBall {
 		void moveOutResultButtons (TweenCallback callback = null)
 		{
 			Debug.Log("====> Summary.moveOutResultButtons");
-			TweenUtils.moveObjects(resultButtons, -1080, Ease.InQuad, false);
+			TweenUtils.moveObjects(resultButtons, -Device.refWidth, Ease.InQuad, false);
 		
 
 			List<GameObject> listButton = new List<GameObject>();
 			listButton.Add(btnLeaderboard.gameObject);
 			// Only this one-button move carries the callback, so it runs once.
-			TweenUtils.moveObjects(listButton, -1080, Ease.InQuad, false, callback);
+			TweenUtils.moveObjects(listButton, -Device.refWidth, Ease.InQuad, false, callback);
 			btnLeaderboard.gameObject.active = false;
 		}
 
