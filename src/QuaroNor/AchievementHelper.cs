@@ -142,10 +142,10 @@ namespace QuaroNor
 					} else {
 						item.achievement.Increment (achievements[item.id].p, item.maxLevel);
 					}
-					// Despite its name, a true flag here sets the claimed flag, and false clears
+					// A true flag here sets the claimed flag, and false clears
 					// it, so the backend decides claim state for every listed id.
-					bool notCollectDiamond = achievements [item.id].s;
-					if (notCollectDiamond) {
+					bool claimed = achievements [item.id].s;
+					if (claimed) {
 						PlayerPrefs.SetInt ("achievement_" + item.id, 1);
 					} else {
 						PlayerPrefs.DeleteKey ("achievement_" + item.id);
