@@ -151,8 +151,7 @@ namespace QuaroNor {
             saveListRecord(PREFS_FRIEND_LEADERBOARD + songFile, reSavedData);
             // The rank cache under SUFFIX_RANK is not refreshed here except when the list is
             // missing; deleteCacheOfFriendRank clears it.
-            int newRank = records.IndexOf(rec) + 1;
-            return newRank;
+            return records.IndexOf(rec) + 1;
         }
 
         public static void reorderCountryLeaderboard(string songFile, int score) {
