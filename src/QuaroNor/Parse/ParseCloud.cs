@@ -1,88 +1,121 @@
-using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.Networking;
+using System.Collections;
+using System.Collections.Generic;
+using TapBattle.Networking;
+using System;
 
 namespace QuaroNor.Parse {
+
+
 	/// <summary>
-	/// Wire shape of a backend user, filled by JSON deserialization through its public fields and
-	/// parameterless constructor.
+	/// Singleton host for cloud-function coroutines, kept alive across scene loads so requests in
+	/// flight survive a scene change.
 	/// </summary>
-	public class ParseUser {
-		public string objectId;
-		public string displayName;
-		public string providerId;
-		public string providerUid;
-		public string email;
-		public bool isAdmin;
-		public List<int> purchasedBalls;
-		public List<string> unlockedSongs;
-		public string country;
-		public int diamonds;
-		public string facebookId;
-		public Dictionary<string, AchievementStatus> achievements;
+	public class ParseCloud : MonoBehaviour {
 
-		public ParseUser() {}
+		internal static ParseCloud instance;
 
-		/// <summary>
-		/// Overwrites the shared main user and local balls, songs and achievements from this
-		/// profile, then persists once after every field is set.
-		/// </summary>
-		internal void castToMainUser(){
-			User user = User.main;
-			user.id = objectId;
-			user.displayName = displayName;
-			user.providerId = providerId;
-			user.providerUid = providerUid;
-			user.email = email;
-			user.isAdmin = isAdmin;
-			BallHelper.setActiveInLocal (purchasedBalls);
-			SongHelper.unlockAdSongsInLocal (unlockedSongs);
-			AchievementHelper.updateAchievementsInLocal (achievements);
-			user.country = country;
-			user.diamonds = diamonds;
-			user.facebookId = facebookId;
-			user.saveUserData ();
+		// Use this for initialization
+		void Start () 
+		{
+			DontDestroyOnLoad (gameObject);
+			// Set in Start, so calls made before this object's first frame find instance null.
+			instance = this;
 		}
 
-		/// <summary>
-		/// Builds a detached user carrying identity fields only, leaving the main user and local
-		/// state untouched.
-		/// </summary>
-		internal User castToUser(){
-			User user = new User ();
-			user.id = objectId;
-			user.displayName = displayName;
-			user.providerUid = providerUid;
-			user.providerId = providerId;
-			return user;
+    internal void sendRequest(string cloudFunction, Dictionary<string, string> formFields, Response response)
+		{
+			StartCoroutine(internalSendRequest(cloudFunction, formFields, response));
 		}
 
-		/// <summary>
-		/// Copies only identity and country from the main user; diamonds, purchases and
-		/// achievements stay unset.
-		/// </summary>
-		public static ParseUser fromMainUser(){
-			ParseUser user = new ParseUser ();
-			user.country = User.main.country;
-			user.objectId = User.main.id;
-			user.displayName = User.main.displayName;
-			user.providerId = User.main.providerId;
-			user.providerUid = User.main.providerUid;
-			return user;
+
+
+    private IEnumerator internalSendRequest(string cloudFunction, Dictionary<string, string> formFields, Response response)
+		{
+			var env = RemoteConfig.getInstance().getParseURL();
+			var url = env + "/functions/" + cloudFunction;
+			// Form fields are sent url-encoded; the function name is appended to the configured
+			// base URL after "/functions/".
+			using var request = UnityWebRequest.Post(url, formFields);
+
+			request.SetRequestHeader("X-Parse-Application-Id", "YOUR_PARSE_APP_ID");
+			request.SetRequestHeader("X-Parse-REST-API-Key", "YOUR_PARSE_REST_API_KEY");
+
+			yield return request.SendWebRequest();
+      
+			// HTTP error statuses take the error path too, so onError receives the server's body
+			// text alongside the error string.
+			if (request.isNetworkError || request.isHttpError)
+			{
+				if (response != null && response.onError != null)
+				{
+					response.onError(request.error, request.downloadHandler.text);
+				}
+			}
+			else
+			{
+				if (response != null && response.onSuccess != null)
+					response.onSuccess(request.downloadHandler.text);
+			}
 		}
-	}
 
-	public class Record {
-		public ParseUser user;
-		public string songId;
-		public int score;
-		public int stars;
-		/// <summary>
-		/// Internal, so only public fields come from the backend and this flag is set locally.
-		/// </summary>
-		internal bool isLocalRecord;
-	}
+		internal void sendRequestWithUploadHandler(string cloudFunction, string jsonParams, Response response)
+		{
+			StartCoroutine(internalSendRequestWithUploadHandler(cloudFunction, jsonParams, response));
+		}
 
-	public class RecordResponseSuccess {
-		public List<Record> result;
+        private IEnumerator internalSendRequestWithUploadHandler(string cloudFunction, string jsonParams, Response response)
+		{
+			var env = RemoteConfig.getInstance().getParseURL();
+			var url = env + "/functions/" + cloudFunction;
+
+			// The form body is replaced by the raw JSON upload handler set below.
+			using var request = UnityWebRequest.Post(url, "POST");
+
+			request.SetRequestHeader("X-Parse-Application-Id", "YOUR_PARSE_APP_ID");
+			request.SetRequestHeader("X-Parse-REST-API-Key", "YOUR_PARSE_REST_API_KEY");
+
+			var jsonByte = getBytes(jsonParams);
+			UploadHandlerRaw uploadHandler = new UploadHandlerRaw(jsonByte);
+			// Marks the body as JSON so the server parses the UTF-8 bytes as parameters.
+			uploadHandler.contentType = "application/json";
+			request.uploadHandler.Dispose();
+			request.uploadHandler = uploadHandler;
+
+			yield return request.SendWebRequest();
+
+
+
+			if (request.isNetworkError || request.isHttpError)
+			{
+				if (response != null && response.onError != null)
+				{
+					response.onError(request.error, request.downloadHandler.text);
+				}
+			}
+			else
+			{
+				if (response != null && response.onSuccess != null)
+				{
+                    // Exceptions thrown by the success callback are logged here instead of
+                    // escaping the coroutine.
+                    try{
+					response.onSuccess(request.downloadHandler.text);
+                    }
+                    catch(Exception e){
+                        Debug.LogError("ParseCloud error: " + e.Message);
+                    }
+
+				}
+
+			}
+		}
+
+		protected static byte[] getBytes(string str)
+		{
+
+			return System.Text.Encoding.UTF8.GetBytes(str);
+		}
 	}
 }

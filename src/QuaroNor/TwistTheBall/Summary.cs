@@ -539,10 +539,7 @@ namespace QuaroNor.TwistTheBall {
 						GameObject.Find("continueButtons").transform.DOLocalMoveY(90, 0.1f).SetRelative(true);
 					    Log ("expandBottomBackgrounds:move up continueButtons");
 					}
-					Vector2 sizeDelta;
-
-					sizeDelta = bgTranform.sizeDelta;
-					if(!sizeDelta.y.Equals(bgSize)) {
+					if(!bgTranform.sizeDelta.y.Equals(bgSize)) {
 						bgTranform.DOSizeDelta(new Vector2(bgTranform.sizeDelta.x, bgSize), 0.1f);
 						Log ("expandBottomBackgrounds:resize bottom bg");
 					}
@@ -581,7 +578,6 @@ namespace QuaroNor.TwistTheBall {
 		{
 			Debug.Log("====> Summary.collapseBottomBackgrounds");
 			float height_bottomLine = bottomLine.GetComponent<RectTransform>().sizeDelta.y;
-			Transform tr_bottomBackground = bottomBackgrounds.transform;
 			RectTransform bgTranform = btnBg.GetComponent<RectTransform> ();
 
 			bottomBackgrounds.GetComponent<CanvasGroup>().DOFade(1,0.1f).SetDelay(0.1f);
@@ -689,7 +685,6 @@ namespace QuaroNor.TwistTheBall {
 
 			moveInResultButtons();
 
-			int diamondBonus = bonusDiamonds;
 			starGroup.transform.DOScale (0.01f, 0.3f).From ().OnStart (() =>
 			{
 				starGroup.gameObject.SetActive (true);
@@ -734,7 +729,7 @@ namespace QuaroNor.TwistTheBall {
 
 		void moveInContinueButtons()
 		{
-			TweenUtils.moveObjects(continueButtons, 1080, Ease.OutQuad, true, ()=>
+			TweenUtils.moveObjects(continueButtons, Device.refWidth, Ease.OutQuad, true, ()=>
 			{
 			});
 		}
@@ -743,7 +738,7 @@ namespace QuaroNor.TwistTheBall {
 		{
 			DOVirtual.DelayedCall(0.15f, ()=>
 			{
-				TweenUtils.moveObjects(continueButtons, -1080, Ease.InQuad, false, callback);
+				TweenUtils.moveObjects(continueButtons, -Device.refWidth, Ease.InQuad, false, callback);
 			});
 		}
 
@@ -752,9 +747,9 @@ namespace QuaroNor.TwistTheBall {
 			List<GameObject> listButton = new List<GameObject>();
 			listButton.Add(btnLeaderboard.gameObject);
 
-			TweenUtils.moveObjects(listButton, 1080, Ease.OutQuad, true, ()=>
+			TweenUtils.moveObjects(listButton, Device.refWidth, Ease.OutQuad, true, ()=>
 			{
-				TweenUtils.moveObjects(resultButtons, 1080, Ease.OutQuad, true, ()=>
+				TweenUtils.moveObjects(resultButtons, Device.refWidth, Ease.OutQuad, true, ()=>
 				{
 						if(bannerVisible) {
 						    bgSize = orginalBgSize;
@@ -775,13 +770,13 @@ namespace QuaroNor.TwistTheBall {
 		void moveOutResultButtons (TweenCallback callback = null)
 		{
 			Debug.Log("====> Summary.moveOutResultButtons");
-			TweenUtils.moveObjects(resultButtons, -1080, Ease.InQuad, false);
+			TweenUtils.moveObjects(resultButtons, -Device.refWidth, Ease.InQuad, false);
 		
 
 			List<GameObject> listButton = new List<GameObject>();
 			listButton.Add(btnLeaderboard.gameObject);
 			// Only this one-button move carries the callback, so it runs once.
-			TweenUtils.moveObjects(listButton, -1080, Ease.InQuad, false, callback);
+			TweenUtils.moveObjects(listButton, -Device.refWidth, Ease.InQuad, false, callback);
 			btnLeaderboard.gameObject.active = false;
 		}
 
@@ -871,8 +866,6 @@ namespace QuaroNor.TwistTheBall {
 		}
 
 		void calculateBonus() {
-			int diamond = User.main.diamonds;
-			int star = User.main.stars;
 			int checkpoint = gameManager.getCheckpoint ();
 
 			int bestStars = Score.loadBestStars (songData.file);
@@ -1148,8 +1141,7 @@ namespace QuaroNor.TwistTheBall {
 			Canvas starCanvas = star.gameObject.AddComponent<Canvas>();
 			starCanvas.overrideSorting = true;
 			starCanvas.sortingOrder = 11;
-			GameObject trailObj = Resources.Load("Trail") as GameObject;
-			GameObject trail = Instantiate(trailObj, star, false);
+			GameObject trail = Instantiate(Resources.Load("Trail") as GameObject, star, false);
 
 			DOVirtual.Float(1f, 0.3f, timeAnim, (x)=> 
 			{
