@@ -348,7 +348,7 @@ public class BallHelper
     /// Returns the first matching BallData from ballList, then eggList, or null. ballListNewPrice
     /// is not searched.
     /// </summary>
-    internal static BallData getPrefabNameById(int ballId)
+    internal static BallData getBallById(int ballId)
     {
         foreach (BallData data in ballList)
         {

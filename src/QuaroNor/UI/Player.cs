@@ -58,7 +58,7 @@ namespace QuaroNor.UI {
 
         // The chosen ball's model, or the one tried from the shop, sits in the bouncing holder.
         void Start() {
-            BallData ball = BallHelper.getPrefabNameById(GameManager.testBall ? GameManager.testBallID : BallHelper.getCurrentBallId());
+            BallData ball = BallHelper.getBallById(GameManager.testBall ? GameManager.testBallID : BallHelper.getCurrentBallId());
             GameObject model = ball == null ? null : Resources.Load("Balls/" + ball.prefabName) as GameObject;
             if (model != null) {
                 Log("ball " + ball.prefabName);
