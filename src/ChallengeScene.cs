@@ -224,17 +224,17 @@ public class ChallengeScene : MonoBehaviour, BackPressListener, EventListener<Ch
 		}
 		// Ranks are 1-based. A player missing from records ranks just below everyone listed: with
 		// 20 records the result is 21. If the id appears more than once, the last match wins.
-		int num = (defaultRank == -1) ? -1 : (ChallengeScene.challengeData.records.Count + 1);
+		int rank = (defaultRank == -1) ? -1 : (ChallengeScene.challengeData.records.Count + 1);
 		for (int i = 0; i < ChallengeScene.challengeData.records.Count; i++)
 		{
 			ChallengeRecord challengeRecord = ChallengeScene.challengeData.records[i];
 			if (challengeRecord.user.objectId.Equals(User.main.id))
 			{
-				num = i + 1;
+				rank = i + 1;
 			}
 		}
-		MonoBehaviour.print("rank = " + num);
-		return num;
+		MonoBehaviour.print("rank = " + rank);
+		return rank;
 	}
 
 	public void onClickButtonClaim()

@@ -51,17 +51,17 @@ public class EndlessCheckPoint : MonoBehaviour
         bool showFlag = flag.activeSelf;
         flag.SetActive(false);
 
-        Color _c = bg.GetComponent<SpriteRenderer>().color;
-        _c.a = 0;
-        bg.GetComponent<SpriteRenderer>().color = _c;
-        Vector2 _s = bg.GetComponent<SpriteRenderer>().size;
+        Color bgColor = bg.GetComponent<SpriteRenderer>().color;
+        bgColor.a = 0;
+        bg.GetComponent<SpriteRenderer>().color = bgColor;
+        Vector2 bgSize = bg.GetComponent<SpriteRenderer>().size;
         // Width starts at zero and grows back to the authored width after the background fades in.
-        bg.GetComponent<SpriteRenderer>().size = new Vector2(0, _s.y);
+        bg.GetComponent<SpriteRenderer>().size = new Vector2(0, bgSize.y);
         bg.GetComponent<SpriteRenderer>().DOFade(1, 0.15f).OnComplete(() =>
         {
-            DOVirtual.Float(0, _s.x, 0.5f, x =>
+            DOVirtual.Float(0, bgSize.x, 0.5f, x =>
             {
-                bg.GetComponent<SpriteRenderer>().size = new Vector2(x, _s.y);
+                bg.GetComponent<SpriteRenderer>().size = new Vector2(x, bgSize.y);
             }).SetDelay(0.2f).OnComplete(()=>{
                 title.gameObject.SetActive(true);
                 subtitle.gameObject.SetActive(true);

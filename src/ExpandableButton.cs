@@ -51,9 +51,9 @@ public bool debug;
             newWidth = maxWidth;
         }
 
-        string action = variationObject.GetComponent<UnityEngine.UI.Text>().text;
+        string text = variationObject.GetComponent<UnityEngine.UI.Text>().text;
         if (debug) {
-			Debug.LogError (message + ":checkExpanding: set witdh=" + newWidth + " text=" + action + " varWidth=" + texWithoutGap);
+			Debug.LogError (message + ":checkExpanding: set witdh=" + newWidth + " text=" + text + " varWidth=" + texWithoutGap);
 		}
 		// Only the width changes. The height stays as it was.
 		rt.sizeDelta = new Vector2 (newWidth, rt.sizeDelta.y);

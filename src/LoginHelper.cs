@@ -121,18 +121,18 @@ public class LoginHelper
         SceneManager.LoadSceneAsync ("TwistTheBall-PlatformJumper/Scene/FirstLoginReward", LoadSceneMode.Additive);
     }
 
-    private static void onLoginFailed(String mss)
+    private static void onLoginFailed(String message)
     {
         invokeCallback();
         GameSystem.showIndicator(false, true);
-        if (string.IsNullOrEmpty(mss))
+        if (string.IsNullOrEmpty(message))
         {
-            mss = LeanLocalization.GetTranslationText("network_error_msg");
+            message = LeanLocalization.GetTranslationText("network_error_msg");
         }
-        Debug.Log("====> LoginHelper.onLoginFailed==" + mss);
+        Debug.Log("====> LoginHelper.onLoginFailed==" + message);
         DialogUtil.showDialogConfirm(
             LeanLocalization.GetTranslationText("error"),
-            mss,
+            message,
             LeanLocalization.GetTranslationText("ok"));
     }
 

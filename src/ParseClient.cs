@@ -39,10 +39,10 @@ public class ParseClient {
     }
 
     public static void signup(Dictionary<string, string> userParams, Callback callback) {
-        string[] mandroty = { "providerId", "providerUid", "displayName" };
-        foreach (string key in mandroty) {
+        string[] mandatoryKeys = { "providerId", "providerUid", "displayName" };
+        foreach (string key in mandatoryKeys) {
             if (!userParams.ContainsKey(key)) {
-                Debug.LogError ("signup pamams missing: requires " + string.Join (", ", mandroty));
+                Debug.LogError ("signup pamams missing: requires " + string.Join (", ", mandatoryKeys));
                 return;
             }
         }

@@ -37,11 +37,11 @@ public class PurchaseListener
         }
     }
 
-    public static void notifyOnPurchaseFailure(Product i, PurchaseFailureReason p)
+    public static void notifyOnPurchaseFailure(Product product, PurchaseFailureReason reason)
     {
         foreach(PurchaseObserver observer in observers)
         {
-            observer.onPurchaseFailure(i,p);
+            observer.onPurchaseFailure(product,reason);
         }
     }
 

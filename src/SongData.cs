@@ -280,14 +280,14 @@ public class SongData
 
     public static void  loadNewSongsCached()
     {
-        var newSongDataPrefereds = PlayerPrefs.GetString(PREFS_NEW_SONGS, null);
-        if (!string.IsNullOrEmpty(newSongDataPrefereds))
+        var cachedNewSongsJson = PlayerPrefs.GetString(PREFS_NEW_SONGS, null);
+        if (!string.IsNullOrEmpty(cachedNewSongsJson))
         {
             try
             {
                 // Cached songs not already in the list are appended; matches are only flagged as
                 // new, keeping their server data.
-                var listCachedNewSongObj = JsonReader.Deserialize<ListNewSong>(newSongDataPrefereds);
+                var listCachedNewSongObj = JsonReader.Deserialize<ListNewSong>(cachedNewSongsJson);
                 foreach (var song in listCachedNewSongObj.newSongs)
                 {
                     var existedSong = songList.Find(s => s.songId.Equals(song.songId));

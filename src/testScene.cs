@@ -20,15 +20,15 @@ public class testScene : MonoBehaviour
     {
         // This expects the platform to hold a child that itself holds a child with a Renderer; any
         // other hierarchy throws.
-        Bounds b = platform.transform.GetChild(0).GetChild(0).GetComponent<Renderer>().bounds;
+        Bounds platformBounds = platform.transform.GetChild(0).GetChild(0).GetComponent<Renderer>().bounds;
 
-        Debug.LogError(b.size.x + "," + b.size.y + "," + b.size.z);
+        Debug.LogError(platformBounds.size.x + "," + platformBounds.size.y + "," + platformBounds.size.z);
 
-        var a = MonoBehaviour.Instantiate(this.platformPrefab);
+        var platformCopy = MonoBehaviour.Instantiate(this.platformPrefab);
 
-        Bounds b2 = a.transform.GetChild(0).GetChild(0).GetComponent<Renderer>().bounds;
+        Bounds copyBounds = platformCopy.transform.GetChild(0).GetChild(0).GetComponent<Renderer>().bounds;
 
-        Debug.LogError(b2.size.x + "," + b2.size.y + "," + b2.size.z);
+        Debug.LogError(copyBounds.size.x + "," + copyBounds.size.y + "," + copyBounds.size.z);
 
         checkPoint.GetComponent<EndlessCheckPoint>().show();
     }
@@ -37,17 +37,17 @@ public class testScene : MonoBehaviour
     {
         // The holder is parented without keeping world position, so localPosition below is
         // measured in platform space.
-        Transform a = Instantiate(comboHolderPrefab, platform.transform, false).transform;
+        Transform comboHolder = Instantiate(comboHolderPrefab, platform.transform, false).transform;
         Transform subGrid = platform.transform.GetChild(0);
 
-        float ySiz = subGrid.GetChild(0).GetComponent<Renderer>().bounds.size.y;
+        float gridHeight = subGrid.GetChild(0).GetComponent<Renderer>().bounds.size.y;
 
         // This sits the holder on the top face: half the grid's height above its centre, plus 0.01
         // so it does not z-fight with the surface.
-        a.localPosition = new Vector3(0, subGrid.localPosition.y + ySiz / 2 + 0.01f, 0);
+        comboHolder.localPosition = new Vector3(0, subGrid.localPosition.y + gridHeight / 2 + 0.01f, 0);
        
-        a.name = "ComboHolder";
-        a.gameObject.SetActive(false);
+        comboHolder.name = "ComboHolder";
+        comboHolder.gameObject.SetActive(false);
         platform.GetComponent<AnimationCube>().DoPosition();
     }
 
