@@ -294,7 +294,7 @@ public class ParseClient {
             request.ballIds = new List<int> ();
             request.uid = User.main.id;
             foreach (BallData ball in BallHelper.ballList) {
-                if (ball.isActive && ball.id != 0) {
+                if (ball.isActive && ball.id != BallHelper.DEFAULT_BALL_ID) {
                     request.ballIds.Add (ball.id);
                 }
             }
@@ -510,7 +510,7 @@ public class ParseClient {
                 }
 
                 for (int i = SongData.songList.Count - 1; i >= 0; i--) {
-                    if (SongData.songList [i].revision != -99 && !SongData.songList [i].fromDevice && !SongData.songList [i].fromBuiltin) {
+                    if (SongData.songList [i].revision != SongData.BUILDIN_SONG_REVISION && !SongData.songList [i].fromDevice && !SongData.songList [i].fromBuiltin) {
                         SongData.songList.RemoveAt (i);
                     }
                 }
