@@ -86,13 +86,13 @@ public class ChallengeCountDown : MonoBehaviour
             remainingTime = seconds - (long)diff;
             // 300 seconds is the five-minute mark; each warning fires once per component, as the
             // flags are never reset.
-            if (!calledEvent5Mins && remainingTime > 0 && remainingTime <= (30 * 10))
+            if (!calledEvent5Mins && remainingTime > 0 && remainingTime <= 300)
             {
                 EventManager.TriggerEvent(new ChallengeEndingEvent(ChallengeEndingEventType.Remain5));
                 calledEvent5Mins = true;
             }
             // 120 seconds is the two-minute mark.
-            if (!calledEvent2Mins && remainingTime > 0 && remainingTime <= (12 * 10))
+            if (!calledEvent2Mins && remainingTime > 0 && remainingTime <= 120)
             {
                 EventManager.TriggerEvent(new ChallengeEndingEvent(ChallengeEndingEventType.Remain2));
                 calledEvent2Mins = true;

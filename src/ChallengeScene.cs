@@ -76,7 +76,7 @@ public class ChallengeScene : MonoBehaviour, BackPressListener, EventListener<Ch
 		{
 			return ChallengeScene.challengeData.completion >= 1;
 		}
-		return !songId.Equals(ChallengeScene.challengeData.song3.songId) || ChallengeScene.challengeData.completion >= 3 * 4;
+		return !songId.Equals(ChallengeScene.challengeData.song3.songId) || ChallengeScene.challengeData.completion >= 12;
 	}
 
 	private void Start()
