@@ -90,7 +90,7 @@ public class CircleProgressBarSmooth : MonoBehaviour {
                 }
 
                 // Remaining fraction as a percentage; 2.5s into 10 gives 75, fill 0.75.
-                float progress = 100 * (maxLevel-runningTime) / (float)maxLevel;
+                float progress = 100 * (maxLevel-runningTime) / maxLevel;
                 bar.fillAmount = progress / 100f;
             }
             else

@@ -35,7 +35,6 @@ public class UnityAudio : SoundManagerImpl
 			string mp3 = songData.mp3;
 			if (songData.fromDevice)
 			{
-				mp3 = songData.mp3;
 				// Songs from the device are read from their own path, given as a file URL.
 				mp3 = "file://" + mp3;
 			}

@@ -71,7 +71,7 @@ public class UppercaseHelper : MonoBehaviour
 	/// Call after a language change so every active helper recases with the new culture.
 	/// </summary>
 	public static void updateAllObjects(){
-		UppercaseHelper[] helperObjects = (UppercaseHelper[])GameObject.FindObjectsOfType<UppercaseHelper>();
+		UppercaseHelper[] helperObjects = GameObject.FindObjectsOfType<UppercaseHelper>();
 		for (int i = 0; i < helperObjects.Length; i++)
 		{
 			UppercaseHelper helper = helperObjects[i];
