@@ -118,11 +118,11 @@ public class BallHelper
             // Builds a new list on every call, but its elements are the shared catalogue objects.
             // The new-pricing branch returns the static list itself, so adding or removing from
             // that result changes the catalogue.
-            List<BallData> combinee = new List<BallData>();
-            combinee.AddRange(ballList);
-            combinee.AddRange(eggList);
+            List<BallData> combined = new List<BallData>();
+            combined.AddRange(ballList);
+            combined.AddRange(eggList);
 
-            return combinee;
+            return combined;
         }
     }
 

@@ -27,7 +27,6 @@ public class TweenUtils {
                             callback();
                         }
                     }
-                    ;
                 });
             // From(true) treats amount as relative and animates from there back to the current
             // scale; otherwise amount is added to the current scale.
@@ -60,7 +59,6 @@ public class TweenUtils {
                             callback();
                         }
                     }
-                    ;
                 });
             if (from) {
                 tween.From(true);
