@@ -118,11 +118,11 @@ public class BallHelper
             // Builds a new list on every call, but its elements are the shared catalogue objects.
             // The new-pricing branch returns the static list itself, so adding or removing from
             // that result changes the catalogue.
-            List<BallData> combinee = new List<BallData>();
-            combinee.AddRange(ballList);
-            combinee.AddRange(eggList);
+            List<BallData> combined = new List<BallData>();
+            combined.AddRange(ballList);
+            combined.AddRange(eggList);
 
-            return combinee;
+            return combined;
         }
     }
 
@@ -348,7 +348,7 @@ public class BallHelper
     /// Returns the first matching BallData from ballList, then eggList, or null. ballListNewPrice
     /// is not searched.
     /// </summary>
-    internal static BallData getPrefabNameById(int ballId)
+    internal static BallData getBallById(int ballId)
     {
         foreach (BallData data in ballList)
         {
