@@ -13,7 +13,7 @@ namespace Tests
     public class EndlessTests : Fresh, EventListener<CollectingItemEvent>
     {
         int scoreAtFinish = -1;
-        void EventListener<CollectingItemEvent>.OnEvent(CollectingItemEvent e) { if (e.itemType == 2) scoreAtFinish = Game.canvasManager.getPoint(); }
+        void EventListener<CollectingItemEvent>.OnEvent(CollectingItemEvent e) { if (e.itemType == CollectingItemEvent.TYPE_ITEM_COMPLETIONPOINT) scoreAtFinish = Game.canvasManager.getPoint(); }
 
         /// <summary>A later launch; the row's Play opens the theme scene, a tap starts the run.</summary>
         void PlayRow(string row)
@@ -71,7 +71,7 @@ namespace Tests
             }
             Assert.Equal(new[] { 4f, 4.5f, 5f }, speeds);
             // The third chart was loaded before the second ran out; the charts differ in length.
-            Assert.Equal(3, songs.Select(s => s.tracks[0].notes.Count).Distinct().Count());
+            Assert.Equal(3, songs.Select(s => s.tracks[SongModel.Song.mainTrackIndex].notes.Count).Distinct().Count());
             Assert.True(GameManager.isPlaying);
             Assert.False(Game.canvasManager.transform.Find("CheckPointProgress").gameObject.activeSelf);
         }

@@ -89,7 +89,7 @@ namespace Tests
             SongModel.Song song = null;
             IEnumerator load = SongModel.Song.fromFile(chart, s => song = s);
             while (load.MoveNext()) Engine.Frame();
-            Assert.Equal(new[] { 1, 2 }, song.tracks[0].checkPoints);
+            Assert.Equal(new[] { 1, 2 }, song.tracks[SongModel.Song.mainTrackIndex].checkPoints);
             Assert.Equal(1.5f, song.duration);
             File.WriteAllText(notes, "not a note file");
             Assert.Throws<InvalidDataException>(() => SongModel.Song.fromEncryptedFile(null, new SongData { file = notes, fromDevice = true }));

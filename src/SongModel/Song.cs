@@ -44,7 +44,7 @@ namespace SongModel
             {
                 Song song = JsonReader.Deserialize<Song>(www.text);
                 //process for track 1 (main track)
-                Track track = song.tracks[0];
+                Track track = song.tracks[mainTrackIndex];
                 // Charts without checkpoints get three at thirds of the note count, e.g. 30 notes
                 // give indexes 10, 20 and 29; the last one is always the final note.
                 if (track.checkPoints == null || track.checkPoints.Count == 0)
