@@ -18,7 +18,7 @@ public class EndlessCheckPoint : MonoBehaviour
     void OnTriggerEnter(Collider collision)
     {
         if (collision.gameObject.name.Equals("Sphere")){
-            EventManager.TriggerEvent(new CollectingItemEvent(2, gameObject));
+            EventManager.TriggerEvent(new CollectingItemEvent(CollectingItemEvent.TYPE_ITEM_COMPLETIONPOINT, gameObject));
         }
     }
 

@@ -334,7 +334,7 @@ namespace QuaroNor.UI {
         public void OnEvent(CollectingItemEvent newEvent) {
             // Item type 2 is the end line. With endless mode enabled, play continues at the new
             // lap speed and does not complete.
-            if (newEvent.itemType == 2) { //hit endline
+            if (newEvent.itemType == CollectingItemEvent.TYPE_ITEM_COMPLETIONPOINT) { //hit endline
                 if (enableEndlessMode) {
                     DOVirtual.DelayedCall(1f, () => {
                         newEvent.gameObject.SetActive(false);
@@ -585,7 +585,7 @@ namespace QuaroNor.UI {
                         });
                         return;
                     }
-                    mainTrack = song.tracks[0];
+                    mainTrack = song.tracks[SongModel.Song.mainTrackIndex];
                     initPlayedBackgroundNote();
                     findEMPlatforms();
                     canvasManager.initProgressBar();

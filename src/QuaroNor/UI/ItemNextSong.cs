@@ -166,7 +166,7 @@ namespace QuaroNor.UI {
 		}
 
 		IEnumerator trackEncryptedSong(Song song) {
-			List<Note> notes = song.tracks[0].notes;
+			List<Note> notes = song.tracks[Song.mainTrackIndex].notes;
 			if (previewData.playedNoteIndexes == null) {
 				previewData.playedNoteIndexes = new List<int>();
 				previewData.playedNoteIndexes.Add(0);

@@ -127,7 +127,7 @@ namespace QuaroNor.UI
 		IEnumerator trackEncryptedSong(Song song)
 		{
 			// Only the first track's notes drive the badge pulse.
-			List<Note> notes = song.tracks[0].notes;
+			List<Note> notes = song.tracks[Song.mainTrackIndex].notes;
 
 			if (previewData.playedNoteIndexes == null)
 			{
