@@ -1905,8 +1905,7 @@ namespace QuaroNor.UI {
         }
 
         float getDistanceEndllessMode(float time) {
-            // The factor 5 matches `DEFAULT_GAME_SPEED`. `endLessModeDistanceExtend` is added to
-            // every endless gap.
+            // `endLessModeDistanceExtend` is added to every endless gap.
             return time * DEFAULT_GAME_SPEED + endLessModeDistanceExtend;
         }
 
